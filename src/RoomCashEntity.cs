@@ -1,0 +1,27 @@
+using Casino;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class RoomCashEntity:MonoBehaviour
+{
+    public Text txtRoomCash;
+    public Image imgCurrency;
+    public Image imgActive;
+    public string roomId;
+    public Button button;
+
+    public void Set(string currencyCode,double cash,bool isAvaiable)
+    {
+        if (currencyCode == "gold")
+        {
+            button.GetComponentInChildren<Image>().sprite = isAvaiable ? Resources.Load<Sprite>("Sprites/Background/table_gold") : Resources.Load<Sprite>("Sprites/Background/table_gold_disable");
+        }
+        else
+        {
+            button.GetComponentInChildren<Image>().sprite = isAvaiable ? Resources.Load<Sprite>("Sprites/Background/table_chip") : Resources.Load<Sprite>("Sprites/Background/table_chip_disable");
+        }
+
+        txtRoomCash.text = Commons.GetFriendlyNumber(cash);
+
+    }
+}
