@@ -7,7 +7,6 @@ using Scripts.Network;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Util;
-using Utility.Scripts;
 
 namespace Casino.Login
 {
@@ -47,7 +46,7 @@ namespace Casino.Login
             }
             else
             {
-                Match oMatch = Regex.Match(_userNameRegister, "^[a-zA-Z0-9\\_]+$", RegexOptions.IgnoreCase);
+                Match oMatch = Regex.Match(_userNameRegister, "^[a-zA-Z0-9_]+$", RegexOptions.IgnoreCase);
                 if (!oMatch.Success)
                 {
                     this.modalPanel.Show("Tên đăng nhập chỉ chứa kí tự chữ và số và dấu _");

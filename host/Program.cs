@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: the game server stand-in in-process, the scene table, "Login", then the player loop
+    /// with the user's commands read from standard input.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Shell.Server = new GameServer.Server();
+            Shell.Server.Start();
+            Scenes.Register(args);
+            SceneManager.LoadScene("Login");
+
+            BlockingCollection<string> lines = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                    lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            Console.WriteLine("commands: call <Component>.<Method> [args] | set <Component>.<field> <value> | show [object] | wait <seconds> | push <target> <cmd> <json> | quit");
+            while (!lines.IsCompleted)
+            {
+                Engine.Frame();
+                if (!lines.TryTake(out string line, 10))
+                    continue;
+                if (line.Trim() == "quit")
+                    break;
+                try
+                {
+                    string result = Shell.Execute(line);
+                    if (result.Length > 0)
+                        Console.WriteLine(result);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                }
+            }
+            Shell.Server.Stop();
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using Casino.Utility;
+
+namespace Host
+{
+    /// <summary>
+    /// The host's commands: what a user does on the screen (press, type, look), run on the player loop's thread.
+    /// </summary>
+    public static class Shell
+    {
+        public static GameServer.Server Server;
+
+        public static string Execute(string line)
+        {
+            string[] parts = line.Trim().Split(' ', 2);
+            string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            switch (parts[0])
+            {
+                case "call": return Call(rest);
+                case "set": return Set(rest);
+                case "show": return Show(rest);
+                case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); return string.Empty;
+                case "push": return Server.Command(line.Trim());
+                case "": return string.Empty;
+                default: return "unknown command: " + parts[0];
+            }
+        }
+
+        // call <Component>.<Method> [args]
+        static string Call(string rest)
+        {
+            string[] words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            Component target = Find(words[0], out string member);
+            if (target == null)
+                return "no active " + words[0].Split('.')[0];
+            string[] args = words.Skip(1).ToArray();
+            MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == member && m.GetParameters().Length == args.Length);
+            if (method == null)
+                return "no method " + member + " with " + args.Length + " arguments";
+            ParameterInfo[] pars = method.GetParameters();
+            object[] values = pars.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+            method.Invoke(target, values);
+            return string.Empty;
+        }
+
+        // set <Component>.<field> <value>
+        static string Set(string rest)
+        {
+            string[] words = rest.Split(' ', 2);
+            Component target = Find(words[0], out string member);
+            if (target == null)
+                return "no active " + words[0].Split('.')[0];
+            string value = words.Length > 1 ? words[1] : string.Empty;
+            FieldInfo field = target.GetType().GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (field == null)
+                return "no field " + member;
+            object current = field.GetValue(target);
+            if (current is InputField input) input.text = value;
+            else if (current is Toggle toggle) toggle.isOn = bool.Parse(value);
+            else if (current is Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+            else if (current is Text text) text.text = value;
+            else field.SetValue(target, Convert(value, field.FieldType));
+            return string.Empty;
+        }
+
+        static object Convert(string value, Type type)
+        {
+            if (type == typeof(string)) return value;
+            if (type.IsEnum) return Enum.Parse(type, value);
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        static Component Find(string path, out string member)
+        {
+            int dot = path.IndexOf('.');
+            string typeName = dot < 0 ? path : path.Substring(0, dot);
+            member = dot < 0 ? string.Empty : path.Substring(dot + 1);
+            foreach (GameObject root in Engine.Roots)
+                foreach (Component c in root.GetComponentsInChildren<Component>(false))
+                    if (c.GetType().Name == typeName)
+                        return c;
+            return null;
+        }
+
+        // show [object]: the active objects with their texts and values
+        static string Show(string name)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("scene " + Engine.ActiveScene + (Waiting.IsShowing ? " (waiting)" : string.Empty));
+            foreach (GameObject root in Engine.Roots)
+                Print(root.transform, name, name == string.Empty, 0, sb);
+            return sb.ToString().TrimEnd();
+        }
+
+        static void Print(Transform t, string name, bool inside, int depth, StringBuilder sb)
+        {
+            if (!t.gameObject.activeSelf)
+                return;
+            inside = inside || t.name == name;
+            if (inside)
+            {
+                string values = string.Join(" ", t.GetComponents<Component>().Select(Describe).Where(s => s != null));
+                sb.AppendLine(new string(' ', depth * 2) + t.name + (values.Length > 0 ? " " + values : string.Empty));
+            }
+            foreach (Transform child in t)
+                Print(child, name, inside, inside ? depth + 1 : depth, sb);
+        }
+
+        static string Describe(Component c)
+        {
+            switch (c)
+            {
+                case Text text: return "\"" + text.text + "\"";
+                case InputField input: return "[" + input.text + "]";
+                case Toggle toggle: return toggle.isOn ? "(on)" : "(off)";
+                case Slider slider: return "<" + slider.value.ToString(CultureInfo.InvariantCulture) + ">";
+                case Image image: return image.sprite != null ? "{" + image.sprite.name + "}" : null;
+                default: return c is Transform ? null : c.GetType().Name;
+            }
+        }
+    }
+}

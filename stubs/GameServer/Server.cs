@@ -1,0 +1,301 @@
+// Stand-in for the casino's game server: listens on 127.0.0.1, logs users in, joins rooms and answers extension commands from its data file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using Sfs2X;
+using Sfs2X.Entities.Data;
+
+namespace GameServer
+{
+    public class Server
+    {
+        readonly string dataFile;
+        readonly object gate = new object(); // guards everything below; each client has its own thread
+        readonly List<Session> sessions = new List<Session>();
+        readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, Zone> zones = new Dictionary<string, Zone>();
+        readonly Random random = new Random();
+        JsonObject data;
+        TcpListener listener;
+        int lastUserId, lastRoomId;
+
+        public int Port { get; private set; }
+        public TextWriter Log; // traces what clients send, when set
+
+        public Server(int port = 9933, string dataFile = null)
+        {
+            Port = port;
+            this.dataFile = dataFile ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "server-data.json");
+        }
+
+        public void Start()
+        {
+            data = JsonNode.Parse(File.ReadAllText(dataFile)).AsObject();
+            lock (gate)
+            {
+                accounts.Clear();
+                zones.Clear();
+                foreach (var j in data["accounts"]?.AsArray() ?? new JsonArray())
+                {
+                    var info = j.DeepClone().AsObject();
+                    info.Remove("password");
+                    info.Remove("vars");
+                    var a = new Account { Name = (string)j["userName"], PassMd5 = Account.Md5((string)j["password"]), Info = Notation.Object(info), Vars = Notation.Object(j["vars"]) };
+                    accounts[a.Name] = a;
+                }
+            }
+            listener = new TcpListener(IPAddress.Loopback, Port);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            new Thread(Accept) { IsBackground = true, Name = "GameServer accept" }.Start();
+        }
+
+        public void Stop()
+        {
+            listener?.Stop();
+            lock (gate)
+            {
+                foreach (var s in sessions) s.Tcp.Close();
+                sessions.Clear();
+            }
+        }
+
+        void Accept()
+        {
+            while (true)
+            {
+                TcpClient c;
+                try { c = listener.AcceptTcpClient(); }
+                catch (Exception) { return; } // stopped
+                var s = new Session(c);
+                lock (gate) sessions.Add(s);
+                new Thread(() => Serve(s)) { IsBackground = true, Name = "GameServer client" }.Start();
+            }
+        }
+
+        void Serve(Session s)
+        {
+            try
+            {
+                var reader = new StreamReader(s.Tcp.GetStream(), Encoding.UTF8);
+                for (string line; (line = reader.ReadLine()) != null;)
+                {
+                    if (line.Length == 0) continue;
+                    Log?.WriteLine("[server] " + (s.Name ?? "-") + " > " + line);
+                    lock (gate)
+                    {
+                        try { Handle(s, Wire.Parse(line)); }
+                        catch (Exception e) { Console.Error.WriteLine("[server] request failed: " + e.Message + "\n" + line); }
+                    }
+                }
+            }
+            catch (Exception) { } // connection closed
+            lock (gate)
+            {
+                Leave(s);
+                sessions.Remove(s);
+            }
+            s.Tcp.Close();
+        }
+
+        void Handle(Session s, JsonObject m)
+        {
+            var p = Wire.Decode(m["params"]);
+            switch ((string)m["op"])
+            {
+                case "login": Login(s, (string)m["user"], (string)m["pass"], (string)m["zone"] ?? "InitZone", p); break;
+                case "ext": if (s.Account != null) Extension(s, (string)m["cmd"], p, (int?)m["room"]); break;
+                case "pubmsg": if (s.Account != null) PublicMessage(s, (string)m["msg"], p, (int?)m["room"]); break;
+                case "subscribe":
+                    string g = (string)m["group"];
+                    s.Groups.Add(g);
+                    s.Send(new JsonObject { ["ev"] = "roomGroupSubscribe", ["group"] = g, ["rooms"] = new JsonArray(s.Zone?.Rooms.Where(r => r.Group == g).Select(r => (JsonNode)r.Json(false)).ToArray() ?? new JsonNode[0]) });
+                    break;
+                case "unsubscribe":
+                    s.Groups.Remove((string)m["group"]);
+                    s.Send(new JsonObject { ["ev"] = "roomGroupUnsubscribe", ["group"] = (string)m["group"] });
+                    break;
+            }
+        }
+
+        void Login(Session s, string name, string password, string zone, SFSObject p)
+        {
+            string type = p.GetUtfString("type"), pass = p.GetUtfString("pass");
+            accounts.TryGetValue(name ?? "", out var a);
+            string error = null;
+            if (type == "register")
+            {
+                if (string.IsNullOrEmpty(name)) error = "Tên đăng nhập không hợp lệ";
+                else if (a != null) error = "Tên đăng nhập đã tồn tại";
+                else a = Register(name, pass ?? password);
+            }
+            else if (type == null) { if (a == null) error = "Tài khoản không tồn tại"; } // re-login to a game zone
+            else if (a == null || !string.Equals(a.PassMd5, pass, StringComparison.OrdinalIgnoreCase)) error = "Tên đăng nhập hoặc mật khẩu không đúng!";
+            if (error != null)
+            {
+                s.Send(new JsonObject { ["ev"] = "loginError", ["msg"] = error, ["code"] = 2 });
+                return;
+            }
+            Leave(s);
+            s.Groups.Clear();
+            if (s.Id == 0) s.Id = ++lastUserId;
+            s.Account = a;
+            s.Zone = ZoneNamed(zone);
+            s.Vars = a.UserVariables(Port);
+            var d = Notation.Object(data["login"]);
+            foreach (var k in new[] { "token", "userID", "userAvatar" }) d.PutUtfString(k, a.Info.GetUtfString(k));
+            s.Send(new JsonObject { ["ev"] = "login", ["zone"] = zone, ["user"] = s.Json(), ["data"] = Wire.Encode(d) });
+        }
+
+        Account Register(string name, string passMd5)
+        {
+            var info = Notation.Object(data["newAccount"]);
+            int id = 1 + accounts.Values.Select(x => int.TryParse(x.Info.GetUtfString("userID"), out int n) ? n : 0).DefaultIfEmpty(1000).Max();
+            info.PutUtfString("userName", name);
+            info.PutUtfString("userID", id.ToString());
+            info.PutUtfString("displayName", name);
+            info.PutUtfString("token", "token-" + name);
+            var a = new Account { Name = name, PassMd5 = passMd5, Info = info, Vars = new SFSObject() };
+            return accounts[name] = a;
+        }
+
+        Zone ZoneNamed(string name)
+        {
+            if (zones.TryGetValue(name, out var z)) return z;
+            zones[name] = z = new Zone { Name = name };
+            foreach (var r in data["rooms"]?.AsArray() ?? new JsonArray())
+                if (r["zone"] == null || (string)r["zone"] == name)
+                    AddRoom(z, (string)r["name"], (string)r["groupId"] ?? "default", (int?)r["maxUsers"] ?? 4, (bool?)r["isGame"] ?? true, (string)r["password"], Notation.Object(r["variables"]));
+            return z;
+        }
+
+        Room AddRoom(Zone z, string name, string group, int max, bool isGame, string password, SFSObject vars)
+        {
+            var r = new Room { Id = ++lastRoomId, Name = name, Group = group, Max = max, IsGame = isGame, Password = password ?? "", Vars = vars };
+            z.Rooms.Add(r);
+            var added = new JsonObject { ["ev"] = "roomAdd", ["room"] = r.Json(false) };
+            foreach (var s in sessions.Where(x => x.Zone == z && x.Groups.Contains(group))) s.Send(added);
+            return r;
+        }
+
+        void Extension(Session s, string cmd, SFSObject p, int? room)
+        {
+            SFSObject r = cmd == "USER_JOIN_ROOM" ? JoinRoom(s, p) : Reply(cmd, p);
+            if (cmd == "GET_USER_INFO")
+            {
+                string who = p.GetUtfString("userName");
+                Notation.Merge(r, (who != null && accounts.TryGetValue(who, out var a) ? a : s.Account).Info);
+            }
+            if (cmd == "SEND_INVITE_REQUEST")
+            {
+                var inv = Notation.Merge(new SFSObject(), p.GetSFSObject("inviteParam"));
+                if (!inv.ContainsKey("zone_name")) inv.PutUtfString("zone_name", p.GetUtfString("zone_name") ?? s.Zone.Name);
+                var msg = new JsonObject { ["ev"] = "invitation", ["user"] = s.Json(), ["params"] = Wire.Encode(inv) };
+                foreach (var t in sessions.Where(x => string.Equals(x.Name, p.GetUtfString("userName"), StringComparison.OrdinalIgnoreCase))) t.Send(msg);
+            }
+            s.Send(Response(cmd, r, room));
+        }
+
+        static JsonObject Response(string cmd, ISFSObject p, int? room) =>
+            new JsonObject { ["ev"] = "extensionResponse", ["cmd"] = cmd, ["params"] = Wire.Encode(p), ["room"] = room };
+
+        // The request's params, status true, then what the data file says for this command.
+        SFSObject Reply(string cmd, ISFSObject request)
+        {
+            var r = Notation.Merge(new SFSObject(), request);
+            r.PutBool("status", true);
+            return Notation.Merge(r, Notation.Object(data["replies"]?[cmd]));
+        }
+
+        SFSObject JoinRoom(Session s, SFSObject p)
+        {
+            var rooms = s.Zone.Rooms;
+            Room room;
+            if (p.GetBool("isplayrandom"))
+            {
+                string g = p.GetUtfString("randomGroupName");
+                room = rooms.Where(x => x.IsGame && (g == null || x.Group == g) && x.Users.Count < x.Max && x.Password == "").OrderBy(_ => random.Next()).FirstOrDefault();
+            }
+            else if (p.GetUtfString("taiXiuRoomName") is string n) room = rooms.FirstOrDefault(x => x.Name == n);
+            else if (p.GetBool("islobby")) room = rooms.FirstOrDefault(x => !x.IsGame) ?? AddRoom(s.Zone, "Lobby", "lobby", 1000, false, "", new SFSObject());
+            else room = rooms.FirstOrDefault(x => x.Id == p.GetInt("roomid"));
+
+            var r = Reply("USER_JOIN_ROOM", p);
+            if (!r.ContainsKey("islobby")) r.PutBool("islobby", false);
+            bool badPassword = room != null && room.Password != "" && room.Password != p.GetUtfString("password");
+            string error = room == null ? "Phòng không tồn tại" : badPassword ? "Sai mật khẩu phòng" : room.Users.Count >= room.Max ? "Phòng đã đầy" : null;
+            if (error != null)
+            {
+                r.PutBool("status", false);
+                r.PutUtfString("message", error);
+                if (badPassword) { r.PutBool("passwordrequire", true); r.PutInt("roomID", room.Id); }
+                return r;
+            }
+            Join(s, room);
+            return r;
+        }
+
+        void Join(Session s, Room room)
+        {
+            Leave(s);
+            s.PlayerId = room.IsGame ? Enumerable.Range(1, room.Max).First(i => room.Users.All(u => u.PlayerId != i)) : 0;
+            room.Users.Add(s);
+            s.Room = room;
+            s.Send(new JsonObject { ["ev"] = "roomJoin", ["room"] = room.Json(true) });
+            var entered = new JsonObject { ["ev"] = "userEnterRoom", ["user"] = s.Json(), ["room"] = room.Id };
+            foreach (var u in room.Users.Where(u => u != s)) u.Send(entered);
+        }
+
+        void Leave(Session s)
+        {
+            if (s.Room == null) return;
+            var exited = new JsonObject { ["ev"] = "userExitRoom", ["user"] = s.Json(), ["room"] = s.Room.Id };
+            foreach (var u in s.Room.Users) u.Send(exited);
+            s.Room.Users.Remove(s);
+            s.Room = null;
+            s.PlayerId = 0;
+        }
+
+        void PublicMessage(Session s, string msg, SFSObject p, int? roomId)
+        {
+            var room = s.Zone.Rooms.FirstOrDefault(x => x.Id == roomId && x.Users.Contains(s)) ?? s.Room;
+            var m = new JsonObject { ["ev"] = "publicMessage", ["user"] = s.Json(), ["msg"] = msg, ["data"] = Wire.Encode(p), ["room"] = room?.Id };
+            foreach (var u in room?.Users ?? new List<Session> { s }) u.Send(m);
+        }
+
+        // Sends an extension response to a user, else a room, else a zone (by name). json: the params in the data file's notation.
+        public string Push(string target, string cmd, string json)
+        {
+            var p = Notation.Object(JsonNode.Parse(string.IsNullOrWhiteSpace(json) ? "{}" : json));
+            if (!p.ContainsKey("status")) p.PutBool("status", true);
+            lock (gate)
+            {
+                var users = sessions.Where(s => string.Equals(s.Name, target, StringComparison.OrdinalIgnoreCase)).ToList();
+                var rooms = zones.Values.SelectMany(z => z.Rooms).Where(r => r.Name == target).ToList();
+                var zoned = sessions.Where(s => s.Zone?.Name == target).ToList();
+                if (users.Count > 0) foreach (var s in users) s.Send(Response(cmd, p, null));
+                else if (rooms.Count > 0) foreach (var r in rooms) foreach (var s in r.Users) s.Send(Response(cmd, p, r.Id));
+                else if (zoned.Count > 0) foreach (var s in zoned) s.Send(Response(cmd, p, null));
+                else return "no user, room or zone named " + target;
+                string kind = users.Count > 0 ? "user" : rooms.Count > 0 ? "room" : "zone";
+                int n = users.Count > 0 ? users.Count : rooms.Count > 0 ? rooms.Sum(r => r.Users.Count) : zoned.Count;
+                return "pushed " + cmd + " to " + kind + " " + target + " (" + n + " client" + (n == 1 ? ")" : "s)");
+            }
+        }
+
+        // The host's text command: push <user|room|zone> <cmd> <json>
+        public string Command(string line)
+        {
+            var parts = (line ?? "").Trim().Split((char[])null, 4, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length < 3 || parts[0] != "push") return "usage: push <user|room|zone> <cmd> <json>";
+            try { return Push(parts[1], parts[2], parts.Length > 3 ? parts[3] : "{}"); }
+            catch (Exception e) { return "push failed: " + e.Message; }
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Casino.Tests
+{
+    /// <summary>
+    /// The server stand-in, started once for all tests, as the host starts it.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        public ServerFixture()
+        {
+            Shell.Server = new GameServer.Server();
+            Shell.Server.Start();
+        }
+
+        public void Dispose()
+        {
+            Shell.Server.Stop();
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<ServerFixture> { }
+
+    /// <summary>
+    /// Plays the scenes as a user does through the host: the host's commands and the player loop.
+    /// </summary>
+    public static class Game
+    {
+        static int count;
+
+        public static void Start(string scene = "Login", params string[] args)
+        {
+            Application.Quit();
+            Engine.Reset();
+            Scenes.Register(args);
+            SceneManager.LoadScene(scene);
+            Engine.Frame();
+        }
+
+        public static void Do(params string[] lines)
+        {
+            foreach (string line in lines)
+                Assert.Equal(string.Empty, Shell.Execute(line));
+        }
+
+        public static void Until(Func<bool> condition, string what, float seconds = 5)
+        {
+            Assert.True(Engine.RunUntil(condition, seconds), "timed out waiting for " + what + "\n" + Shell.Execute("show"));
+        }
+
+        public static string Screen(string name = "")
+        {
+            return Shell.Execute("show " + name);
+        }
+
+        // A new user name for each registration, since accounts live as long as the server.
+        public static string NewName()
+        {
+            return "user" + Environment.ProcessId % 10000 + "_" + ++count;
+        }
+
+        // Registers a new account from "Login" and waits for "Games".
+        public static string RegisterAndEnter()
+        {
+            string name = NewName();
+            Start("Register");
+            Do("set GameRegisterController.txtUserName " + name,
+               "set GameRegisterController.txtPassword 123456",
+               "set GameRegisterController.txtConfirmPassword 123456",
+               "call GameRegisterController.RegisterClick");
+            Until(() => Engine.ActiveScene == "Games", "Games");
+            return name;
+        }
+
+        // Logs the seeded account in and waits for the scene it opens.
+        public static void Login(string user = "tester1", string password = "123456", string scene = "Games")
+        {
+            Start("Login");
+            Do("set GameLoginController.txtUserName " + user,
+               "set GameLoginController.txtPassword " + password,
+               "call GameLoginController.LoginClick");
+            Until(() => Engine.ActiveScene == scene, scene);
+        }
+    }
+}

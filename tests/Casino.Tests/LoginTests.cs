@@ -1,0 +1,99 @@
+using Casino.Utility;
+using UnityEngine;
+using Xunit;
+
+namespace Casino.Tests
+{
+    [Collection("game")]
+    public class LoginTests
+    {
+        static string Modal()
+        {
+            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
+        }
+
+        [Fact]
+        public void RegisterCreatesTheAccountAndOpensGames()
+        {
+            string name = Game.RegisterAndEnter();
+            Assert.Equal(name, GameUserData.GetUserName());
+            Assert.False(string.IsNullOrEmpty(GameUserData.GetUserToken()));
+        }
+
+        [Theory]
+        [InlineData("", "123456", "123456", "Hãy nhập tên đăng nhập!")]
+        [InlineData("abc", "123456", "123456", "Tên đăng nhập phải ít nhất 6 kí tự")]
+        [InlineData("abc def!", "123456", "123456", "Tên đăng nhập chỉ chứa kí tự chữ và số và dấu _")]
+        [InlineData("abcdefg", "123", "123", "Mật khẩu ít nhất 6 kí tự!")]
+        [InlineData("abcdefg", "123456789012345678901", "123456789012345678901", "Mật khẩu không dài quá 20 kí tự")]
+        [InlineData("abcdefg", "123456", "654321", "Xác nhận mật khẩu chưa đúng!")]
+        public void RegisterValidatesTheForm(string name, string password, string confirm, string message)
+        {
+            Game.Start("Register");
+            Game.Do("set GameRegisterController.txtUserName " + name,
+                    "set GameRegisterController.txtPassword " + password,
+                    "set GameRegisterController.txtConfirmPassword " + confirm,
+                    "call GameRegisterController.RegisterClick");
+            Assert.Equal(message, Modal());
+            Assert.Equal("Register", Engine.ActiveScene);
+        }
+
+        [Fact]
+        public void ATakenNameShowsTheServersError()
+        {
+            Game.Start("Register");
+            Game.Do("set GameRegisterController.txtUserName tester1",
+                    "set GameRegisterController.txtPassword 123456",
+                    "set GameRegisterController.txtConfirmPassword 123456",
+                    "call GameRegisterController.RegisterClick");
+            Game.Until(() => Modal() != null, "the error");
+            Assert.Equal("Register", Engine.ActiveScene);
+        }
+
+        [Fact]
+        public void LoginWithTheRegisteredAccountOpensGames()
+        {
+            string name = Game.RegisterAndEnter();
+            Game.Login(name, "123456");
+            Assert.Equal(name, GameUserData.GetUserName());
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsTheServersError()
+        {
+            Game.Start("Login");
+            Game.Do("set GameLoginController.txtUserName tester1",
+                    "set GameLoginController.txtPassword wrong-one",
+                    "call GameLoginController.LoginClick");
+            Game.Until(() => Modal() != null, "the error");
+            Assert.Equal(GameConfig.Login_WrongPasswordOrUserName, Modal());
+            Assert.Equal("Login", Engine.ActiveScene);
+        }
+
+        [Fact]
+        public void AnEmptyFieldShowsItsMessage()
+        {
+            Game.Start("Login");
+            Game.Do("set GameLoginController.txtUserName tester1", "call GameLoginController.LoginClick");
+            Assert.Equal(GameConfig.Register_PasswordInvalid, Modal());
+            Game.Do("set GameLoginController.txtUserName  ", "call GameLoginController.LoginClick");
+            Assert.Equal(GameConfig.Register_UserNameNotEmpty, Modal());
+        }
+
+        [Fact]
+        public void RegisterFromLoginAndBack()
+        {
+            Game.Start("Login");
+            Game.Do("call GameLoginController.RegisterClick");
+            Game.Until(() => Engine.ActiveScene == "Register", "Register");
+            Game.Do("call GameRegisterController.BackLoginScene");
+            Game.Until(() => Engine.ActiveScene == "Login", "Login");
+        }
+
+        [Fact]
+        public void AnAdminOpensTheTaiXiuAdminPanel()
+        {
+            Game.Login("admin1", "123456", GameConfig.SCENE_TAIXIU_ADMIN);
+        }
+    }
+}
