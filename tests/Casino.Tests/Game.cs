@@ -15,8 +15,10 @@ namespace Casino.Tests
     {
         public ServerFixture()
         {
-            Shell.Server = new GameServer.Server();
+            // A free port, so that test runs side by side do not meet; the client follows Config.
+            Shell.Server = new GameServer.Server(0);
             Shell.Server.Start();
+            Casino.Utility.Config.SFS_DEFAULT_TCP_PORT = Shell.Server.Port;
         }
 
         public void Dispose()
