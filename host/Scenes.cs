@@ -18,8 +18,221 @@ namespace Host
         {
             Scene("Login", new SceneObject("LoginController", "Untagged", typeof(GameLoginController)));
             Scene("Register", new SceneObject("RegisterController", "Untagged", typeof(GameRegisterController)));
-            Scene("Games");
+            Scene("Games", Games());
             Scene(GameConfig.SCENE_TAIXIU_ADMIN);
+            Lobby(args);
+            MiniGames();
+            ChanGame();
+            ChessTable(GameConfig.SCENE_COTUONG_GAME, typeof(Casino.CoTuong.GameManager), typeof(Casino.CoTuong.ButtonManager));
+            ChessTable(GameConfig.SCENE_COUP_GAME, typeof(Casino.CoUp.GameManager), typeof(Casino.CoUp.ButtonManager));
+            CardTables();
+            BaCayLiengTables();
+        }
+
+        // "Games": the game list (its panels hidden until opened), the dialogs it finds by tag and those its buttons open.
+        static SceneObject[] Games()
+        {
+            SceneObject Hidden(string name) => new SceneObject(name, "Untagged") { Active = false };
+            SceneObject Dialog(string name, string tag, Type type, string panel) => new SceneObject(name, tag, type) { Children = { Hidden(panel) } };
+            return new[]
+            {
+                new SceneObject("GamesController", "Untagged", typeof(Casino.Game.CasinoGamesController))
+                {
+                    Arrays = { ["gameObj"] = 12, ["lstLoginBox"] = 7 },
+                    Children = { Hidden("panelThongBao"), Hidden("panelLoginDaily"), Hidden("panelGiftCode"), Hidden("panelDialogPhone"), Hidden("freeSilingDialog"),
+                        Hidden("btnBonusLogin"), Hidden("imgEmailUnread"), Hidden("imgDoiThuongUnread"), Hidden("imgFriendRequests") }
+                },
+                new SceneObject("CasinoNetwork", "Untagged", typeof(Casino.Game.CasinoNetwork)),
+                Dialog("ProfileDialog", "ProfileDialog", typeof(Casino.Game.CasinoProfile), "PanelHolder"),
+                Dialog("InboxDialog", "InboxDialog", typeof(Casino.Game.CasinoHopThu), "PanelHolder"),
+                new SceneObject("XepHangDialog", "XepHangDialog", typeof(Casino.Game.CasinoXepHang)),
+                Dialog("FriendsDialog", "FriendsDialog", typeof(Casino.Game.CasinoFriends), "PanelHolder"),
+                Dialog("DoiThuongDialog", "DoiThuongDialog", typeof(Casino.Game.CasinoDoiThuong), "PanelHolder"),
+                Dialog("DaiLyDialog", "DaiLyDialog", typeof(Casino.Game.CasinoDaiLy), "PanelHolder"),
+                Dialog("NapTienDialog", "NapTienDialog", typeof(Casino.Game.CasinoNapTien), "PanelHolder"),
+                Dialog("NhiemVuDialog", "NhiemVuDialog", typeof(Casino.Game.CasinoNhiemVu), "PanelHolder"),
+                new SceneObject("CasinoLuatChoi", "Untagged", typeof(Casino.Game.CasinoLuatChoi)),
+                Dialog("ChatPopupManager", "Untagged", typeof(Casino.ChatPopup.ChatPopupManager), "chatPopupPanel"),
+                Dialog("MenuDialog", "Untagged", typeof(Casino.Game.MenuDialog), "panel"),
+                Dialog("SettingControl", "SettingControl", typeof(SettingDialog), "panel"),
+                Dialog("MessageManager", "MessageManager", typeof(Message), "panel"),
+            };
+        }
+
+        // The mini-game canvas that MiniGameManager.Show() instantiates: the menu holds the three mini games
+        // (named after its fields), each with its history panels; popups go under MiniMessageManager.
+        static void MiniGames()
+        {
+            SceneObject Panel(string name, Type type, string panel) =>
+                new SceneObject(name, "Untagged", type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
+            Resources.Register("Prefaps/MiniGame/GameMiniCanvas", new SceneObject("GameMiniCanvas", "Untagged", typeof(Canvas))
+            {
+                Children =
+                {
+                    new SceneObject("MiniGameManager", "Untagged", typeof(Casino.MiniGameManager))
+                    {
+                        Children =
+                        {
+                            new SceneObject("taiXiuMini", "Untagged", typeof(Casino.TaiXiuMini.TaiXiuMiniManager), typeof(AudioSource))
+                            {
+                                Arrays = { ["_btnMucCuoc"] = 7 }, Values = { ["_betCash"] = new double[7] },
+                                Children =
+                                {
+                                    Panel("betHistoryPanel", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"),
+                                    Panel("rankPanel", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel"),
+                                    Panel("historyDetailManager", typeof(Casino.TaiXiuMini.HistoryDetailManager), "goContentPanel"),
+                                }
+                            },
+                            new SceneObject("pokerMini", "PokerMini", typeof(Casino.PokerMini.PokerMiniManager), typeof(AudioSource))
+                            {
+                                Values = { ["betCurrency"] = "gold" },
+                                Children = { Panel("betHistoryPanel", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Panel("noHuHistoryPanel", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
+                            },
+                            new SceneObject("vqmmMini", "VQMM", typeof(Casino.VongQuayMM.VongQuayMayManManager), typeof(AudioSource))
+                            {
+                                Arrays = { ["bubbles"] = 10, ["itemsManagers"] = 10, ["itemsManagers2"] = 10, ["sectors"] = 10, ["sectors2"] = 10 },
+                                Children = { Panel("betHistoryPanel", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Panel("noHuHistoryPanel", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
+                            },
+                        }
+                    },
+                    new SceneObject("MiniMessageManager", "MiniMessageManager"),
+                }
+            });
+            Resources.RegisterNames("Sprites/VongQuayMM/Items", Enumerable.Range(1, 20).Select(i => "vqmm_" + i).ToArray());
+            // The card sheet: rank and suit sprites by name ({at,2..10,j,q,k}{do,den}, {co,bich,tep,ro}{be,to}, quan{j,q,k}{do,den}).
+            string[] ranks = new[] { "at" }.Concat(Enumerable.Range(2, 9).Select(i => i.ToString())).Concat(new[] { "j", "q", "k" }).ToArray();
+            Resources.RegisterNames("Sprites/Cards/quanbai", ranks.SelectMany(r => new[] { r + "do", r + "den" })
+                .Concat(new[] { "co", "bich", "tep", "ro" }.SelectMany(c => new[] { c + "be", c + "to" }))
+                .Concat(new[] { "j", "q", "k" }.SelectMany(r => new[] { "quan" + r + "do", "quan" + r + "den" })).ToArray());
+        }
+
+        // The Chắn table: the GameManager with its four seats (seat 0 is "OwnerPlayer"), the in-table panels and dialogs it finds by tag.
+        static void ChanGame()
+        {
+            SceneObject Seat(int i) => new SceneObject(i == 0 ? "OwnerPlayer" : "Player" + i, "Untagged", typeof(Casino.Chan.Player))
+            { Field = "ListPlayers[" + i + "]", Arrays = { ["CardHolderBackground"] = 2 }, Values = { ["UserName"] = "" } };
+            SceneObject Scroll(string name, string list) => new SceneObject(name, "Untagged") { Children = { new SceneObject(list, "Untagged") { Field = list } } };
+            // what the table shows only when the game calls for it
+            SceneObject Hidden(string name) => new SceneObject(name, "Untagged") { Active = false };
+            SceneObject gm = new SceneObject("GameManager", "GameManager", typeof(Casino.Chan.GameManager), typeof(AudioSource))
+            { Arrays = { ["ListPlayers"] = 4 }, Children = { Seat(0), Seat(1), Seat(2), Seat(3) } };
+            gm.Children.AddRange(new[] { "_btnReady", "_btnBocBai", "_btnAnBai", "_btnDanhBai", "_btnDuoi", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU",
+                "_btnXuongTuDong", "_btnXemNoc", "ChooseResultDialog", "_txtCardRemain" }.Select(Hidden));
+            gm.Children.Add(new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
+            { Field = "_chatManager", Children = { Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList"), Hidden("_panelContent") } });
+            Scene(GameConfig.SCENE_CHAN_GAME, gm,
+                new SceneObject("InviteManager", "InviteManager", typeof(Casino.InviteManager)) { Children = { Hidden("_panelContent") } },
+                new SceneObject("UserInfoInGame", "UserInfoInGame", typeof(Casino.GetUserInfoInGame)) { Children = { Hidden("PanelHolder") } },
+                new SceneObject("XuongUManager", "XuongUManager", typeof(Casino.Chan.XuongU_Manager)) { Children = { Hidden("ItemTemplate") } },
+                new SceneObject("ResultDialog", "ResultDialog", typeof(Casino.Chan.ResultDialog)) { Children = { Hidden("panel") } },
+                new SceneObject("MessageManager", "MessageManager", typeof(Message)),
+                new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)));
+        }
+
+        // Mậu Binh, Sâm Lốc, Tá Lả, TLMN, Xì Tố, Xóc Đĩa, Tài Xỉu: the GameManager (tag "GameManager") with its seats "Player0".. (seat 0 is mine),
+        // the toolbar's ButtonManager and the panels it finds by tag; each game's card prefab.
+        static void CardTables()
+        {
+            SceneObject Table(string name, Type gm, Type seat, int seats, string array = null, int count = 0, string gmArray = null, int gmCount = 0)
+            {
+                SceneObject o = new SceneObject(name, gm == null ? "Untagged" : "GameManager", gm == null ? new Type[0] : new[] { gm });
+                o.Arrays["_players"] = seats;
+                if (gmArray != null) o.Arrays[gmArray] = gmCount;
+                for (int i = 0; i < seats; i++)
+                    o.Children.Add(new SceneObject("Player" + i, "Untagged", seat) { Field = gm == null ? null : "_players[" + i + "]", Arrays = { [array ?? "-"] = count } });
+                return o;
+            }
+            SceneObject[] Panels(Type buttons, SceneObject table) => new[]
+            {
+                table,
+                new SceneObject("ButtonManager", "Untagged", buttons == null ? new Type[0] : new[] { buttons }),
+                new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
+                { Children = { new SceneObject("_panelContent", "Untagged") { Active = false },
+                               new SceneObject("QuickChatScroll", "Untagged") { Children = { new SceneObject("QuickChatList", "Untagged") { Field = "_panelQuickChatList" } } },
+                               new SceneObject("EmoticonScroll", "Untagged") { Children = { new SceneObject("EmoticonList", "Untagged") { Field = "_panelEmoticonList" } } } } },
+                new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
+                new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)),
+            };
+            Resources.Register("Prefaps/MauBinh/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.MauBinh.Card)));
+            Resources.Register("Prefaps/SamLoc/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.SamLoc.Card)));
+            Resources.Register("Prefaps/TaLa/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.TaLa.Card)));
+            Scene(GameConfig.SCENE_MAUBINH_GAME, Panels(typeof(Casino.MauBinh.ButtonManager),
+                Table("GameManager", typeof(Casino.MauBinh.GameManager), typeof(Casino.MauBinh.Player), 4, "cardsArray", 13, "_txtTenChi", 3)));
+            foreach (var (scene, seats) in new[] { (GameConfig.SCENE_SAMLOC_GAME, 4), (GameConfig.SCENE_SAMLOC_SOLO_GAME, 2) })
+                Scene(scene, Panels(typeof(Casino.SamLoc.ButtonManager), Table("GameManager", typeof(Casino.SamLoc.GameManager), typeof(Casino.SamLoc.Player), seats)));
+            Scene(GameConfig.SCENE_TALA_GAME, Panels(typeof(Casino.TaLa.ButtonManager),
+                Table("GameManager", typeof(Casino.TaLa.GameManager), typeof(Casino.TaLa.Player), 4, "EatCardBackground", 3)));
+            foreach (var (scene, seats) in new[] { (GameConfig.SCENE_TLMN_GAME, 4), (GameConfig.SCENE_TLMN_SOLO_GAME, 2) })
+                Scene(scene, Panels(null, Table("Players", null, typeof(Casino.TLMN.Player), seats)));
+            Scene(GameConfig.SCENE_XITO_GAME, Panels(null, Table("GameManager", typeof(Casino.XiTo.GameManager), typeof(Casino.XiTo.Player), 4, "cardsArray", 5)));
+            SceneObject xocDia = Table("GameManager", typeof(Casino.XocDia.GameManager), typeof(Casino.XocDia.Player), 8, null, 0, "_btnMucCuoc", 5);
+            xocDia.Arrays["_txtCuaCuoc"] = 6;
+            Scene(GameConfig.SCENE_XOCDIA_GAME, Panels(typeof(Casino.XocDia.ButtonManager), xocDia));
+            // Tài Xỉu: the rank panel and the round detail stay closed until opened.
+            SceneObject Closed(string name, string tag, Type type, string panel) => new SceneObject(name, tag, type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
+            Scene(GameConfig.SCENE_TAIXIU_GAME, Panels(typeof(Casino.TaiXiu.ButtonManager), new SceneObject("GameManager", "GameManager", typeof(Casino.TaiXiu.GameManager))
+                { Arrays = { ["_btnMucCuoc"] = 4 }, Children = { Closed("_rankPanel", "Untagged", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel") } })
+                .Append(Closed("HistoryDetailManager", "HistoryDetailManager", typeof(Casino.TaiXiu.HistoryDetailManager), "goContentPanel")).ToArray());
+        }
+
+        // A chess table: the GameManager holds the board (pieces under Board, the cells drawn over them under BoardCanMove)
+        // and the two seats; both games use one piece sheet (<piece>_do|_den, up_do|up_den for a face-down piece).
+        static void ChessTable(string name, Type gameManager, Type buttons)
+        {
+            SceneObject Scroll(string scroll, string list) => new SceneObject(scroll, "Untagged") { Children = { new SceneObject(list, "Untagged") { Field = list } } };
+            Scene(name,
+                new SceneObject("GameManager", "GameManager", gameManager)
+                { Arrays = { ["_players"] = 2 }, Children = { new SceneObject("Board", "Untagged"), new SceneObject("BoardCanMove", "Untagged") } },
+                new SceneObject("ButtonManager", "Untagged", buttons),
+                new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
+                { Children = { Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList") } },
+                new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
+                new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)));
+            Resources.RegisterNames("Sprites/CoTuong/cotuong", new[] { "tuong", "sy", "tinh", "xe", "phao", "ma", "tot", "up" }
+                .SelectMany(q => new[] { q + "_do", q + "_den" }).ToArray());
+        }
+
+        // Ba Cây and Liêng: the GameManager holds four seats "_players[i]" of three cards, the "Stilt" the cards are dealt from
+        // and the table's panels; the toolbar's ButtonManager and the dialogs it finds by tag.
+        static void BaCayLiengTables()
+        {
+            SceneObject[] Table(Type gm, Type buttons, Type seat, params SceneObject[] panels)
+            {
+                SceneObject o = new SceneObject("GameManager", "GameManager", gm) { Arrays = { ["_players"] = 4, ["_btnMucCuoc"] = 5, ["_btnLatBai"] = 4, ["_btnBet"] = 8 } };
+                for (int i = 0; i < 4; i++)
+                    o.Children.Add(new SceneObject("_players[" + i + "]", "Untagged", seat) { Arrays = { ["cards"] = 3 } });
+                o.Children.Add(new SceneObject("stilt", "Stilt"));
+                o.Children.AddRange(panels);
+                return new[]
+                {
+                    o,
+                    new SceneObject("ButtonManager", "Untagged", buttons),
+                    new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager)),
+                    new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
+                    new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)),
+                };
+            }
+            Scene(GameConfig.SCENE_BACAY_GAME, Table(typeof(Casino.BaCay.GameManager), typeof(Casino.BaCay.ButtonManager), typeof(Casino.BaCay.Player),
+                new SceneObject("BetInfoManager", "Untagged", typeof(Casino.BaCay.BetInfo)) { Arrays = { ["Rows"] = 3 } }));
+            Scene(GameConfig.SCENE_LIENG_GAME, Table(typeof(Casino.Lieng.GameManager), typeof(Casino.Lieng.ButtonManager), typeof(Casino.Lieng.Player)));
+        }
+
+        // "RoomLobby": the table list (CasinoLobbyController), or the bet levels (RoomLobbyController) with `--lobby levels`;
+        // the table list's panels start hidden; the dialogs the lobby finds by type or tag.
+        static void Lobby(string[] args)
+        {
+            int i = Array.IndexOf(args, "--lobby");
+            bool levels = i >= 0 && i + 1 < args.Length && args[i + 1] == "levels";
+            SceneObject lobby = new SceneObject("LobbyController", "Untagged", levels ? typeof(Casino.Game.RoomLobbyController) : typeof(Casino.Game.CasinoLobbyController));
+            if (levels) // the currency button: its icon is its second image
+                lobby.Children.Add(new SceneObject("btnTien", "Untagged", typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Image))
+                { Children = { new SceneObject("icon", "Untagged", typeof(UnityEngine.UI.Image)), new SceneObject("text", "Untagged", typeof(UnityEngine.UI.Text)) } });
+            else
+                lobby.Children.AddRange(new[] { "passwordHintPanel", "createTablePanel", "searchRoomPanel", "leaderboardDialog", "PanelHolderUserInfo", "imgEmailUnread" }
+                    .Select(n => new SceneObject(n, "Untagged") { Active = false }));
+            SceneObject Dialog(string name, Type type, string panel) => new SceneObject(name, name, type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
+            Scene(GameConfig.SCENE_CASINO_LOBBY, lobby, Dialog("InboxDialog", typeof(Casino.Game.CasinoHopThu), "PanelHolder"),
+                Dialog("NapTienDialog", typeof(Casino.Game.CasinoNapTien), "PanelHolder"), Dialog("SettingControl", typeof(SettingDialog), "panel"));
         }
 
         // Every scene holds the shared dialog box.

@@ -28,6 +28,8 @@ namespace Host
                 case "show": return Show(rest);
                 case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); return string.Empty;
                 case "push": return Server.Command(line.Trim());
+                case "click": return Click(rest);
+                case "mouse": return Mouse(rest);
                 case "": return string.Empty;
                 default: return "unknown command: " + parts[0];
             }
@@ -68,6 +70,37 @@ namespace Host
             else if (current is Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
             else if (current is Text text) text.text = value;
             else field.SetValue(target, Convert(value, field.FieldType));
+            return string.Empty;
+        }
+
+        // mouse <x> <y> [<x2> <y2>]: the left button pressed at a point (world units, as show prints them), dragged to the second, released
+        static string Mouse(string rest)
+        {
+            float[] v = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+            Input.mousePosition = new Vector3(v[0], v[1], 0);
+            Input.SetMouseButton(true);
+            Engine.Frame();
+            if (v.Length > 3)
+            {
+                Input.mousePosition = new Vector3(v[2], v[3], 0);
+                Engine.Frame();
+            }
+            Input.SetMouseButton(false);
+            Engine.Frame();
+            return string.Empty;
+        }
+
+        // click <object>: a tap on that object's place: the top-most (last drawn) active Button lying there is pressed
+        static string Click(string name)
+        {
+            Transform[] all = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Transform>(false)).ToArray();
+            Transform at = all.FirstOrDefault(t => t.name == name);
+            if (at == null)
+                return "no active " + name;
+            Button top = all.SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable && Vector3.Distance(b.transform.position, at.position) < 1);
+            if (top == null)
+                return "no button at " + name;
+            top.onClick.Invoke();
             return string.Empty;
         }
 
@@ -123,6 +156,8 @@ namespace Host
                 case Toggle toggle: return toggle.isOn ? "(on)" : "(off)";
                 case Slider slider: return "<" + slider.value.ToString(CultureInfo.InvariantCulture) + ">";
                 case Image image: return image.sprite != null ? "{" + image.sprite.name + "}" : null;
+                case SpriteRenderer r: return r.transform.parent != null && r.transform.parent.GetComponents<SpriteRenderer>().Length > 0 ? null
+                    : string.Format(CultureInfo.InvariantCulture, "@{0:0.##},{1:0.##}", r.transform.position.x, r.transform.position.y);
                 default: return c is Transform ? null : c.GetType().Name;
             }
         }

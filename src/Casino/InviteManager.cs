@@ -5,7 +5,6 @@ using Scripts.Network;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
-using Sfs2X.Logging;
 using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.Events;
@@ -239,7 +238,7 @@ namespace Casino
 				{
 					StartCoroutine(UserFriends.SendInviteRequest(callback));
 
-					GameObject frItem = _panelFriendList.transform.Find(frName).gameObject;
+					Transform frItem = _panelFriendList.transform.Find(frName);
 					if (frItem != null)
 					{
 						frItem.transform.GetChild(2).gameObject.SetActive(false);
@@ -292,10 +291,10 @@ namespace Casino
 			pars.PutSFSObject("inviteParam", inviteParam);
 			sfs.Send(new ExtensionRequest("SEND_INVITE_REQUEST", pars, sfs.LastJoinedRoom));
 
-			GameObject frItem = _panelUserList.transform.Find(userInfo.GetUtfString("userName")).gameObject;
+			Transform frItem = _panelUserList.transform.Find(userInfo.GetUtfString("userName"));
 			if (frItem != null)
 			{
-				Destroy(frItem);
+				Destroy(frItem.gameObject);
 			}
 			StartCoroutine(RemoveInvite(userInfo.GetUtfString("userName")));
 		}

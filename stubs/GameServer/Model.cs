@@ -26,7 +26,10 @@ namespace GameServer
             ("DisplayName", "displayName", SFSDataType.UTF_STRING), ("UserAvatar", "userAvatar", SFSDataType.UTF_STRING),
             ("UserCash", "userCash", SFSDataType.DOUBLE), ("UserCash_S", "userCash_S", SFSDataType.DOUBLE),
             ("UserID", "userID", SFSDataType.UTF_STRING), ("UserVipName", "vipName", SFSDataType.UTF_STRING),
-            ("Star", "star", SFSDataType.DOUBLE), ("UserRole", "userRole", SFSDataType.INT), ("UserVerified", "userVerified", SFSDataType.BOOL)
+            ("Star", "star", SFSDataType.DOUBLE), ("UserRole", "userRole", SFSDataType.INT), ("UserVerified", "userVerified", SFSDataType.BOOL),
+            // the names the game zones' tables read (Chắn)
+            ("userCash", "userCash", SFSDataType.DOUBLE), ("userAvatar", "userAvatar", SFSDataType.UTF_STRING), ("displayName", "displayName", SFSDataType.UTF_STRING),
+            ("Sex", "sex", SFSDataType.INT), ("vipID", "vipID", SFSDataType.INT), ("star", "star", SFSDataType.DOUBLE)
         };
 
         public SFSObject UserVariables(int port)
@@ -83,7 +86,7 @@ namespace GameServer
     {
         public int Id, Max;
         public string Name, Group, Password;
-        public bool IsGame;
+        public bool IsGame, Created; // Created: made by CREATE_TABLE, goes away when empty
         public SFSObject Vars;
         public readonly List<Session> Users = new List<Session>();
 

@@ -178,6 +178,11 @@ namespace GameServer
         Room AddRoom(Zone z, string name, string group, int max, bool isGame, string password, SFSObject vars)
         {
             var r = new Room { Id = ++lastRoomId, Name = name, Group = group, Max = max, IsGame = isGame, Password = password ?? "", Vars = vars };
+            if (isGame)
+            {
+                vars.PutInt("totalUser", 0); // the lobby's table list reads totalUser and cash
+                if (!vars.ContainsKey("cash")) vars.PutDouble("cash", 0);
+            }
             z.Rooms.Add(r);
             var added = new JsonObject { ["ev"] = "roomAdd", ["room"] = r.Json(false) };
             foreach (var s in sessions.Where(x => x.Zone == z && x.Groups.Contains(group))) s.Send(added);
@@ -186,7 +191,10 @@ namespace GameServer
 
         void Extension(Session s, string cmd, SFSObject p, int? room)
         {
-            SFSObject r = cmd == "USER_JOIN_ROOM" ? JoinRoom(s, p) : Reply(cmd, p);
+            // a reply may be another command's name: answered with that command and its reply
+            string answer = data["replies"]?[cmd] is JsonValue other ? (string)other : cmd;
+            if (cmd == "GET_EMAIL_LIST" && p.GetUtfString("emailAction") == "countunread") answer = "GET_COUNT_EMAIL_UNREAD"; // the mail badge's count
+            SFSObject r = cmd == "USER_JOIN_ROOM" ? JoinRoom(s, p) : cmd == "CREATE_TABLE" ? CreateTable(s, p) : Reply(answer, p);
             if (cmd == "GET_USER_INFO")
             {
                 string who = p.GetUtfString("userName");
@@ -199,7 +207,32 @@ namespace GameServer
                 var msg = new JsonObject { ["ev"] = "invitation", ["user"] = s.Json(), ["params"] = Wire.Encode(inv) };
                 foreach (var t in sessions.Where(x => string.Equals(x.Name, p.GetUtfString("userName"), StringComparison.OrdinalIgnoreCase))) t.Send(msg);
             }
-            s.Send(Response(cmd, r, room));
+            if (cmd == "USER_SUBSCRIBE_GROUP_ID")
+            {
+                // the group the lobby reads back as the chosen one
+                s.Vars.PutUtfString("UserSubscribeGroupId", p.GetUtfString("userSubscribeGroupId"));
+                s.Send(new JsonObject { ["ev"] = "userVariablesUpdate", ["user"] = s.Json(), ["changed"] = new JsonArray("UserSubscribeGroupId") });
+            }
+            if (cmd == "TAIXIU_CHAT" || cmd == "ZONE_INIT_CHAT")
+            {
+                // Tài Xỉu mini chat and zone chat: to everyone in the zone, with the sender's name
+                r.PutUtfString("playerName", s.Account.Info.GetUtfString("displayName"));
+                foreach (var t in sessions.Where(x => x != s && x.Zone == s.Zone)) t.Send(Response(cmd, r, null));
+            }
+            string me = s.Account.Info.GetUtfString("userID");
+            if (cmd == "PLAYER_CHANGE_STATE")
+            {
+                // a user's state: to every other user, for their friend lists
+                r.PutUtfString("userId", me);
+                foreach (var t in sessions.Where(x => x.Account != null && x.Account.Info.GetUtfString("userID") != me)) t.Send(Response(cmd, r, null));
+            }
+            if (cmd == "FRIEND_REQUEST_NOTIFY" || cmd == "USER_RELATIONSHIP_UPDATE" || cmd == "FRIEND_REQUEST_INVITE_GAME")
+            {
+                // friend requests and answers, game invitations: to the user toUserID only
+                foreach (var t in sessions.Where(x => x.Account != null && x.Account.Info.GetUtfString("userID") == p.GetUtfString("toUserID"))) t.Send(Response(cmd, r, null));
+                return;
+            }
+            s.Send(Response(answer, r, room));
         }
 
         static JsonObject Response(string cmd, ISFSObject p, int? room) =>
@@ -229,24 +262,57 @@ namespace GameServer
             var r = Reply("USER_JOIN_ROOM", p);
             if (!r.ContainsKey("islobby")) r.PutBool("islobby", false);
             bool badPassword = room != null && room.Password != "" && room.Password != p.GetUtfString("password");
-            string error = room == null ? "Phòng không tồn tại" : badPassword ? "Sai mật khẩu phòng" : room.Users.Count >= room.Max ? "Phòng đã đầy" : null;
+            bool poor = room != null && Poor(s, room.Vars.GetDouble("cash"), room.Vars.GetUtfString("currencyCode") ?? p.GetUtfString("currencyCode"));
+            string error = room == null ? "Phòng không tồn tại" : room == s.Room ? null : badPassword ? "Sai mật khẩu phòng"
+                : room.Users.Count >= room.Max ? "Phòng đã đầy" : poor ? NotEnoughMoney : null;
             if (error != null)
             {
                 r.PutBool("status", false);
                 r.PutUtfString("message", error);
                 if (badPassword) { r.PutBool("passwordrequire", true); r.PutInt("roomID", room.Id); }
+                if (error == NotEnoughMoney) r.PutInt("statusCode", 1);
                 return r;
             }
             Join(s, room);
             return r;
         }
 
+        const string NotEnoughMoney = "Số tiền của bạn không đủ để chơi bàn này";
+
+        // A table asks for ten times its stake, in its currency (gold or silver).
+        static bool Poor(Session s, double cash, string currency) => s.Vars.GetDouble(currency == "silver" ? "UserCash_S" : "UserCash") < cash * 10;
+
+        // CREATE_TABLE: a new table in the group, its creator in it; the client then sends USER_JOIN_ROOM for it.
+        SFSObject CreateTable(Session s, SFSObject p)
+        {
+            var r = Reply("CREATE_TABLE", p);
+            string currency = p.GetUtfString("currencyCode") ?? "gold";
+            if (Poor(s, p.GetDouble("roomcash"), currency))
+            {
+                r.PutBool("status", false);
+                r.PutUtfString("message", NotEnoughMoney);
+                return r;
+            }
+            var vars = new SFSObject();
+            vars.PutUtfString("roomname", p.GetUtfString("roomname") ?? "");
+            vars.PutDouble("cash", p.GetDouble("roomcash"));
+            vars.PutUtfString("currencyCode", currency);
+            var room = AddRoom(s.Zone, p.GetUtfString("roomname") ?? "", p.GetUtfString("groupid") ?? "default", p.GetInt("maxuser") > 0 ? p.GetInt("maxuser") : 4, true, p.GetUtfString("password"), vars);
+            room.Created = true;
+            Join(s, room);
+            r.PutInt("roomID", room.Id);
+            r.PutUtfString("password", room.Password);
+            return r;
+        }
+
         void Join(Session s, Room room)
         {
+            if (s.Room == room) return;
             Leave(s);
             s.PlayerId = room.IsGame ? Enumerable.Range(1, room.Max).First(i => room.Users.All(u => u.PlayerId != i)) : 0;
             room.Users.Add(s);
             s.Room = room;
+            Changed(s.Zone, room, s);
             s.Send(new JsonObject { ["ev"] = "roomJoin", ["room"] = room.Json(true) });
             var entered = new JsonObject { ["ev"] = "userEnterRoom", ["user"] = s.Json(), ["room"] = room.Id };
             foreach (var u in room.Users.Where(u => u != s)) u.Send(entered);
@@ -254,12 +320,29 @@ namespace GameServer
 
         void Leave(Session s)
         {
-            if (s.Room == null) return;
-            var exited = new JsonObject { ["ev"] = "userExitRoom", ["user"] = s.Json(), ["room"] = s.Room.Id };
-            foreach (var u in s.Room.Users) u.Send(exited);
-            s.Room.Users.Remove(s);
+            var room = s.Room;
+            if (room == null) return;
+            var exited = new JsonObject { ["ev"] = "userExitRoom", ["user"] = s.Json(), ["room"] = room.Id };
+            foreach (var u in room.Users) u.Send(exited);
+            room.Users.Remove(s);
             s.Room = null;
             s.PlayerId = 0;
+            if (room.Created && room.Users.Count == 0)
+            {
+                s.Zone.Rooms.Remove(room);
+                var removed = new JsonObject { ["ev"] = "roomRemove", ["room"] = room.Id };
+                foreach (var u in sessions.Where(x => x.Zone == s.Zone && x.Groups.Contains(room.Group))) u.Send(removed);
+            }
+            else Changed(s.Zone, room);
+        }
+
+        // totalUser follows the players; the room's users and its group's subscribers (but `skip`) get the update.
+        void Changed(Zone z, Room room, Session skip = null)
+        {
+            if (!room.IsGame) return;
+            room.Vars.PutInt("totalUser", room.Users.Count);
+            var m = new JsonObject { ["ev"] = "roomVariablesUpdate", ["room"] = room.Json(false), ["changed"] = new JsonArray("totalUser") };
+            foreach (var u in sessions.Where(x => x != skip && x.Zone == z && (x.Room == room || x.Groups.Contains(room.Group)))) u.Send(m);
         }
 
         void PublicMessage(Session s, string msg, SFSObject p, int? roomId)
@@ -279,6 +362,15 @@ namespace GameServer
                 var users = sessions.Where(s => string.Equals(s.Name, target, StringComparison.OrdinalIgnoreCase)).ToList();
                 var rooms = zones.Values.SelectMany(z => z.Rooms).Where(r => r.Name == target).ToList();
                 var zoned = sessions.Where(s => s.Zone?.Name == target).ToList();
+                // a push to a user with userCash / userCash_S sets the account's cash and its user variables first
+                foreach (var s in users)
+                    foreach (var (k, v) in new[] { ("userCash", "UserCash"), ("userCash_S", "UserCash_S") })
+                        if (p.ContainsKey(k))
+                        {
+                            s.Account.Info.PutDouble(k, p.GetDouble(k));
+                            s.Vars.PutDouble(v, p.GetDouble(k));
+                            s.Send(new JsonObject { ["ev"] = "userVariablesUpdate", ["user"] = s.Json(), ["changed"] = new JsonArray(v) });
+                        }
                 if (users.Count > 0) foreach (var s in users) s.Send(Response(cmd, p, null));
                 else if (rooms.Count > 0) foreach (var r in rooms) foreach (var s in r.Users) s.Send(Response(cmd, p, r.Id));
                 else if (zoned.Count > 0) foreach (var s in zoned) s.Send(Response(cmd, p, null));

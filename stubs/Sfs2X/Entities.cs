@@ -75,6 +75,7 @@ namespace Sfs2X.Entities
         public bool IsPasswordProtected { get; internal set; }
         public bool IsJoined { get; internal set; }
         public int UserCount => IsJoined ? users.Count : count;
+        public List<User> UserList => users.ToList();
 
         public RoomVariable GetVariable(string name) => vars.TryGetValue(name, out var v) ? v : null;
         public bool ContainsVariable(string name) => vars.ContainsKey(name);

@@ -54,6 +54,7 @@ namespace UnityEngine
         // self: activeSelf; ph: placeholder (answers GetComponent/Find by adding); asset: a prefab template, not in the scene.
         [NonSerialized] internal bool self = true, ph, asset, ddol;
         [NonSerialized] internal string tg = "Untagged";
+        [NonSerialized] internal string field; // the field it fills (SceneObject.Field)
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, false) { }
         public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
@@ -70,6 +71,8 @@ namespace UnityEngine
         public string tag { get => tg; set => tg = value; }
         public int layer { get; set; }
         public bool CompareTag(string t) => tg == t;
+        // Calls the method (public or not, no arguments) on every script of the object.
+        public void SendMessage(string methodName) { foreach (var m in comps.OfType<MonoBehaviour>().ToArray()) if (!m.dead) Engine.Call(m, methodName); }
         public void SetActive(bool v)
         {
             if (v == self) return;
@@ -134,6 +137,7 @@ namespace UnityEngine
         public override string name { get => go?.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.CompareTag(t);
+        public void SendMessage(string methodName) => go.SendMessage(methodName);
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type t) => go.GetComponent(t);
         public T[] GetComponents<T>() => go.GetComponents<T>();

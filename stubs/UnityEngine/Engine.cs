@@ -11,7 +11,8 @@ using UnityEngine.Events;
 namespace UnityEngine
 {
     // What a scene (or a prefab) holds: an object with a name, a tag, component types, children,
-    // and the length of the array/List fields of its components (elements are placeholders).
+    // the length of the array/List fields of its components (elements are placeholders),
+    // and inspector values of other fields (Values: field name -> value, arrays are copied).
     public class SceneObject
     {
         public string Name;
@@ -19,7 +20,9 @@ namespace UnityEngine
         public bool Active = true;
         public Type[] Components;
         public Dictionary<string, int> Arrays = new Dictionary<string, int>();
+        public Dictionary<string, object> Values = new Dictionary<string, object>();
         public List<SceneObject> Children = new List<SceneObject>();
+        public string Field; // the field (or array element, "ListPlayers[0]") of an enclosing object's script that this object fills, when its name differs
         public SceneObject(string name, string tag, params Type[] components) { Name = name; Tag = tag ?? "Untagged"; Components = components ?? Type.EmptyTypes; }
     }
 
@@ -101,7 +104,7 @@ namespace UnityEngine
             all.Clear(); mbs.Clear(); routines.Clear(); doomed.Clear(); methods.Clear(); fillPath.Clear();
             Resources.cache.Clear(); Resources.lists.Clear(); Camera.cam = null;
             pending = null; loading = false; ActiveScene = null; hold = depth = frame = 0; now = dt = 0; clock.Restart();
-            Application.runInBackground = false; Screen.sleepTimeout = SleepTimeout.SystemSetting; GUIUtility.systemCopyBuffer = "";
+            Application.runInBackground = false; Input.Reset(); Screen.sleepTimeout = SleepTimeout.SystemSetting; GUIUtility.systemCopyBuffer = ""; Network.address = null;
         }
 
         static bool Ok(MonoBehaviour m) => !m.dead && m.awoken && m.enabled && m.go.activeInHierarchy;
@@ -258,19 +261,22 @@ namespace UnityEngine
                         if (l.Count == 0) for (int i = 0; i < n; i++) l.Add(Blank(ft.GetGenericArguments()[0], $"{f.Name}[{i}]", c.go));
                         f.SetValue(c, l);
                     }
+                    // other serialized arrays and lists start empty, as in Unity
+                    else if (v == null && (ft.IsArray || ft.IsGenericType) && Ser(ft)) f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                 }
                 catch (Exception e) { Debug.LogWarning($"placeholder for {t.Name}.{f.Name}: {e.GetBaseException().Message}"); }
             }
             finally { depth--; fillPath.RemoveAt(fillPath.Count - 1); }
         }
 
-        // A placeholder for a field: a child named after it (a declared child of that name is used), or a blank asset.
+        // A placeholder for a field: a child named after it (a declared child of that name, or a declared object below that fills it, is used), or a blank asset.
         static Object Blank(Type t, string name, GameObject owner)
         {
             if (t == typeof(Object) || t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 if (t.IsAbstract) return null;
-                var k = owner.transform.kids.FirstOrDefault(x => x.go.name == name) ?? NewChild(owner.transform, name);
+                var k = owner.transform.kids.FirstOrDefault(x => x.go.name == name) ?? owner.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.go.field == name)
+                    ?? NewChild(owner.transform, name);
                 return typeof(Component).IsAssignableFrom(t) ? k.go.GetComponent(t) : k.go;
             }
             return t.IsAbstract ? null : Asset(t, name);
@@ -281,11 +287,13 @@ namespace UnityEngine
         // Builds a scene or prefab object; placeholders; Awake is held back until the whole tree exists.
         internal static GameObject Build(SceneObject so, Transform parent, bool asset)
         {
-            var g = new GameObject(so.Name, asset, true) { tg = so.Tag ?? "Untagged", self = so.Active };
+            var g = new GameObject(so.Name, asset, true) { tg = so.Tag ?? "Untagged", self = so.Active, field = so.Field };
             if (parent != null) { g.transform.p = parent; parent.kids.Add(g.transform); }
             var added = (so.Components ?? Type.EmptyTypes).Select(t => Add(g, t, false)).ToList();
             foreach (var k in so.Children) Build(k, g.transform, asset);
             foreach (var c in added) Fill(c, so.Arrays);
+            foreach (var c in added)
+                foreach (var kv in so.Values) c.GetType().GetField(kv.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, kv.Value is Array a ? a.Clone() : kv.Value);
             return g;
         }
 

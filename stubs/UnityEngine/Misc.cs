@@ -70,7 +70,7 @@ namespace UnityEngine
         public float speed { get; set; } = 1;
         public void SetBool(string n, bool v) => values[n] = v;
         public bool GetBool(string n) => values.TryGetValue(n, out var v) && v is bool b && b;
-        public void SetTrigger(string n) => values[n] = "trigger";
+        public void SetTrigger(string n) => values[n] = true; // GetBool reads a trigger that is set, as in Unity
         public void ResetTrigger(string n) => values.Remove(n);
         public void SetInteger(string n, int v) => values[n] = v;
         public void SetFloat(string n, float v) => values[n] = v;
@@ -141,13 +141,16 @@ namespace UnityEngine
     public enum RuntimePlatform { LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-    // No mouse or touch: plain defaults.
+    // No touch; the mouse (left button) moves only when a test moves it: SetMouseButton counts from the next frame.
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        static bool held; static int changed;
+        public static Vector3 mousePosition { get; set; }
+        public static void SetMouseButton(bool down) { held = down; changed = Engine.frame + 1; }
+        internal static void Reset() { held = false; changed = -1; mousePosition = Vector3.zero; }
+        public static bool GetMouseButton(int button) => button == 0 && held;
+        public static bool GetMouseButtonDown(int button) => GetMouseButton(button) && changed == Engine.frame;
+        public static bool GetMouseButtonUp(int button) => button == 0 && !held && changed == Engine.frame;
         public static int touchCount => 0;
     }
 
@@ -177,11 +180,12 @@ namespace UnityEngine
         }
     }
 
-    public struct NetworkPlayer { public string ipAddress => Network.LocalAddress(); }
+    public struct NetworkPlayer { public string ipAddress => Network.address ?? Network.LocalAddress(); }
 
     public static class Network
     {
         public static NetworkPlayer player => default;
+        public static string address; // set by a host or test: this machine's address changes (null: the real one)
         // This machine's first non-loopback IPv4 address, else 127.0.0.1.
         internal static string LocalAddress()
         {

@@ -46,6 +46,11 @@ namespace Casino.Chan
 
         //Nút xem nốc
         public const string XEM_NOC = "XEM_NOC";
+
+        //Quà online, bạn bè
+        public const string ONLINE_GIFT_START = "ONLINE_GIFT_START";
+        public const string FRIEND_REQUEST_NOTIFY = "FRIEND_REQUEST_NOTIFY";
+        public const string USER_RELATIONSHIP_UPDATE = "USER_RELATIONSHIP_UPDATE";
        
     }
 
@@ -57,6 +62,7 @@ namespace Casino.Chan
         public static string PARS_ERROR_MESSAGE = "ErrMsg";
         public static string PARS_U_TREO_TRANH = "uTreoTranh";
         public static string PARS_PLAYER_ID = "playerID";
+        public static string PARS_USER = "user";
         public static string PARS_USER_NAME = "userName";
         public static string PARS_USER_AVATAR = "userAvatar";
         public static string PARS_USER_AVATAR_TYPE = "userAvatarType";
@@ -75,6 +81,8 @@ namespace Casino.Chan
         public static string PARS_TIEN_GA = "tienGa";
         public static string PARS_PLAYER_STATE = "playerState";
         public static string PARS_USER_CASH = "userCash";
+        public static string PARS_USER_CASH_S = "UserCash_S";
+        public static string PARS_USER_ID = "UserID";
         public static string PARS_CASH_AFFECT = "cashAffect";
         public static string PARS_PLAYER_INDEX = "playerIndex";
         public static string PARS_LAST_WINNER = "lastWinner";
@@ -106,6 +114,7 @@ namespace Casino.Chan
         public static string PARS_DISPLAY_NAME = "displayName";
         public static string PARS_USER_SEX = "Sex";
         public static string PARS_VIP_ID = "vipID";
+        public static string PARS_USER_VIP = "vipID";
         public static string PARS_USER_STAR = "star";
         public static string PARS_AUDIO = "parsAudio";
         public static string PARS_AUDIO_LIST = "parsAudioList";

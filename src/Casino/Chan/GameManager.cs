@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Casino.Chan;
-using DG.Tweening;
 using Sfs2X;
 using Sfs2X.Util;
 using Sfs2X.Entities;
@@ -13,7 +12,6 @@ using Sfs2X.Core;
 using UnityEngine;
 using Hashtable = Sfs2X.Entities.Data.SFSObject;
 using ArrayList = Sfs2X.Entities.Data.SFSArray;
-using Boomlagoon.JSON;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -340,19 +338,19 @@ namespace Casino.Chan
                 if (cmd == null) return;
                 switch (cmd)
                 {
-                    case Constants.PLAYER_READY:
+                    case Commands.PLAYER_READY:
                         StartCoroutine(EnableBackButton(true, 0.5f));
                         break;
 
-                    case Constants.PLAYER_ENTER_ROOM://chan not process
+                    case Commands.PLAYER_ENTER_ROOM://chan not process
                         AutoFade.LoadLevel(GameConfig.SCENE_CASINO_GAME);
                         break;
 
-                    case Constants.PLAYER_ERROR:
+                    case Commands.PLAYER_ERROR:
                         PlayerError(pars);
                         break;
 
-                    case Constants.PLAYER_EAT_CARD:
+                    case Commands.PLAYER_EAT_CARD:
                         if (!ListPlayers[0].LoiDuoiNoc && _currentPlayerClient == 0)
                         {
                             if (PlayerState == PLAYER_STATE.GET)
@@ -370,15 +368,15 @@ namespace Casino.Chan
                             }
                         }
                         break;
-                    case Constants.PLAYER_THROW_CARD:
+                    case Commands.PLAYER_THROW_CARD:
                         if (!ListPlayers[0].LoiDuoiNoc && _currentPlayerClient == 0)
                         {
                             _btnDanhBai.SetActive(true);
                         }
                         break;
-                    case Constants.PLAYER_U:
+                    case Commands.PLAYER_U:
                         break;
-                    case Constants.PLAYER_BO_U:
+                    case Commands.PLAYER_BO_U:
                         break;
                 }
                 return;
@@ -389,7 +387,7 @@ namespace Casino.Chan
                 PanelModal.Show(message, title, false, "Đóng", null);
             } else if (cmd == "GAME_STATE") {
                 LoadCurrentGame(pars);
-            }else if (cmd == Constants.PLAYER_LEAVE)
+            }else if (cmd == Commands.PLAYER_LEAVE)
             {
                 //chuyen vao room thi bo qua ko hien thi dong nay:)
                 regLeave = pars.GetBool(Constants.PARS_IS_LEAVE);
@@ -617,7 +615,7 @@ namespace Casino.Chan
                 _btnBack.GetComponent<Button>().interactable = false;
                 ISFSObject pars = SFSObject.NewInstance();
                 pars.PutBool(Constants.PARS_IS_LEAVE, true);
-                sfs.Send(new ExtensionRequest(Constants.PLAYER_LEAVE, pars, sfs.LastJoinedRoom));
+                sfs.Send(new ExtensionRequest(Commands.PLAYER_LEAVE, pars, sfs.LastJoinedRoom));
             }		
 		}
 
@@ -625,7 +623,7 @@ namespace Casino.Chan
         {
             ISFSObject pars = SFSObject.NewInstance();
             pars.PutBool(Constants.PARS_IS_LEAVE, true);
-            sfs.Send(new ExtensionRequest(Constants.PLAYER_LEAVE, pars, sfs.LastJoinedRoom));
+            sfs.Send(new ExtensionRequest(Commands.PLAYER_LEAVE, pars, sfs.LastJoinedRoom));
         }
 
         void RegLeaveCancel_OnClick()
@@ -633,7 +631,7 @@ namespace Casino.Chan
             regLeave = false;
             ISFSObject pars = SFSObject.NewInstance();
             pars.PutBool(Constants.PARS_IS_LEAVE, false);
-            sfs.Send(new ExtensionRequest(Constants.PLAYER_LEAVE, pars, sfs.LastJoinedRoom));
+            sfs.Send(new ExtensionRequest(Commands.PLAYER_LEAVE, pars, sfs.LastJoinedRoom));
         }
 
 		public void ClearBoard(){
@@ -688,7 +686,7 @@ namespace Casino.Chan
             cmd = command;
             switch (command)
             {
-                case Constants.PLAYER_READY:
+                case Commands.PLAYER_READY:
                     while (_starting || _finishing) {
                         yield return new WaitForSeconds(0.1f);
                     }
@@ -727,16 +725,16 @@ namespace Casino.Chan
 
                     break;
 
-                case Constants.GAME_START:
+                case Commands.GAME_START:
 
                     yield return StartCoroutine(GameStart(pars));
                     break;
 
-                case Constants.XEP_BAI://no se goi khi chan
+                case Commands.XEP_BAI://no se goi khi chan
                     ListPlayers[0].CardInHand = pars.GetIntArray(Constants.PARS_CARD_IN_HAND).ToList();
                     XepLai();
                     break;
-                case Constants.NEXT_PLAYER:
+                case Commands.NEXT_PLAYER:
                     if (_btnU.activeSelf)
                     {
                         _btnU.SetActive(false);
@@ -764,75 +762,75 @@ namespace Casino.Chan
                     
                     break;
 
-                case Constants.OPEN_CARD://NOC
+                case Commands.OPEN_CARD://NOC
                     TimeWaiting = pars.GetFloat(Constants.PARS_TIME_REMAIN);
                     OpenCard(pars);
                     break;
 
-                case Constants.PLAYER_THROW_CARD:
+                case Commands.PLAYER_THROW_CARD:
                     PlayerThrowCard(pars);
                     break;
-                case Constants.GAME_CONTINUE:
+                case Commands.GAME_CONTINUE:
                     GameContinue(pars);
                     break;
-                case Constants.PLAYER_EAT_CARD:
+                case Commands.PLAYER_EAT_CARD:
                     PlayerEatCard(pars);
                     Commons.SoundPlay(this, Audios.AUDIO_AN_BAI, mainAudioSource);
                     break;
-                case Constants.PLAYER_CHO_CHIU:
+                case Commands.PLAYER_CHO_CHIU:
                     PlayerChoChiu(pars);
                     break;
-                case Constants.PLAYER_HUY_CHIU:
+                case Commands.PLAYER_HUY_CHIU:
                     PlayerHuyChiu(pars);
                     break;
-                case Constants.PLAYER_CHIU:
+                case Commands.PLAYER_CHIU:
                     PlayerChiu(pars);
                     break;
-                case Constants.PLAYER_CHO_U:
+                case Commands.PLAYER_CHO_U:
                     PlayerChoU(pars);
                     break;
-                case Constants.GOP_GA:
+                case Commands.GOP_GA:
                     yield return StartCoroutine(GopGa(pars));
                     break;
-                case Constants.CHIA_GA:
+                case Commands.CHIA_GA:
 
                     yield return StartCoroutine(ChiaGa(pars));
                     break;
-                case Constants.PLAYER_FULL_WIN://CHAN
+                case Commands.PLAYER_FULL_WIN://CHAN
                     _gameState = GameState.FINISH;
                     yield return StartCoroutine(PlayerFullWin(pars));
                     break;
-                case Constants.GAME_RESULT://CHAN
+                case Commands.GAME_RESULT://CHAN
                     yield return StartCoroutine(GameResult(pars));
                     break;
-                case Constants.GAME_FINISH://CHAN
+                case Commands.GAME_FINISH://CHAN
                     StartCoroutine(GameFinished(pars));
                     break;
 
-                case Constants.XEM_NOC:
+                case Commands.XEM_NOC:
                     XemNoc(pars);
                     break;
 
-                case Constants.PLAYER_EARN_EXP:
+                case Commands.PLAYER_EARN_EXP:
                     yield return StartCoroutine(PlayerEarnExp(pars));
                     break;
 
-                case Constants.PLAYER_CHANGE_CASH:
+                case Commands.PLAYER_CHANGE_CASH:
                     PlayerChangeCash(pars);
                     break;
 
-                case Constants.FORCE_LEAVE:
+                case Commands.FORCE_LEAVE:
                     ForceLeaveRoom();
                     break;
 
-                case Constants.ONLINE_GIFT_START:
+                case Commands.ONLINE_GIFT_START:
                     OnlineGiftStart(pars);
                     break;
 
                 case "PLAYER_CHANGE_STATE":
                     UserFriends.UpdateFriendState(pars.GetUtfString("userId"), pars.GetInt("state"));
                     break;
-                case Constants.FRIEND_REQUEST_NOTIFY:
+                case Commands.FRIEND_REQUEST_NOTIFY:
                     UserFriends.AddFriendRequest(pars.GetUtfString("userId"),
                         pars.GetUtfString("username"),
                         pars.GetUtfString("displayName"),
@@ -840,7 +838,7 @@ namespace Casino.Chan
                         pars.GetUtfString("avatar"),
                         pars.GetInt("state"));
                     break;
-                case Constants.USER_RELATIONSHIP_UPDATE:
+                case Commands.USER_RELATIONSHIP_UPDATE:
                     UserFriends.ChangeUserRelation(pars.GetUtfString("userId"), pars.GetInt("action"));
                     break;
                 case "COMMON_REQUEST":
@@ -1478,7 +1476,7 @@ namespace Casino.Chan
 
 		#region cac ham xi ly tai su kien
 		private void PlayerEnterRoom(){
-			sfs.Send(new ExtensionRequest(Constants.PLAYER_ENTER_ROOM, new SFSObject(), sfs.LastJoinedRoom));
+			sfs.Send(new ExtensionRequest(Commands.PLAYER_ENTER_ROOM, new SFSObject(), sfs.LastJoinedRoom));
         }
 
         private void SetGameInf()
@@ -1804,7 +1802,7 @@ namespace Casino.Chan
 			if (idx != _currentPlayer) {
 				CurrentPlayer = idx;
 			}
-			if (lastAction.Equals(Constants.OPEN_CARD)) {// san sang chia lai luot moi
+			if (lastAction.Equals(Commands.OPEN_CARD)) {// san sang chia lai luot moi
 				if (!ListPlayers[0].LoiDuoiNoc && _currentPlayerClient == 0)
                 {
 					_btnBocBai.SetActive(false);
@@ -1817,7 +1815,7 @@ namespace Casino.Chan
 						GoiY();
 					}
 				}
-			} else if (lastAction.Equals(Constants.PLAYER_THROW_CARD)) {
+			} else if (lastAction.Equals(Commands.PLAYER_THROW_CARD)) {
 
             }
 		}

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System;
 using Casino.CoTuong;
 using Scripts.Network;
-using Scripts.Utilities;
 
 namespace Casino.CoTuong
 {

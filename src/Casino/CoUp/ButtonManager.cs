@@ -1,4 +1,3 @@
-using Casino.App;
 using Casino.CoUp;
 using Sfs2X;
 using Sfs2X.Core;

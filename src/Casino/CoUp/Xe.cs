@@ -20,7 +20,7 @@ namespace Casino.CoUp{
 				if (cot > this.Cot) {
 					for (int i = this.Cot + 1; i < cot; i++) {
 						//chi can phat hien co 1 quan
-						if (BanCo.ViTri[i, hang].TenQuanCo != TenQuan.None) {
+						if (BanCo.ViTri[i, hang].TenQuanCo != eQuanCo.KHONG_CO) {
 							return false;
 						}
 					}
@@ -29,14 +29,14 @@ namespace Casino.CoUp{
 				if (cot < this.Cot) {
 					for (int i = cot + 1; i <= this.Cot - 1; i++) {
 						//chi can phat hien 1 quan
-						if (BanCo.ViTri[i, hang].TenQuanCo != TenQuan.None) {
+						if (BanCo.ViTri[i, hang].TenQuanCo != eQuanCo.KHONG_CO) {
 							return false;
 						}
 					}
 				}
 				
 				//phat hien quan cung phe
-				if (BanCo.ViTri[cot, hang].TenQuanCo != TenQuan.None && BanCo.ViTri[cot, hang].Phe == this.Phe) {
+				if (BanCo.ViTri[cot, hang].TenQuanCo != eQuanCo.KHONG_CO && BanCo.ViTri[cot, hang].Phe == this.Phe) {
 					return false;
 				}
 				
@@ -47,7 +47,7 @@ namespace Casino.CoUp{
 				if (hang > Hang) {
 					for (int i = this.Hang + 1; i < hang; i++) {
 						//chi can phat hien co 1 quan
-						if (BanCo.ViTri[cot, i].TenQuanCo != TenQuan.None) {
+						if (BanCo.ViTri[cot, i].TenQuanCo != eQuanCo.KHONG_CO) {
 							return false;
 						}
 					}
@@ -56,14 +56,14 @@ namespace Casino.CoUp{
 				if (hang < Hang) {
 					for (int i = hang + 1; i <= this.Hang - 1; i++) {
 						//chi can phat hien 1 quan
-						if (BanCo.ViTri[cot, i].TenQuanCo != TenQuan.None) {
+						if (BanCo.ViTri[cot, i].TenQuanCo != eQuanCo.KHONG_CO) {
 							return false;
 						}
 					}
 				}
 				
 				//phat hien quan cung phe
-				if (BanCo.ViTri[cot, hang].TenQuanCo != TenQuan.None && BanCo.ViTri[cot, hang].Phe == this.Phe) {
+				if (BanCo.ViTri[cot, hang].TenQuanCo != eQuanCo.KHONG_CO && BanCo.ViTri[cot, hang].Phe == this.Phe) {
 					return false;
 				}	
 			}
@@ -85,7 +85,7 @@ namespace Casino.CoUp{
 							continue;
 						}
 						//neu xe tren cot 2 chieu
-						if (BanCo.ViTri[Cot, i].TenQuanCo != TenQuan.None) {
+						if (BanCo.ViTri[Cot, i].TenQuanCo != eQuanCo.KHONG_CO) {
 							chan = true;
 							break;
 						}

@@ -1,4 +1,3 @@
-using Casino.Data;
 using Scripts.Network;
 using Sfs2X;
 using Sfs2X.Core;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using DG.Tweening;
 using Sfs2X;
 using Sfs2X.Requests;
 using Sfs2X.Core;

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Util;
-using Casino.Scripts.Network;
+using Scripts.Network;
 using Casino.Utility;
 using System;
 using Sfs2X.Requests;
@@ -595,7 +595,7 @@ namespace Casino.Game
                 if (pms.GetBool("status"))
                 {
                     
-                    txtGiftCode.text = string.Empty;
+                    inputChat.text = string.Empty;
                     BindChat(pms);
                 }
             }
@@ -732,7 +732,7 @@ namespace Casino.Game
                 param.PutUtfString("type", GameUserData.GetLoginType());
                 if (GameUserData.GetLoginType() != "login")
                 {
-                    param.PutUtfString("socialID", GameUserData.GetLoginType());
+                    param.PutUtfString("socialID", GameUserData.GetSocialID());
                     param.PutUtfString("displayName", GameUserData.GetSocialName());
                 }
 

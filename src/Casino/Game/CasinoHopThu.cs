@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Scripts.Network;
 using Sfs2X;
-using Sfs2X.Protocol.Serialization;
 using Sfs2X.Requests;
 using Sfs2X.Util;
 

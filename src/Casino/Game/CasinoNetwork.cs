@@ -6,10 +6,7 @@ using System.Collections.Generic;
 using Sfs2X;
 using Scripts.Network;
 using Sfs2X.Entities.Data;
-using Scripts.DataProxy;
 using Sfs2X.Entities;
-using LitJson;
-using Casino.Common;
 
 namespace Casino.Game
 {

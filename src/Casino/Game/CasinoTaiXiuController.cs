@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Sfs2X;
 using Sfs2X.Core;
-using Sfs2X.Logging;
 using Sfs2X.Requests;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;

@@ -8,7 +8,6 @@ using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
-using Casino.Utility.UIEffect;
 using Casino.Game;
 
 [Serializable]
@@ -90,7 +89,7 @@ namespace Casino.Game
         {
             if (Scripts.Network.ConnectionManager.IsInitialized)
             {
-                sfs = Casino.Scripts.Network.ConnectionManager.Connection;
+                sfs = Scripts.Network.ConnectionManager.Connection;
             }
             else
             {

@@ -55,7 +55,7 @@ namespace Casino.Lieng
                 Color _color = Color.white;
                 if (value)
                 {
-                    _color.a = 1;
+                    _color.a = 0.5f;
                     if (cardNumber > 0)
                     {
                         cardBack.localScale = new Vector3(0, cardScale.y);

@@ -86,6 +86,10 @@ namespace Casino.Login
             GameUserData.SetUserID(_data.GetUtfString("userID"));
             GameUserData.SetUserAvatar(_data.GetUtfString("userAvatar"));
             GameUserData.SetGameServerId(!_data.ContainsKey("game_server_id") ? Config.SFS_DEFAULT_HOST : _data.GetUtfString("game_server_id"));
+            GameUserData.SetInactiveGames(_data.GetUtfStringArray("inactiveGames"));
+            GameUserData.SetFBShareLink(_data.GetUtfString("fbShareLink"));
+            GameUserData.SetBonusLoginCoin(_data.GetDouble("bonusLoginCoin"));
+            GameUserData.SetLoadNotification(true);
             StartCoroutine(UserFriends.ChangeState(UserFriends.USER_STATE_ONLINE, GameUserData.GetGameServerId()));
             UserFriends.CleanFriendList();
 

@@ -152,9 +152,11 @@ namespace Casino.PokerMini
         {
             this.sfs = Scripts.Network.ConnectionManager.Connection;
 
+            this.sfs.RemoveEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
             this.sfs.AddEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
 
             ISFSObject isfs = SFSObject.NewInstance();
+            this.isConfigLoaded = true;
         }
 
         public void Show()

@@ -7,8 +7,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Core;
 using Sfs2X.Requests;
-using Casino.Adapters;
-using Scripts.Security;
 
 namespace Casino.TaLa {
 	public class Player : BasePlayer {

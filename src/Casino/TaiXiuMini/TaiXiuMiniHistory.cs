@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
 using System.Collections.Generic;
 namespace Casino.TaiXiuMini {
 	public class TaiXiuMiniHistory : MonoBehaviour {
@@ -59,6 +60,15 @@ namespace Casino.TaiXiuMini {
 
         public void ViewDetail_OnClick()
         {
+            if (isLoaded)
+            {
+                ShowResult();
+                return;
+            }
+            ISFSObject pars = SFSObject.NewInstance();
+            pars.PutInt("phienID", phienID);
+            sfs.Send(new ExtensionRequest("TAIXIU_HISTORY_DETAIL", pars));
+            Waiting.Start();
         }
 
         public void ShowResult(ISFSObject pars)

@@ -107,7 +107,7 @@ namespace Casino.TaiXiuMini
         private string currencyCode;
         public Message msgBox;
         public BetManager betPanel;
-        public TaiXiuMiniRank rankPanel;
+        public TaiXiu.TaiXiuRank rankPanel;
         public MiniGameBetHistory betHistoryPanel;
         public HistoryDetailManager historyDetailManager;
         private AudioSource mainAudioSource;

@@ -1,4 +1,6 @@
+using Sfs2X.Entities;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Casino.Utility
 {
@@ -8,8 +10,23 @@ namespace Casino.Utility
     public class BasePlayer : MonoBehaviour
     {
         public GameObject imgAvatar;
-        public bool IsReady { get; set; }
-        public double UserCash { get; set; }
+        public virtual bool IsReady { get; set; }
+        public virtual double UserCash { get; set; }
+        public string UserName;
+        public Text txtName;
+        public Text txtCash;
+
+        /// <summary>
+        /// Ngồi vào ghế: tên, tiền (biến của user) rồi hiện ghế.
+        /// </summary>
+        public void SetPlayerInfo(User user)
+        {
+            UserName = user.Name;
+            txtName.text = user.ContainsVariable("DisplayName") ? user.GetVariable("DisplayName").GetStringValue() : user.Name;
+            UserCash = user.ContainsVariable("UserCash") ? user.GetVariable("UserCash").GetDoubleValue() : 0;
+            txtCash.text = Commons.GetFriendlyNumber(UserCash);
+            HidePlayer(true);
+        }
 
         public void HidePlayer(bool isShow)
         {
@@ -23,6 +40,7 @@ namespace Casino.Utility
         {
             IsReady = false;
             UserCash = 0;
+            UserName = null;
             HidePlayer(false);
         }
     }

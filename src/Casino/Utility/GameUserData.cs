@@ -72,16 +72,22 @@ namespace Casino.Utility
         public static bool IsVibrateOn() { return vibrate; }
         public static void SetVibrate() { vibrate = true; }
 
+        // Gửi kèm khi đăng nhập: các game server tạm khóa, link chia sẻ.
+        private static readonly HashSet<string> inactiveGames = new HashSet<string>();
+        public static void SetInactiveGames(string[] zones) { inactiveGames.Clear(); inactiveGames.UnionWith(zones ?? new string[0]); }
+        public static bool IsGameInactive(string zone) { return inactiveGames.Contains(zone); }
+        private static string fbShareLink = string.Empty;
+        public static void SetFBShareLink(string value) { fbShareLink = value ?? string.Empty; }
+        public static string GetFBShareLink() { return fbShareLink; }
+
         // Các giá trị do server cấu hình; chưa có nơi nào gán nên giữ mặc định.
         public static bool IsAppInfo() { return true; }
         public static bool IsBlockInvite() { return false; }
-        public static bool IsGameInactive(string zone) { return false; }
         public static string GetNotificationScreenGameList() { return string.Empty; }
         public static string GetSmsActiveAccountNumber() { return string.Empty; }
         public static string GetSmsActiveAccountContentVT() { return string.Empty; }
         public static string GetSmsActiveAccountContent() { return string.Empty; }
         public static string GetActiveAccountGuide() { return string.Empty; }
         public static string GetNotVerifyAccountMobile() { return string.Empty; }
-        public static string GetFBShareLink() { return string.Empty; }
     }
 }

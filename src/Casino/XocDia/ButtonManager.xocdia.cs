@@ -48,6 +48,8 @@ namespace Casino.XocDia
             {
                 manager._btnMucCuoc[i].transform.Find("ImgBorder").gameObject.SetActive(i == index);
             }
+            manager._btnMucCuoc[4].transform.Find("Actived").gameObject.SetActive(false);
+            manager._btnMucCuoc[4].transform.localScale = Vector3.one;
 
             manager._userBetType = index;
         }
@@ -67,6 +69,7 @@ namespace Casino.XocDia
                 {
                     manager._btnMucCuoc[i].transform.Find("Actived").gameObject.SetActive(false);
                     manager._btnMucCuoc[i].transform.localScale = Vector3.one;
+                    manager._btnMucCuoc[i].transform.Find("ImgBorder").gameObject.SetActive(false);
                 }
             }
 

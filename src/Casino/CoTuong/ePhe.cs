@@ -1,0 +1,9 @@
+namespace Casino.CoTuong
+{
+    public enum ePhe
+    {
+        KHONG_CO,
+        DO,
+        DEN
+    }
+}

@@ -1,0 +1,9 @@
+namespace Casino.CoUp
+{
+    public enum ePhe
+    {
+        KHONG_CO,
+        DO,
+        DEN
+    }
+}

@@ -1,0 +1,419 @@
+using System;
+using System.Linq;
+using Casino.Chan;
+using Casino.Utility;
+using Host;
+using Scripts.Network;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using Sfs2X.Util;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Casino.Tests
+{
+    [Collection("game")]
+    public class ChanTests : IDisposable
+    {
+        SmartFox other; // a second player: another client at the same table
+
+        public void Dispose()
+        {
+            other?.Disconnect();
+            if (ConnectionManager.IsInitialized)
+                ConnectionManager.Connection.Disconnect();
+        }
+
+        static GameManager GM => GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
+        static Player Seat(int i) => GM.ListPlayers[i];
+        static Card Card(int id) => GM.ListCards[id].GetComponent<Card>();
+        static string Modal() => ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
+        static string[] Toasts() => Engine.Roots.Where(g => g.name == "Message(Clone)").Select(g => g.GetComponentInChildren<Text>().text).ToArray();
+
+        static ISFSObject Table()
+        {
+            ISFSObject p = SFSObject.NewInstance();
+            p.PutBool("isplayrandom", true);
+            p.PutUtfString("randomGroupName", "chan");
+            return p;
+        }
+
+        // tester1 logs in, goes to the Chắn zone and sits at its table (what "RoomLobby" does), then "Chan Game" opens.
+        static void Enter()
+        {
+            Game.Login();
+            SmartFox sfs = ConnectionManager.Connection;
+            sfs.RemoveAllEventListeners();
+            sfs.Send(new LoginRequest("tester1", "", "Casino_Chan"));
+            Game.Until(() => sfs.CurrentZone == "Casino_Chan", "the Chắn zone");
+            sfs.Send(new ExtensionRequest("USER_JOIN_ROOM", Table()));
+            Game.Until(() => sfs.LastJoinedRoom != null, "the table");
+            SceneManager.LoadScene(GameConfig.SCENE_CHAN_GAME);
+            Game.Until(() => GM._txtGameCash.text != "", "the table's state");
+        }
+
+        static SmartFox Join(string user)
+        {
+            SmartFox sfs = new SmartFox();
+            sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = "Casino_Chan" });
+            Game.Until(() => sfs.IsConnected, "the second client");
+            ISFSObject login = SFSObject.NewInstance();
+            login.PutUtfString("type", "login");
+            login.PutUtfString("pass", Util.CalculateMD5Hash("123456"));
+            sfs.Send(new LoginRequest(user, "123456", "Casino_Chan", login));
+            sfs.Send(new ExtensionRequest("USER_JOIN_ROOM", Table()));
+            return sfs;
+        }
+
+        static void Push(string cmd, string json)
+        {
+            Assert.StartsWith("pushed", Shell.Server.Push("tester1", cmd, json));
+        }
+
+        static string P(string name, int index, string left = "", string chiu = "", string more = "") =>
+            $$"""{ "userName": "{{name}}", "playerIndex": {{index}}, "displayName": "{{name}}", "userCash:double": 100000, "isReady": true, "cardLeft": [{{left}}], "cardLeftChiu": [{{chiu}}], "cardRight": []{{more}} }""";
+
+        // The table's state from the server; while playing, p1 (index 1) is to take or draw, the turning card is 99.
+        static void State(bool playing, params string[] players)
+        {
+            Push("GAME_STATE", $$"""
+                { "gameCash:double": 2000, "HuongDan": true, "CoGa": true, "U417": true, "gopGa:double": 3000, "timeWaiting": 15, "gameState": {{(playing ? 4 : 0)}},
+                  "quickChatList": ["Nhanh lên", "Xin chào"], "listCuocId": [1, 2], "listCuocTitle": ["Xuông", "Chì"], "listCuocMaxCount": [1, 2], "listCuocOrder": [2, 1],
+                  "currentPlayer": 1, "turnCard": 99, "playerState": 0, "timeRemain:float": 15, "cardsRemain": 23, "listPlayer": [{{string.Join(",", players)}}] }
+                """);
+            Game.Until(() => GM._txtGameCash.text == "Cược: $2K", "the pushed state");
+        }
+
+        static void Playing(string hand = "0, 4, 8, 12, 16")
+        {
+            Enter();
+            State(true, P("tester1", 0, more: ", \"cardInHand\": [" + hand + "]"), P("p1", 1));
+        }
+
+        static string[] Buttons() => new[] { "_btnAnBai", "_btnBocBai", "_btnDuoi", "_btnDanhBai", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU" }
+            .Where(b => ((GameObject)typeof(GameManager).GetField(b).GetValue(GM)).activeSelf).ToArray();
+
+        [Fact]
+        public void EnteringShowsTheTableAndSeatsWhoComesAndGoes()
+        {
+            Enter();
+            Assert.Equal("Cược: $1K", GM._txtGameCash.text);
+            Assert.Equal("Bàn: " + ConnectionManager.Connection.LastJoinedRoom.Id + " [nuôi gà, gợi ý ]", GM._txtTableInf.text);
+            Assert.True(GM._imgGa.gameObject.activeSelf);
+            Assert.Equal("Tester Một", Seat(0).txtDisplayName.text);
+
+            other = Join("admin1");
+            Game.Until(() => Seat(2).IsActive(), "admin1 at the table");
+            Assert.Equal("Quản Trị", Seat(2).txtDisplayName.text);
+            Assert.Equal("50M", Seat(2).txtCash.text);
+            Assert.True(GM._btnReady.activeSelf);
+
+            Push("PLAYER_READY", """{ "userName": "admin1", "isReady": true, "playerIndex": 1 }""");
+            Push("PLAYER_READY", """{ "userName": "tester1", "isReady": true, "playerIndex": 0 }""");
+            Game.Until(() => GM._btnReady.GetComponentInChildren<Text>().text == "HUỶ SẴN SÀNG", "ready");
+            Assert.True(Seat(2).imgReady.activeSelf);
+
+            other.Disconnect();
+            Game.Until(() => !Seat(2).IsActive() && !GM._btnReady.activeSelf, "admin1 gone");
+        }
+
+        [Theory]
+        [InlineData(0, 4, "0 1 2 3")]
+        [InlineData(1, 4, "1 2 3 0")]
+        [InlineData(2, 4, "2 3 0 1")]
+        [InlineData(3, 4, "3 0 1 2")]
+        [InlineData(1, 3, "1 2 -1 0")]
+        [InlineData(0, 2, "0 -1 1 -1")]
+        public void SeatsGoRoundFromYoursInTheServersOrder(int mine, int count, string indexes)
+        {
+            Enter();
+            State(false, Enumerable.Range(0, count).Select(i => P(i == mine ? "tester1" : "p" + i, i)).ToArray());
+            Assert.Equal(indexes, string.Join(" ", GM.ListPlayers.Select(p => p.IsActive() ? p.Index : -1)));
+            Assert.All(GM.ListPlayers.Where(p => p.IsActive()), p => Assert.Equal(p.Index == mine ? "tester1" : "p" + p.Index, p.UserName));
+        }
+
+        [Fact]
+        public void TheDealFansYourHandAndGivesYouTheFirstDiscard()
+        {
+            Enter();
+            State(false, P("tester1", 0), P("p1", 1));
+            int[] hand = Enumerable.Range(0, 20).ToArray();
+            Push("GAME_START", $$"""
+                { "gameState": 4, "listPlayer": [{{P("tester1", 0, more: ", \"cashAffect:double\": 1000")}}, {{P("p1", 1, more: ", \"cashAffect:double\": 1000")}}],
+                  "gameCash:double": 2000, "HuongDan": false, "CoGa": true, "U417": false, "gopGa:double": 5000, "timeWaiting": 15, "playerState": 3,
+                  "totalPlayer": 2, "currentPlayer": 0, "lastWinner": 1, "turnCard": 99, "cardsRemain": 23, "cardInHand": [{{string.Join(",", hand)}}], "timeRemain:float": 15 }
+                """);
+            Game.Until(() => GM._btnDanhBai.activeSelf, "your first discard", 20);
+            Assert.All(hand, id => Assert.True(GM.ListCards[id].activeSelf && Card(id).CanSelect));
+            Assert.Equal("23", GM._txtCardRemain.text);
+            Assert.Equal("$5K", GM._txtGa.text);
+            Assert.False(GM._btnReady.activeSelf);
+            Assert.Equal(180, Math.Round(GM.PanelChiaBai.transform.localEulerAngles.z));
+        }
+
+        [Theory]
+        [InlineData(PLAYER_STATE.GET, "_btnAnBai _btnBocBai")]
+        [InlineData(PLAYER_STATE.OPEN, "_btnAnBai _btnDuoi")]
+        [InlineData(PLAYER_STATE.CHIU, "_btnChiu _btnBoChiu")]
+        [InlineData(PLAYER_STATE.TURN, "_btnDanhBai")]
+        public void YourTurnShowsTheButtonsYourStateAllows(PLAYER_STATE state, string buttons)
+        {
+            Playing();
+            Assert.Empty(Buttons());
+            Push("NEXT_PLAYER", $$"""{ "timeRemain:float": 15, "playerState": {{(int)state}}, "currentPlayer": 0 }""");
+            Game.Until(() => Buttons().Length > 0, "your buttons");
+            Assert.Equal(buttons, string.Join(" ", Buttons()));
+        }
+
+        [Fact]
+        public void TheTurnPassesWithItsTimerAndAWrongDuoiTakesYourButtons()
+        {
+            Playing();
+            Push("NEXT_PLAYER", """{ "timeRemain:float": 15, "playerState": 0, "currentPlayer": 1 }""");
+            Game.Until(() => Seat(2).progressTimer.fillAmount > 0, "p1's timer");
+            float fill = Seat(2).progressTimer.fillAmount;
+            Game.Until(() => Seat(2).progressTimer.fillAmount < fill, "p1's timer running");
+            Assert.Empty(Buttons());
+
+            Push("PLAYER_ERROR", """{ "status": false, "errorPlayer": 0, "message": "Dưới sai" }""");
+            Push("NEXT_PLAYER", """{ "timeRemain:float": 15, "playerState": 0, "currentPlayer": 0 }""");
+            Game.Until(() => Seat(0).progressTimer.fillAmount > 0, "your turn");
+            Assert.Equal("Dưới sai", Seat(0).txtMessage.text);
+            Assert.Empty(Buttons());
+        }
+
+        [Fact]
+        public void DrawingEatingAndDiscardingMoveTheCards()
+        {
+            Playing();
+            Push("OPEN_CARD", """{ "timeRemain:float": 15, "cardsRemain": 22, "playerState": 1, "currentPlayer": 1, "turnCard": 40, "cardRight": [40] }""");
+            Push("PLAYER_EAT_CARD", """{ "playerState": 3, "currentPlayer": 1, "timeRemain:float": 15, "cardLeft": [41, 40], "cardLeftChiu": [], "cardRight": [], "turnCard": 40, "prePlayer": 1 }""");
+            Game.Until(() => Seat(2).CardLeft.Count == 2, "p1 eats");
+            Assert.Equal("22", GM._txtCardRemain.text);
+            Assert.Empty(Seat(2).CardRight);
+            Push("PLAYER_THROW_CARD", """{ "currentPlayer": 1, "turnCard": 50, "cardRight": [50] }""");
+            Game.Until(() => Seat(2).CardRight.SequenceEqual(new[] { 50 }), "p1 discards");
+            Assert.True(GM.ListCards[50].activeSelf && GM.ListCards[41].activeSelf);
+        }
+
+        [Fact]
+        public void ChiuSelectsYourThreeAndLaysTheFourThenUWaitShowsItsButtons()
+        {
+            Playing("0, 40, 41, 42, 60");
+            Push("PLAYER_CHO_CHIU", """{ "playerState": 2, "turnCard": 43, "currentPlayer": 0 }""");
+            Game.Until(() => GM._btnChiu.activeSelf && GM._btnBoChiu.activeSelf, "the chíu buttons");
+            Assert.Equal(new[] { 40, 41, 42 }, new[] { 0, 40, 41, 42, 60 }.Where(id => Card(id).WasSelected));
+
+            Push("PLAYER_CHIU", """{ "playerState": 3, "currentPlayer": 0, "timeRemain:float": 15, "cardInHand": [0, 60], "cardLeft": [40, 41, 42, 43], "cardLeftChiu": [43], "cardRight": [], "turnCard": 43, "prePlayer": 1 }""");
+            Game.Until(() => Seat(0).CardLeft.Count == 4 && GM._btnDanhBai.activeSelf, "the chíu laid");
+            Push("PLAYER_CHO_U", """{ "playerState": 4, "turnCard": 61, "currentPlayer": 1, "listPlayer": [0] }""");
+            Game.Until(() => GM._btnU.activeSelf && GM._btnBoU.activeSelf, "the ù buttons");
+            Assert.False(GM._btnDanhBai.activeSelf);
+        }
+
+        // Eaten cards lie in pairs, 6 a row; four of a kind with a chíu card stand in one column, the board a row higher.
+        [Theory]
+        [InlineData("", "0,0 0,-0.68 -0.65,0 -0.65,-0.68 -1.3,0 -1.3,-0.68 -1.95,0 -1.95,-0.68")]
+        [InlineData("43", "0,1.2 0,0.52 -0.65,1.2 -0.65,0.52 -0.65,-0.16 -0.65,-0.84 -1.3,1.2 -1.3,0.52")]
+        public void TheBoardLaysPairsAndChiuColumns(string chiu, string positions)
+        {
+            Enter();
+            State(true, P("tester1", 0, "0, 1, 40, 41, 42, 43, 60, 61", chiu), P("p1", 1));
+            Engine.Run(0.3f);
+            Assert.Equal(positions, string.Join(" ", new[] { 0, 1, 40, 41, 42, 43, 60, 61 }.Select(id => GM.ListCards[id].transform.position).Select(p => FormattableString.Invariant($"{Math.Round(p.x, 2)},{Math.Round(p.y, 2)}"))));
+        }
+
+        // The hint raises the last hand card named as the turning card, else the first unpaired one of its value.
+        [Theory]
+        [InlineData("40, 44, 60, 61", "40")]
+        [InlineData("44, 56, 57, 64", "44")]
+        [InlineData("44, 45, 64, 65", "")]
+        public void TheHintPicksTheCardThatGoesWithTheTurningOne(string hand, string picked)
+        {
+            Playing(hand);
+            Push("OPEN_CARD", """{ "timeRemain:float": 15, "cardsRemain": 22, "playerState": 1, "currentPlayer": 1, "turnCard": 43, "cardRight": [43] }""");
+            Push("NEXT_PLAYER", """{ "timeRemain:float": 15, "playerState": 0, "currentPlayer": 0 }""");
+            Game.Until(() => GM._btnBocBai.activeSelf, "your turn");
+            Assert.Equal(picked, string.Join(" ", hand.Split(", ").Select(int.Parse).Where(id => Card(id).WasSelected)));
+        }
+
+        [Fact]
+        public void ClickingACardRaisesItAndLowersTheRest()
+        {
+            Playing("40, 44, 60, 61");
+            Game.Until(() => Card(61).CanSelect, "your hand");
+            GM.ListCards[60].SendMessage("MouseDown");
+            GM.ListCards[44].SendMessage("MouseDown");
+            Assert.Equal(new[] { 44 }, new[] { 40, 44, 60, 61 }.Where(id => Card(id).WasSelected));
+            Assert.Equal(0.175f, GM.ListCards[44].transform.localScale.x, 3);
+            Assert.Equal(0.15f, GM.ListCards[60].transform.localScale.x, 3);
+        }
+
+        [Fact]
+        public void TheGaPotTakesItsShareAndPaysOut()
+        {
+            Playing();
+            Push("GOP_GA", """{ "message": "Góp gà", "listPlayer": [{ "userName": "tester1", "cashAffect:double": 500, "userCash:double": 99500 }] }""");
+            Game.Until(() => Toasts().Contains("Góp gà"), "the gà message");
+            Game.Until(() => GM._txtGa.text == "$3.5K", "the gà pot grows", 8);
+            Assert.Equal("99.5K", Seat(0).txtCash.text);
+            Push("CHIA_GA", """{ "message": "Ăn gà", "cashAffect:double": 3500, "tienGa:double": 0 }""");
+            Game.Until(() => GM._txtGa.text == "$0", "the gà pot paid out", 5);
+        }
+
+        [Fact]
+        public void AFullWinShowsItsLinesThenTheResultPerSeatAndTheFinishResetsTheTable()
+        {
+            Playing();
+            Push("PLAYER_FULL_WIN", """{ "currentPlayer": 1, "listNoc": [90, 91], "timeRemain:float": 15, "message": "p1 ù", "listChan": [20, 21, 24, 25], "listCa": [28], "listU": [32] }""");
+            Game.Until(() => Toasts().Contains("Chờ p1 xướng cước ù!"), "the full win", 10);
+            Assert.All(new[] { 20, 21, 24, 25, 28, 32 }, id => Assert.True(GM.ListCards[id].activeSelf));
+            Assert.Equal(new[] { -0.7, -1.9, -3.1 }, new[] { 20, 28, 32 }.Select(id => Math.Round(GM.ListCards[id].transform.position.y, 1)));
+
+            Push("GAME_RESULT", """
+                { "gameFinishType": 0, "message": "p1 thắng", "tienGa:double": 0,
+                  "listPlayer": [{ "userName": "tester1", "cashAffect:double": -2000, "userCash:double": 98000 }, { "userName": "p1", "cashAffect:double": 2000, "userCash:double": 102000 }] }
+                """);
+            ResultDialog result = GameObject.FindGameObjectWithTag("ResultDialog").GetComponent<ResultDialog>();
+            Game.Until(() => result.panel.activeSelf && result.txtMessage.text == "p1 thắng", "the result");
+            Game.Until(() => Seat(0).txtResult.text == "Thua" && Seat(2).txtResult.text == "Thắng", "the result per seat", 10);
+            Assert.Equal("98K", Seat(0).txtCash.text);
+
+            Push("GAME_FINISH", $$"""{ "listPlayer": [{{P("tester1", 0)}}, {{P("p1", 1)}}] }""");
+            Game.Until(() => GM._btnReady.activeSelf, "the table reset");
+            Assert.Equal("SẴN SÀNG", GM._btnReady.GetComponentInChildren<Text>().text);
+            Assert.Equal(GameState.WAITING, GM.getGameState);
+
+            Push("XEM_NOC", """{ "listNoc": [90, 91] }""");
+            Game.Until(() => GM.ListCards[90].activeSelf && GM.ListCards[91].activeSelf, "the rest of the deck");
+            Game.Until(() => !GM.ListCards[91].activeSelf, "the deck hidden again", 6);
+        }
+
+        [Fact]
+        public void ChatShowsAsBubblesAndIconsAtTheSendersSeat()
+        {
+            Enter();
+            other = Join("admin1");
+            Game.Until(() => Seat(2).IsActive(), "admin1 at the table");
+            ChatManager chat = GameObject.FindGameObjectWithTag("ChatManager").GetComponent<ChatManager>();
+            Game.Do("set ChatManager._txtChatContent Chào cả bàn", "call ChatManager.ChatSubmit_OnClick");
+            Game.Until(() => Seat(0).GetComponentsInChildren<Text>().Any(t => t.text == "Chào cả bàn"), "your bubble");
+
+            chat._panelQuickChatList.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            Game.Until(() => Seat(0).GetComponentsInChildren<Text>().Any(t => t.text == "Nhanh lên"), "the quick chat");
+
+            ISFSObject icon = SFSObject.NewInstance();
+            icon.PutBool("isIcon", true);
+            other.Send(new PublicMessageRequest("Emo_05", icon));
+            Game.Until(() => GM._animator.GetBool("Emo_05"), "admin1's icon");
+        }
+
+        [Fact]
+        public void PlayerInfoShowsAndTheOwnerKicksAfterConfirming()
+        {
+            Enter();
+            Game.Do("call GetUserInfoInGame.Show admin1 true 1002");
+            GetUserInfoInGame info = GameObject.FindGameObjectWithTag("UserInfoInGame").GetComponent<GetUserInfoInGame>();
+            Game.Until(() => info.txtDisplayName.text == "Quản Trị", "the info");
+            Assert.Equal("UID: 1002", info.txtUserID.text);
+            Assert.Equal("Nữ", info.txtSex.text);
+            Assert.True(info.btnKickUser.gameObject.activeSelf);
+
+            Game.Do("call GetUserInfoInGame.Kick_OnClick");
+            Assert.Equal("Bạn muốn kick người này?", Modal());
+            ModalPanel.Instance().btnOk.onClick.Invoke();
+            Game.Until(() => Modal() == "Đã mời người chơi ra khỏi bàn", "the kick's answer");
+        }
+
+        static Transform Row(GameObject list, string name) => list.GetComponentsInChildren<InviteEntity>().Select(e => e.transform).FirstOrDefault(t => t.name == name);
+
+        [Fact]
+        public void InviteListsOnlineFriendsAndPlayersAndSendsTheInvites()
+        {
+            Enter();
+            other = Join("admin1");
+            string received = null;
+            other.AddEventListener(SFSEvent.INVITATION, e => received = ((Sfs2X.Entities.Invitation.Invitation)e.Params["invitation"]).Params.GetUtfString("msg"));
+            InviteManager invite = GameObject.FindGameObjectWithTag("InviteManager").GetComponent<InviteManager>();
+            Push("FRIEND_REQUEST_NOTIFY", """{ "userId": "1002", "username": "admin1", "displayName": "Quản Trị", "star:float": 5, "avatar": "2", "state": 1 }""");
+            Push("USER_RELATIONSHIP_UPDATE", """{ "userId": "1002", "action": 1 }""");
+            Game.Until(() => UserFriends.IsFriend("1002") == UserFriends.RELATION_TYPE_FRIEND, "the new friend");
+            Game.Do("call InviteManager.Show");
+            Game.Until(() => Row(invite._panelUserList, "admin1")?.GetComponent<InviteEntity>().txtCash.text == "50M", "the players to invite");
+
+            Game.Do("call InviteManager.ActiveTab 2");
+            Transform friend = Row(invite._panelFriendList, "admin1");
+            Assert.Equal("Quản Trị", friend.GetComponent<InviteEntity>().txtDisplayName.text);
+            friend.GetComponent<Button>().onClick.Invoke();
+            Assert.False(friend.GetChild(2).gameObject.activeSelf);
+
+            Game.Do("call InviteManager.ActiveTab 1");
+            Game.Until(() => Row(invite._panelUserList, "admin1") != null, "the players to invite");
+            Row(invite._panelUserList, "admin1").GetComponent<Button>().onClick.Invoke();
+            Game.Until(() => { other.ProcessEvents(); return received != null; }, "the invitation");
+            Assert.Equal("Tester Một mời bạn chơi Chắn mức cược 1000 Gold", received);
+        }
+
+        [Fact]
+        public void LeavingAWaitingTableGoesBackToTheLobbyAtOnce()
+        {
+            Enter();
+            Game.Do("call GameManager.PlayerLeaveRoom");
+            Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_LOBBY, "the lobby");
+        }
+
+        [Fact]
+        public void LeavingWhilePlayingIsAskedAndDoneWhenTheHandEnds()
+        {
+            Playing();
+            Game.Do("call GameManager.PlayerLeaveRoom");
+            Assert.Equal("Bạn muốn rời khỏi bàn khi hết ván?", Modal());
+            ModalPanel.Instance().btnOk.onClick.Invoke();
+            Engine.Run(0.5f);
+            Assert.Equal(GameConfig.SCENE_CHAN_GAME, Engine.ActiveScene);
+            Push("GAME_FINISH", $$"""{ "listPlayer": [{{P("tester1", 0)}}, {{P("p1", 1)}}] }""");
+            Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_LOBBY, "the lobby");
+        }
+
+        [Fact]
+        public void CashAndExpChangesShow()
+        {
+            Enter();
+            State(false, P("tester1", 0), P("p1", 1));
+            Push("PLAYER_CHANGE_CASH", """{ "playerIndex": 1, "cashAffect:double": 5000, "userCash:double": 105000, "message": "Thưởng" }""");
+            Game.Until(() => Seat(2).txtCash.text == "105K" && Seat(2).txtResult.text == "Thưởng", "p1's cash");
+            Assert.Equal("+5K", Seat(2).txtCashAffect.text);
+            Push("PLAYER_EARN_EXP", """{ "expEarn:double": 20, "isLevelUp": true, "level": 4 }""");
+            Game.Until(() => Modal() == "Chúc mừng bạn đã lên level 4", "the level up", 5);
+            Assert.Contains(GameObject.FindGameObjectWithTag("MessageManager").GetComponentsInChildren<Text>(), t => t.text == "+20 exp");
+        }
+
+        [Fact]
+        public void LosingTheConnectionGoesToLogin()
+        {
+            Enter();
+            ConnectionManager.Connection.KillConnection();
+            Game.Until(() => Engine.ActiveScene == "Login", "Login");
+        }
+
+        [Theory]
+        [InlineData(0, CARD_NAME.CHI_VAWN, 1)]
+        [InlineData(7, CARD_NAME.NHI_VAWN, 2)]
+        [InlineData(11, CARD_NAME.NHI_VAJN, 2)]
+        [InlineData(62, CARD_NAME.LUC_SACH, 6)]
+        [InlineData(99, CARD_NAME.CUU_SACH, 9)]
+        [InlineData(100, CARD_NAME.NULL, -1)]
+        public void ACardIsNamedAndValuedByItsId(int id, CARD_NAME name, int value)
+        {
+            Card card = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefaps/Chan/ChanCard"))).GetComponent<Card>();
+            card.CardId = id;
+            Assert.Equal(name, card.GetName);
+            Assert.Equal(value, card.CardValue);
+            Assert.Equal(name.ToString().ToLower(), card.Img.sprite.name);
+        }
+    }
+}
