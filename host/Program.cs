@@ -28,7 +28,7 @@ namespace Host
                 lines.CompleteAdding();
             }) { IsBackground = true }.Start();
 
-            Console.WriteLine("commands: call <Component>.<Method> [args] | set <Component>.<field> <value> | show [object] | wait <seconds> | click <object> | push <target> <cmd> <json> | mouse <x> <y> [<x2> <y2>] | quit");
+            Console.WriteLine("commands: call <Component>.<Method> [args] | set <Component>.<field> <value> | show [object] | wait <seconds> | click <object> | push <target> <cmd> <json> | load <scene> | mouse <x> <y> [<x2> <y2>] | quit");
             while (!lines.IsCompleted)
             {
                 Engine.Frame();

@@ -19,7 +19,8 @@ namespace Host
             Scene("Login", new SceneObject("LoginController", "Untagged", typeof(GameLoginController)));
             Scene("Register", new SceneObject("RegisterController", "Untagged", typeof(GameRegisterController)));
             Scene("Games", Games());
-            Scene(GameConfig.SCENE_TAIXIU_ADMIN);
+            Scene(GameConfig.SCENE_TAIXIU_ADMIN, AdminTaiXiu());
+            Scene(GameConfig.SCENE_CASINO_THONGTIN, ThongTin());
             Lobby(args);
             MiniGames();
             ChanGame();
@@ -44,20 +45,48 @@ namespace Host
                 },
                 new SceneObject("CasinoNetwork", "Untagged", typeof(Casino.Game.CasinoNetwork)),
                 Dialog("ProfileDialog", "ProfileDialog", typeof(Casino.Game.CasinoProfile), "PanelHolder"),
-                Dialog("InboxDialog", "InboxDialog", typeof(Casino.Game.CasinoHopThu), "PanelHolder"),
+                // a mail row: open first, delete second; a rules tab: its highlight is its second image
+                new SceneObject("InboxDialog", "InboxDialog", typeof(Casino.Game.CasinoHopThu))
+                {
+                    Children = { Hidden("PanelHolder"), new SceneObject("btnInboxEntity", "Untagged", typeof(EmailEntity))
+                    { Children = { new SceneObject("button", "Untagged", typeof(UnityEngine.UI.Button)), new SceneObject("btnDel", "Untagged", typeof(UnityEngine.UI.Button)) } } }
+                },
                 new SceneObject("XepHangDialog", "XepHangDialog", typeof(Casino.Game.CasinoXepHang)),
                 Dialog("FriendsDialog", "FriendsDialog", typeof(Casino.Game.CasinoFriends), "PanelHolder"),
                 Dialog("DoiThuongDialog", "DoiThuongDialog", typeof(Casino.Game.CasinoDoiThuong), "PanelHolder"),
                 Dialog("DaiLyDialog", "DaiLyDialog", typeof(Casino.Game.CasinoDaiLy), "PanelHolder"),
                 Dialog("NapTienDialog", "NapTienDialog", typeof(Casino.Game.CasinoNapTien), "PanelHolder"),
                 Dialog("NhiemVuDialog", "NhiemVuDialog", typeof(Casino.Game.CasinoNhiemVu), "PanelHolder"),
-                new SceneObject("CasinoLuatChoi", "Untagged", typeof(Casino.Game.CasinoLuatChoi)),
+                new SceneObject("CasinoLuatChoi", "Untagged", typeof(Casino.Game.CasinoLuatChoi))
+                {
+                    Children = { new SceneObject("btnGameTypeEntity", "Untagged", typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Image))
+                    { Children = { new SceneObject("imgActive", "Untagged", typeof(UnityEngine.UI.Image)), new SceneObject("txtName", "Untagged", typeof(UnityEngine.UI.Text)) } } }
+                },
                 Dialog("ChatPopupManager", "Untagged", typeof(Casino.ChatPopup.ChatPopupManager), "chatPopupPanel"),
                 Dialog("MenuDialog", "Untagged", typeof(Casino.Game.MenuDialog), "panel"),
                 Dialog("SettingControl", "SettingControl", typeof(SettingDialog), "panel"),
                 Dialog("MessageManager", "MessageManager", typeof(Message), "panel"),
             };
         }
+
+        // "ThongTin": the account screen (its avatar picker closed until opened) and the setting dialog of its menu;
+        // the avatar sheet holds the frames the picker skips between the avatars.
+        static SceneObject[] ThongTin()
+        {
+            Resources.RegisterNames("Sprites/Avatar", "1", "2", "3", "avatar_vien", "avatar_vien_ngoai", "4", "5", "6", "avatarTimer", "7", "8", "9");
+            return new[]
+            {
+                new SceneObject("ThongTinController", "Untagged", typeof(Casino.Game.CasinoThongTinController)) { Children = { new SceneObject("panelAvatar", "Untagged") { Active = false } } },
+                new SceneObject("SettingControl", "SettingControl", typeof(SettingDialog)) { Children = { new SceneObject("panel", "Untagged") { Active = false } } },
+            };
+        }
+
+        // "AdminTaiXiu": the Tài Xỉu admin panel; its in-game message and jar panels closed until opened.
+        static SceneObject[] AdminTaiXiu() => new[]
+        {
+            new SceneObject("TaiXiuController", "Untagged", typeof(Casino.Game.CasinoTaiXiuController))
+            { Children = { new SceneObject("panelMessageIngame", "Untagged") { Active = false }, new SceneObject("panelTraoHu", "Untagged") { Active = false } } },
+        };
 
         // The mini-game canvas that MiniGameManager.Show() instantiates: the menu holds the three mini games
         // (named after its fields), each with its history panels; popups go under MiniMessageManager.
@@ -145,14 +174,14 @@ namespace Host
             SceneObject[] Panels(Type buttons, SceneObject table) => new[]
             {
                 table,
-                new SceneObject("ButtonManager", "Untagged", buttons == null ? new Type[0] : new[] { buttons }),
+                buttons == null ? null : new SceneObject("ButtonManager", "Untagged", buttons),
                 new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
                 { Children = { new SceneObject("_panelContent", "Untagged") { Active = false },
                                new SceneObject("QuickChatScroll", "Untagged") { Children = { new SceneObject("QuickChatList", "Untagged") { Field = "_panelQuickChatList" } } },
                                new SceneObject("EmoticonScroll", "Untagged") { Children = { new SceneObject("EmoticonList", "Untagged") { Field = "_panelEmoticonList" } } } } },
                 new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
                 new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)),
-            };
+            }.Where(o => o != null).ToArray();
             Resources.Register("Prefaps/MauBinh/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.MauBinh.Card)));
             Resources.Register("Prefaps/SamLoc/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.SamLoc.Card)));
             Resources.Register("Prefaps/TaLa/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.TaLa.Card)));

@@ -28,6 +28,7 @@ namespace Host
                 case "show": return Show(rest);
                 case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); return string.Empty;
                 case "push": return Server.Command(line.Trim());
+                case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(rest); return string.Empty; // a scene a scene button opens
                 case "click": return Click(rest);
                 case "mouse": return Mouse(rest);
                 case "": return string.Empty;

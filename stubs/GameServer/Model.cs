@@ -14,9 +14,10 @@ namespace GameServer
 {
     class Account
     {
-        public string Name, PassMd5;
+        public string Name, PassMd5, TradePassMd5;
         public SFSObject Info; // what GET_USER_INFO answers and the user variables come from
         public SFSObject Vars; // extra user variables
+        public SFSObject Mail; // its mailbox, made from the data file on first use
 
         public static string Md5(string s) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(s ?? ""))).ToLowerInvariant();
 

@@ -193,8 +193,11 @@ namespace GameServer
         {
             // a reply may be another command's name: answered with that command and its reply
             string answer = data["replies"]?[cmd] is JsonValue other ? (string)other : cmd;
-            if (cmd == "GET_EMAIL_LIST" && p.GetUtfString("emailAction") == "countunread") answer = "GET_COUNT_EMAIL_UNREAD"; // the mail badge's count
+            if (cmd == "GET_EMAIL_LIST") answer = MailReplies.TryGetValue(p.GetUtfString("emailAction") ?? "", out var mail) ? mail : cmd; // the badge's count, POST_EMAIL_READ, ...
             SFSObject r = cmd == "USER_JOIN_ROOM" ? JoinRoom(s, p) : cmd == "CREATE_TABLE" ? CreateTable(s, p) : Reply(answer, p);
+            if (cmd == "GET_EMAIL_LIST") Mail(s.Account, p, r);
+            string refused = cmd == "ROOM_TAIXIU_CONFIG" ? TaiXiuConfig(s, p, r) : AccountAction(s, cmd, p, r);
+            if (refused != null) { r.PutBool("status", false); r.PutUtfString("message", refused); }
             if (cmd == "GET_USER_INFO")
             {
                 string who = p.GetUtfString("userName");
@@ -212,6 +215,21 @@ namespace GameServer
                 // the group the lobby reads back as the chosen one
                 s.Vars.PutUtfString("UserSubscribeGroupId", p.GetUtfString("userSubscribeGroupId"));
                 s.Send(new JsonObject { ["ev"] = "userVariablesUpdate", ["user"] = s.Json(), ["changed"] = new JsonArray("UserSubscribeGroupId") });
+            }
+            if (cmd == "GET_CONFIG" && p.GetUtfString("configKey") is string key)
+            {
+                // the asked key only (a game's rules)
+                int i = Array.IndexOf(r.GetUtfStringArray("arrConfigKey") ?? new string[0], key);
+                r.PutUtfStringArray("arrConfigValue", i < 0 ? new string[0] : new[] { r.GetUtfStringArray("arrConfigValue")[i] });
+                r.PutUtfStringArray("arrConfigKey", i < 0 ? new string[0] : new[] { key });
+            }
+            if (cmd == "CHAT_SEND_MSG")
+            {
+                // zone chat popup: the sender and the time, to everyone in the zone (the sender by the reply)
+                foreach (var k in new[] { "displayName", "userAvatar" }) r.PutUtfString(k, s.Account.Info.GetUtfString(k));
+                r.PutUtfString("userName", s.Name);
+                r.PutUtfString("thoiGian", DateTime.Now.ToString("HH:mm"));
+                foreach (var t in sessions.Where(x => x != s && x.Zone == s.Zone)) t.Send(Response(cmd, r, null));
             }
             if (cmd == "TAIXIU_CHAT" || cmd == "ZONE_INIT_CHAT")
             {
@@ -244,6 +262,125 @@ namespace GameServer
             var r = Notation.Merge(new SFSObject(), request);
             r.PutBool("status", true);
             return Notation.Merge(r, Notation.Object(data["replies"]?[cmd]));
+        }
+
+        // Account commands the server acts on (account screen, profile): avatar, passwords, transfers, a guest's own name;
+        // transactions of the asked type. Returns why a request is refused, or null.
+        string AccountAction(Session s, string cmd, SFSObject p, SFSObject r)
+        {
+            Account a = s.Account;
+            bool Is(string md5, string pass) => md5 != null && string.Equals(md5, pass, StringComparison.OrdinalIgnoreCase);
+            string key = p.GetUtfString("currencyCode") == "silver" ? "userCash_S" : "userCash", name = p.GetUtfString("userName") ?? "";
+            switch (cmd)
+            {
+                case "CHANGE_USER_AVATAR":
+                    SetAccount(a, "userAvatar", p.GetData("userAvatar"), "UserAvatar", "userAvatar");
+                    break;
+                case "UPDATE_USER_INFO": // profile: the new name, phone, email
+                    foreach (var k in new[] { "displayName", "mobile", "email" })
+                        if (!string.IsNullOrEmpty(p.GetUtfString(k))) SetAccount(a, k, p.GetData(k), k == "displayName" ? new[] { "DisplayName", "displayName" } : new string[0]);
+                    break;
+                case "CHANGE_PASS":
+                    if (!Is(a.PassMd5, p.GetUtfString("oldPass"))) return "Mật khẩu cũ không đúng";
+                    a.PassMd5 = p.GetUtfString("newPass");
+                    break;
+                case "CREATE_TRADE_PASS":
+                case "CHANGE_TRADE_PASS":
+                    bool create = cmd == "CREATE_TRADE_PASS";
+                    if (!Is(create ? a.PassMd5 : a.TradePassMd5, p.GetUtfString("oldPass"))) return create ? "Mật khẩu đăng nhập không đúng" : "Mật khẩu giao dịch không đúng";
+                    a.TradePassMd5 = p.GetUtfString("newPass");
+                    a.Info.PutBool("hasTradePass", true);
+                    break;
+                case "TRADE_CASH":
+                    var to = accounts.Values.FirstOrDefault(x => x != a && x.Info.GetUtfString("userID") == p.GetUtfString("userID"));
+                    double cash = p.GetDouble("tradeCash");
+                    if (!Is(a.TradePassMd5, p.GetUtfString("tradePass"))) return "Mật khẩu giao dịch không đúng";
+                    if (to == null) return "ID người nhận không tồn tại";
+                    if (cash <= 0 || cash > a.Info.GetDouble(key)) return "Số tiền chuyển không hợp lệ";
+                    AddCash(a, key, -cash);
+                    AddCash(to, key, cash);
+                    break;
+                case "CREATE_USER":
+                    if (name == "" || accounts.ContainsKey(name)) return "Tên đăng nhập đã tồn tại";
+                    accounts.Remove(a.Name);
+                    accounts[a.Name = name] = a;
+                    a.PassMd5 = p.GetUtfString("newPass");
+                    a.Info.PutUtfString("userName", name);
+                    break;
+                case "GET_GIAO_DICH":
+                    ISFSArray all = r.GetSFSArray("transList"), list = new SFSArray();
+                    for (int i = 0; i < (all?.Count ?? 0); i++)
+                        if (all.GetSFSObject(i).GetInt("transType") == p.GetInt("transType")) list.AddSFSObject(all.GetSFSObject(i));
+                    r.PutSFSArray("transList", list);
+                    break;
+            }
+            return null;
+        }
+
+        // An account's key and the user variables that follow it, on each of its sessions.
+        void SetAccount(Account a, string key, SFSDataWrapper v, params string[] vars)
+        {
+            a.Info.Put(key, v);
+            foreach (var t in sessions.Where(x => x.Account == a))
+            {
+                foreach (var n in vars) t.Vars.Put(n, v);
+                t.Send(new JsonObject { ["ev"] = "userVariablesUpdate", ["user"] = t.Json(), ["changed"] = new JsonArray(vars.Select(n => (JsonNode)n).ToArray()) });
+            }
+        }
+
+        void AddCash(Account a, string key, double amount) =>
+            SetAccount(a, key, new SFSDataWrapper(SFSDataType.DOUBLE, a.Info.GetDouble(key) + amount), key == "userCash" ? new[] { "UserCash", "userCash" } : new[] { "UserCash_S" });
+
+        SFSObject taiXiu; // the Tài Xỉu room's config, state and jar: the data file's ROOM_TAIXIU_CONFIG reply, then what the admin panel sets
+
+        // ROOM_TAIXIU_CONFIG (Tài Xỉu admin panel, admins only): keeps the config and the state, hands the jar to a user by id; each answer carries them.
+        string TaiXiuConfig(Session s, SFSObject p, SFSObject r)
+        {
+            taiXiu ??= Notation.Object(data["replies"]?["ROOM_TAIXIU_CONFIG"]);
+            if (s.Account.Info.GetInt("userRole") != 2) return "Bạn không có quyền quản trị";
+            switch (p.GetUtfString("action"))
+            {
+                case "UpdateConfig":
+                    foreach (var k in new[] { "cash", "betTime", "resultTime" }) taiXiu.Put(k, p.GetData(k));
+                    break;
+                case "ChangeState":
+                    taiXiu.PutInt("state", p.GetInt("state"));
+                    break;
+                case "JarDelivery":
+                    var to = accounts.Values.FirstOrDefault(x => x.Info.GetUtfString("userID") == p.GetUtfString("toUserId"));
+                    if (to == null) return "ID người nhận không tồn tại";
+                    AddCash(to, "userCash", taiXiu.GetDouble("jarAmt"));
+                    taiXiu.PutDouble("jarAmt", 0);
+                    break;
+            }
+            Notation.Merge(r, taiXiu);
+            return null;
+        }
+
+        static readonly Dictionary<string, string> MailReplies = new Dictionary<string, string>
+        {
+            ["countunread"] = "GET_COUNT_EMAIL_UNREAD", ["read"] = "POST_EMAIL_READ", ["readAll"] = "POST_EMAIL_READ_ALL", ["delete"] = "POST_EMAIL_DELETE", ["deleteAll"] = "POST_EMAIL_DELETE_ALL"
+        };
+
+        // The account's mailbox: its own copy of the data file's GET_EMAIL_LIST (parallel arrays), listed, counted, read and deleted.
+        void Mail(Account a, SFSObject p, SFSObject r)
+        {
+            var box = a.Mail ??= Notation.Object(data["replies"]?["GET_EMAIL_LIST"]);
+            string action = p.GetUtfString("emailAction") ?? "list";
+            int[] ids = box.GetIntArray("arrEmailID") ?? new int[0], status = box.GetIntArray("arrEmailStatus") ?? new int[ids.Length];
+            bool Hit(int i) => action.EndsWith("All") || ids[i] == p.GetInt("id");
+            if (action.StartsWith("read")) for (int i = 0; i < ids.Length; i++) if (Hit(i)) status[i] = 1;
+            if (action.StartsWith("delete"))
+                foreach (var k in box.GetKeys())
+                    if (box.GetData(k).Data is Array old && old.Length == ids.Length)
+                    {
+                        var kept = Enumerable.Range(0, ids.Length).Where(i => !Hit(i)).ToArray();
+                        var arr = Array.CreateInstance(old.GetType().GetElementType(), kept.Length);
+                        for (int j = 0; j < kept.Length; j++) arr.SetValue(old.GetValue(kept[j]), j);
+                        box.Put(k, new SFSDataWrapper(box.GetData(k).Type, arr));
+                    }
+            if (action == "list") Notation.Merge(r, box);
+            if (action == "countunread") r.PutInt("countEmailUnread", status.Count(x => x == 0));
         }
 
         SFSObject JoinRoom(Session s, SFSObject p)

@@ -31,6 +31,7 @@ namespace Casino.Tests
             Game.Login();
             SmartFox sfs = ConnectionManager.Connection;
             sfs.RemoveAllEventListeners();
+            GameUserData.SetEnterGame(Util.GetGameName(zone));
             sfs.Send(new LoginRequest("tester1", "", zone));
             Game.Until(() => sfs.CurrentZone == zone, zone);
             ISFSObject p = new SFSObject();
@@ -442,10 +443,12 @@ namespace Casino.Tests
 
         // ---------------- TLMN, Xì Tố: the seats ----------------
 
-        [Fact]
-        public void TlmnSeatPassOwnerExtraInfoAndLeave()
+        [Theory]
+        [InlineData("Casino_TLMN", "TLMN Game")]
+        [InlineData("Casino_TLMNSoLo", "TLMNSolo Game")]
+        public void TlmnSeatPassOwnerExtraInfoAndLeave(string zone, string scene)
         {
-            Join<Component>("Casino_TLMN", GameConfig.SCENE_TLMN_GAME);
+            Join<Component>(zone, scene);
             Casino.TLMN.Player seat = UnityEngine.Object.FindObjectsOfType<Casino.TLMN.Player>().First();
             Image Avatar() => seat.imgAvatar.transform.Find("Image").GetComponent<Image>();
             seat.IsReady = true;

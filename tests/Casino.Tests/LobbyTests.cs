@@ -185,15 +185,19 @@ namespace Casino.Tests
             Assert.Equal(10000, room.GetVariable("cash").GetDoubleValue());
         }
 
-        [Fact]
-        public void LobbyChatShowsTheMessage()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void LobbyChatShowsTheMessage(bool levels)
         {
-            Enter();
-            Game.Do("set CasinoLobbyController.inputChat xin chào cả bàn", "call CasinoLobbyController.chatEnter");
-            Game.Until(() => Items<ChatEntity>(Lobby.chatListPanel).Any(), "the chat line");
-            ChatEntity line = Items<ChatEntity>(Lobby.chatListPanel)[0];
+            Enter(levels);
+            string lobby = levels ? "RoomLobbyController" : "CasinoLobbyController";
+            Game.Do("set " + lobby + ".inputChat xin chào cả bàn", "call " + lobby + ".chatEnter");
+            Transform list = levels ? Levels.RectChatContent : Lobby.chatListPanel;
+            Game.Until(() => Items<ChatEntity>(list).Any(), "the chat line");
+            ChatEntity line = Items<ChatEntity>(list)[0];
             Assert.Equal(new[] { "tester1", "xin chào cả bàn" }, new[] { line.playerName.text, line.chatText.text });
-            Assert.Equal("", Lobby.inputChat.text);
+            Assert.Equal("", levels ? Levels.inputChat.text : Lobby.inputChat.text);
         }
 
         [Fact]

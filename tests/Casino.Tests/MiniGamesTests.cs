@@ -66,7 +66,8 @@ namespace Casino.Tests
             MiniGameManager menu = Object.FindObjectOfType<MiniGameManager>();
             Run("call MiniGameManager.Menu_OnClick", "call MiniGameManager.Menu_OnClick", "wait 0.4");
             Assert.Equal(Vector3.zero, menu.MenuDetail.transform.localScale);
-            Run("call MiniGameManager.Menu_OnBeginDrag", "call MiniGameManager.Menu_OnDrag", "call MiniGameManager.Menu_OnClick", "wait 0.4");
+            Run("call MiniGameManager.Menu_OnBeginDrag", "mouse 120 80", "call MiniGameManager.Menu_OnDrag", "call MiniGameManager.Menu_OnClick", "wait 0.4");
+            Assert.Equal(new Vector3(120, 80, 0), menu.transform.position);
             Assert.Equal(Vector3.zero, menu.MenuDetail.transform.localScale);
             Run("call MiniGameManager.Menu_OnClick", "wait 0.4");
             Assert.Equal(Vector3.one, menu.MenuDetail.transform.localScale);

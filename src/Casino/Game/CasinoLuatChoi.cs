@@ -65,7 +65,7 @@ namespace Casino.Game
             string cmd = evt.Params["cmd"] as string;
             ISFSObject pms = evt.Params["params"] as SFSObject;
 
-            if (cmd == GameConfig.SFS_CMD_GET_GAME_TYPE_DATA)
+            if (cmd == GameConfig.SFS_CMD_GET_GAME_TYPE_DATA && pms.GetBool("status"))
             {
                 Waiting.Stop();
                 BindGameTypes(pms);
@@ -138,8 +138,9 @@ namespace Casino.Game
                 Button btn = obj.GetComponent<Button>();
                 btn.GetComponentInChildren<Text>().text = i.name;
 
-                Color alpha = btn.GetComponentInChildren<Image>().color;
+                Color alpha = btn.GetComponentsInChildren<Image>()[1].color;
                 alpha.a = (currentZoneName == i.zone_name) ? 1 : 0;
+                btn.GetComponentsInChildren<Image>()[1].color = alpha;
 
                 btn.onClick = i.loadLeaderBoard;
 

@@ -56,6 +56,7 @@ public class CasinoProfile : MonoBehaviour
 
 	void Awake ()
 	{
+		modalPanel = ModalPanel.Instance ();
 		if (Scripts.Network.ConnectionManager.IsInitialized)
 		{
 			sfs = Scripts.Network.ConnectionManager.Connection;
@@ -369,7 +370,7 @@ public class CasinoProfile : MonoBehaviour
 			GameObject button = (GameObject)Instantiate(Resources.Load ("Prefaps/Lobby/ButtonAvatar"));
 			AvatarEntity buttonFriend = button.GetComponent<AvatarEntity>();
 			buttonFriend.avatarname = lstAvatar[i].avatarName;
-			buttonFriend.imgAvatar.sprite = avatarSpriteResource[i];
+			buttonFriend.imgAvatar.sprite = Resources.Load<Sprite> ("Sprites/Avatar/" + lstAvatar[i].avatarName);
 			buttonFriend.button.onClick = lstAvatar[i].changeAvatar;
 			button.transform.SetParent (panelAvatarScrollContent);
 			button.transform.localScale = new Vector3 (1, 1, 0);

@@ -826,7 +826,7 @@ namespace Casino.Game
                 AvatarEntity tempEntity = tempObj.GetComponent<AvatarEntity>();
 
                 tempEntity.avatarname = lstAvatar[i].avatarName;
-                tempEntity.imgAvatar.sprite = avatarSpriteResource[i];
+                tempEntity.imgAvatar.sprite = Resources.Load<Sprite>("Sprites/Avatar/" + lstAvatar[i].avatarName);
                 tempEntity.button.onClick = lstAvatar[i].changeAvatar;
 
                 tempObj.transform.SetParent(panelAvatarScrollContent);
@@ -1300,7 +1300,7 @@ namespace Casino.Game
                 pars.PutUtfString("type", GameUserData.GetLoginType());
                 if (GameUserData.GetLoginType() != "login")
                 {
-                    pars.PutUtfString("socialID", GameUserData.GetLoginType());
+                    pars.PutUtfString("socialID", GameUserData.GetSocialID());
                     pars.PutUtfString("displayName", GameUserData.GetSocialName());
                 }
                 pars.PutUtfString("pass", pass);

@@ -122,7 +122,7 @@ namespace Casino.Game
 
             ISFSObject dt = evt.Params["params"] as SFSObject;
 
-            if (cmd == GameConfig.SFS_CMD_GET_GAME_TYPE_DATA)
+            if (cmd == GameConfig.SFS_CMD_GET_GAME_TYPE_DATA && dt.GetBool("status"))
             {
                 BindGameTypes(dt);
             }

@@ -249,6 +249,7 @@ namespace Casino.TaLa
             ClearBoard();
             _isPlaying = true;
             _btnReady.SetActive(false);
+            names = names ?? sfs.LastJoinedRoom.UserList.Where(u => u.PlayerId > 0).OrderBy(u => u.PlayerId).Select(u => u.Name).ToArray();
             _totalPlayer = names.Length;
             _noPlayer = Math.Max(0, Array.IndexOf(names, sfs.MySelf.Name));
             _curNoPlayer = 0;
