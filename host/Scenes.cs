@@ -44,7 +44,8 @@ namespace Host
                         Hidden("btnBonusLogin"), Hidden("imgEmailUnread"), Hidden("imgDoiThuongUnread"), Hidden("imgFriendRequests") }
                 },
                 new SceneObject("CasinoNetwork", "Untagged", typeof(Casino.Game.CasinoNetwork)),
-                Dialog("ProfileDialog", "ProfileDialog", typeof(Casino.Game.CasinoProfile), "PanelHolder"),
+                new SceneObject("ProfileDialog", "ProfileDialog", typeof(Casino.Game.CasinoProfile))
+                { Children = { Hidden("PanelHolder"), Hidden("UpdateInfoHolder"), Hidden("ChangePassHolder"), Hidden("CreateUserHolder"), Hidden("panelAvatar"), Hidden("panelThanhTich") } },
                 // a mail row: open first, delete second; a rules tab: its highlight is its second image
                 new SceneObject("InboxDialog", "InboxDialog", typeof(Casino.Game.CasinoHopThu))
                 {

@@ -64,7 +64,9 @@ namespace Casino.Tests
         {
             Open("tester1");
             CasinoThongTinController t = ThongTin;
-            Assert.Equal(new[] { "TESTER1 (ID: 1001)", "Tester Một", "1,000,000", "50,000", "VIP 1", "Nam", "0900000001", "tester1@example.com", "Tạo MK giao dịch" },
+            // Cash as the account has it now: other tests move tester1's cash.
+            Sfs2X.Entities.User me = ConnectionManager.Connection.MySelf;
+            Assert.Equal(new[] { "TESTER1 (ID: 1001)", "Tester Một", me.GetVariable("UserCash").GetDoubleValue().ToString("N0"), me.GetVariable("UserCash_S").GetDoubleValue().ToString("N0"), "VIP 1", "Nam", "0900000001", "tester1@example.com", "Tạo MK giao dịch" },
                 new[] { t.UserName.text, t.DisplayName.text, t.UserCash.text, t.UserCash_S.text, t.VipName.text, t.Sex.text, t.Mobile.text, t.Email.text, t.btnTradePass.GetComponentInChildren<Text>().text });
             Assert.Equal(new[] { 1f, 1f, 0.5f, 0f, 0f }, Enumerable.Range(0, 5).Select(i => t.StarHolder.transform.GetChild(i).GetChild(0).GetComponent<Image>().fillAmount));
             Assert.Equal("1", t.imgAvatarInfo.sprite.name);
@@ -298,7 +300,7 @@ namespace Casino.Tests
         }
 
         // Logs the admin in; the login opens the Tài Xỉu admin panel, which loads the room's config.
-        static void Admin_(string user = "admin1")
+        static void OpenAdmin(string user = "admin1")
         {
             Game.Login(user, "123456", GameConfig.SCENE_TAIXIU_ADMIN);
             Game.Until(() => Admin.inputBetTime.text.Length > 0, "the room config");
@@ -307,19 +309,19 @@ namespace Casino.Tests
         [Fact]
         public void TheAdminPanelLoadsSavesAndCancelsTheRoomConfig()
         {
-            Admin_();
+            OpenAdmin();
             CasinoTaiXiuController a = Admin;
             Assert.Equal(new[] { "1000,5000,10000,50000", "40", "15", "Tạm dừng" },
                 new[] { a.inputCashList.text, a.inputBetTime.text, a.inputResultTime.text, a.btnGameState.GetComponentInChildren<Text>().text });
+            Game.Do("set CasinoTaiXiuController.inputBetTime 99", "call CasinoTaiXiuController.BtnCancel_Click");
+            Assert.Equal("40", a.inputBetTime.text);
             Game.Do("set CasinoTaiXiuController.inputCashList 2000,4000", "set CasinoTaiXiuController.inputBetTime 30", "set CasinoTaiXiuController.inputResultTime 10",
                 "call CasinoTaiXiuController.BtnSaveConfig_Click 0");
             Game.Until(() => Modal() == "Cập nhật thành công", "the answer");
-            Game.Do("set CasinoTaiXiuController.inputBetTime 99", "call CasinoTaiXiuController.BtnCancel_Click");
-            Assert.Equal("40", a.inputBetTime.text); // Hủy trả về cấu hình đã tải lúc mở
             Game.Do("call CasinoTaiXiuController.BackLoginScreen_Click");
             Game.Until(() => Engine.ActiveScene == "Login", "Login");
             Assert.False(ConnectionManager.Connection.IsConnected);
-            Admin_();
+            OpenAdmin();
             Assert.Equal(new[] { "2000,4000", "30", "10" }, new[] { Admin.inputCashList.text, Admin.inputBetTime.text, Admin.inputResultTime.text });
         }
 
@@ -332,7 +334,7 @@ namespace Casino.Tests
         [InlineData("1000", "40", "1.5", "Thời gian hiện kết quả không đúng định dạng")]
         public void TheConfigIsCheckedBeforeSaving(string cash, string betTime, string resultTime, string message)
         {
-            Admin_();
+            OpenAdmin();
             Game.Do("set CasinoTaiXiuController.inputCashList " + cash, "set CasinoTaiXiuController.inputBetTime " + betTime,
                 "set CasinoTaiXiuController.inputResultTime " + resultTime, "call CasinoTaiXiuController.BtnSaveConfig_Click 0");
             Assert.Equal(message, Modal());
@@ -341,7 +343,7 @@ namespace Casino.Tests
         [Fact]
         public void TheGameIsPausedAndStarted()
         {
-            Admin_();
+            OpenAdmin();
             Text label = Admin.btnGameState.GetComponentInChildren<Text>();
             Game.Do("call CasinoTaiXiuController.BtnGameState_Click");
             Game.Until(() => label.text == "Bắt đầu", "paused");
@@ -352,7 +354,7 @@ namespace Casino.Tests
         [Fact]
         public void AnInGameMessageIsSent()
         {
-            Admin_();
+            OpenAdmin();
             Game.Do("call CasinoTaiXiuController.BtnThongBao_OnClick");
             Assert.True(Admin.panelMessageIngame.activeSelf);
             StringWriter log = new StringWriter();
@@ -360,8 +362,7 @@ namespace Casino.Tests
             try { Game.Do("set CasinoTaiXiuController.inputMessageIngame Phiên sau tạm nghỉ", "call CasinoTaiXiuController.SendMessageIngame", "wait 0.5"); }
             finally { Shell.Server.Log = null; }
             Assert.False(Admin.panelMessageIngame.activeSelf);
-            System.Console.Error.WriteLine("LOG:" + log);
-            Assert.Contains("\"MessageIngame\"", log.ToString());
+            Assert.Contains("\"v\":\"Phiên sau tạm nghỉ\"", System.Text.RegularExpressions.Regex.Unescape(log.ToString()));
             Assert.Null(Modal());
         }
 
@@ -370,7 +371,7 @@ namespace Casino.Tests
         {
             string receiver = Game.RegisterAndEnter();
             string id = GameUserData.GetUserID();
-            Admin_();
+            OpenAdmin();
             Game.Do("call CasinoTaiXiuController.BtnTraoHu_OnClick");
             Game.Until(() => Admin.panelTraoHu.activeSelf, "the jar");
             Assert.Equal(new[] { "2.5M", "Bạn sẽ trao 2.5M cho user ?" }, new[] { Admin.txtJarAmt.text, Admin.txtJarMessage.text });
@@ -389,7 +390,7 @@ namespace Casino.Tests
         [InlineData("999999", "ID người nhận không tồn tại")]
         public void TheJarGoesOnlyToAnExistingUser(string id, string message)
         {
-            Admin_();
+            OpenAdmin();
             Game.Do("set CasinoTaiXiuController.inputJarUserID " + id, "call CasinoTaiXiuController.SendTraoHu_Click");
             Game.Until(() => Modal() == message, message);
         }

@@ -141,7 +141,9 @@ namespace Casino.Tests
         [InlineData("0912345678", "Cập nhật số điện thoại thành công")]
         public void APhoneNumberIsCheckedThenUpdated(string phone, string message)
         {
-            Enter();
+            // A new account: the update is kept by the server.
+            Game.RegisterAndEnter();
+            Game.Until(() => Games.gameObj[0].activeSelf, "the game list");
             Game.Do("set CasinoGamesController.txtPhone " + phone, "call CasinoGamesController.SubmitPhone");
             Game.Until(() => Modal() == message, message);
         }

@@ -117,7 +117,8 @@ public class CasinoProfile : MonoBehaviour
 			GetUserInfo_Success(pars);
 			break;
 		case "UPDATE_USER_INFO":
-			UpdateUserInfo_Success();
+			if (UpdateInfoHolder.activeSelf) // chỉ khi gửi từ form của hộp này (màn Games cũng gửi lệnh này)
+				UpdateUserInfo_Success();
 			break;
 		case "CHANGE_PASS":
 			ChangePass_Success();
