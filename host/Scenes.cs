@@ -24,6 +24,9 @@ namespace Host
             Lobby(args);
             MiniGames();
             ChanGame();
+            // The emoticon atlases of the in-table chat: "N_000.png", five a sheet.
+            for (int i = 1; i < 31; i += 5)
+                Resources.RegisterNames("Sprites/Emoticon/atlasSprites_" + i + "_" + (i + 4), Enumerable.Range(i, 5).Select(n => n + "_000.png").ToArray());
             ChessTable(GameConfig.SCENE_COTUONG_GAME, typeof(Casino.CoTuong.GameManager), typeof(Casino.CoTuong.ButtonManager));
             ChessTable(GameConfig.SCENE_COUP_GAME, typeof(Casino.CoUp.GameManager), typeof(Casino.CoUp.ButtonManager));
             CardTables();
@@ -141,15 +144,15 @@ namespace Host
         {
             SceneObject Seat(int i) => new SceneObject(i == 0 ? "OwnerPlayer" : "Player" + i, "Untagged", typeof(Casino.Chan.Player))
             { Field = "ListPlayers[" + i + "]", Arrays = { ["CardHolderBackground"] = 2 }, Values = { ["UserName"] = "" } };
-            SceneObject Scroll(string name, string list) => new SceneObject(name, "Untagged") { Children = { new SceneObject(list, "Untagged") { Field = list } } };
             // what the table shows only when the game calls for it
             SceneObject Hidden(string name) => new SceneObject(name, "Untagged") { Active = false };
             SceneObject gm = new SceneObject("GameManager", "GameManager", typeof(Casino.Chan.GameManager), typeof(AudioSource))
             { Arrays = { ["ListPlayers"] = 4 }, Children = { Seat(0), Seat(1), Seat(2), Seat(3) } };
             gm.Children.AddRange(new[] { "_btnReady", "_btnBocBai", "_btnAnBai", "_btnDanhBai", "_btnDuoi", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU",
                 "_btnXuongTuDong", "_btnXemNoc", "ChooseResultDialog", "_txtCardRemain" }.Select(Hidden));
-            gm.Children.Add(new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
-            { Field = "_chatManager", Children = { Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList"), Hidden("_panelContent") } });
+            SceneObject chat = ChatPanel();
+            chat.Field = "_chatManager";
+            gm.Children.Add(chat);
             Scene(GameConfig.SCENE_CHAN_GAME, gm,
                 new SceneObject("InviteManager", "InviteManager", typeof(Casino.InviteManager)) { Children = { Hidden("_panelContent") } },
                 new SceneObject("UserInfoInGame", "UserInfoInGame", typeof(Casino.GetUserInfoInGame)) { Children = { Hidden("PanelHolder") } },
@@ -176,10 +179,7 @@ namespace Host
             {
                 table,
                 buttons == null ? null : new SceneObject("ButtonManager", "Untagged", buttons),
-                new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
-                { Children = { new SceneObject("_panelContent", "Untagged") { Active = false },
-                               new SceneObject("QuickChatScroll", "Untagged") { Children = { new SceneObject("QuickChatList", "Untagged") { Field = "_panelQuickChatList" } } },
-                               new SceneObject("EmoticonScroll", "Untagged") { Children = { new SceneObject("EmoticonList", "Untagged") { Field = "_panelEmoticonList" } } } } },
+                ChatPanel(),
                 new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
                 new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)),
             }.Where(o => o != null).ToArray();
@@ -209,13 +209,11 @@ namespace Host
         // and the two seats; both games use one piece sheet (<piece>_do|_den, up_do|up_den for a face-down piece).
         static void ChessTable(string name, Type gameManager, Type buttons)
         {
-            SceneObject Scroll(string scroll, string list) => new SceneObject(scroll, "Untagged") { Children = { new SceneObject(list, "Untagged") { Field = list } } };
             Scene(name,
                 new SceneObject("GameManager", "GameManager", gameManager)
                 { Arrays = { ["_players"] = 2 }, Children = { new SceneObject("Board", "Untagged"), new SceneObject("BoardCanMove", "Untagged") } },
                 new SceneObject("ButtonManager", "Untagged", buttons),
-                new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
-                { Children = { Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList") } },
+                ChatPanel(),
                 new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
                 new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)));
             Resources.RegisterNames("Sprites/CoTuong/cotuong", new[] { "tuong", "sy", "tinh", "xe", "phao", "ma", "tot", "up" }
@@ -237,7 +235,7 @@ namespace Host
                 {
                     o,
                     new SceneObject("ButtonManager", "Untagged", buttons),
-                    new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager)),
+                    ChatPanel(),
                     new SceneObject("CaptureDialog", "CaptureDialog", typeof(CaptureScreen)),
                     new SceneObject("SettingDialog", "SettingControl", typeof(SettingDialog)),
                 };
@@ -263,6 +261,14 @@ namespace Host
             SceneObject Dialog(string name, Type type, string panel) => new SceneObject(name, name, type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
             Scene(GameConfig.SCENE_CASINO_LOBBY, lobby, Dialog("InboxDialog", typeof(Casino.Game.CasinoHopThu), "PanelHolder"),
                 Dialog("NapTienDialog", typeof(Casino.Game.CasinoNapTien), "PanelHolder"), Dialog("SettingControl", typeof(SettingDialog), "panel"));
+        }
+
+        // The in-table chat (tag "ChatManager"): closed, its two lists each inside the scroll view that the tabs switch.
+        static SceneObject ChatPanel()
+        {
+            SceneObject Scroll(string scroll, string list) => new SceneObject(scroll, "Untagged") { Children = { new SceneObject(list, "Untagged") { Field = list } } };
+            return new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
+            { Children = { new SceneObject("_panelContent", "Untagged") { Active = false }, Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList") } };
         }
 
         // Every scene holds the shared dialog box.

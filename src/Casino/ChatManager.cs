@@ -64,6 +64,7 @@ namespace Casino
             ScrollRect sr = _listChatPanel.GetComponent<ScrollRect>();
             sr.ScrollToBottom();
 
+            LoadIconButtonList();
             QuickChat_OnClick();
         }
 

@@ -306,6 +306,11 @@ namespace Casino.Tests
             chat._panelQuickChatList.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
             Game.Until(() => Seat(0).GetComponentsInChildren<Text>().Any(t => t.text == "Nhanh lên"), "the quick chat");
 
+            Button emo = chat._panelEmoticonList.transform.GetChild(2).GetComponent<Button>();
+            Assert.Equal("3_000.png", emo.image.sprite.name);
+            emo.onClick.Invoke();
+            Game.Until(() => GM._animator.GetBool("Emo_03"), "your icon");
+
             ISFSObject icon = SFSObject.NewInstance();
             icon.PutBool("isIcon", true);
             other.Send(new PublicMessageRequest("Emo_05", icon));

@@ -349,7 +349,7 @@ namespace Casino.Tests
         public void TheTableButtonsOpenTheirPanels(string game, string button, string panel)
         {
             VaoBan(game);
-            GameObject.Find(panel).SetActive(false);
+            GameObject.Find(panel)?.SetActive(false);
             Game.Do("call ButtonManager." + button);
             Assert.NotNull(GameObject.Find(panel));
         }

@@ -91,6 +91,9 @@ namespace Casino.Tests
         public void BadgesShowTheUnreadCounts(string cmd, string json, string badge, string count)
         {
             Enter();
+            // The counts asked for after the game list come back first: a push must not be overwritten by them.
+            Game.Until(() => Games.txtEmailUnread.text != string.Empty, "the first counts");
+            Game.Do("wait 0.3");
             Image image = (Image)typeof(CasinoGamesController).GetField(badge).GetValue(Games);
             image.gameObject.SetActive(count == null);
             Push(cmd, json);
