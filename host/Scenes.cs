@@ -36,8 +36,6 @@ namespace Host
         // "Games": the game list (its panels hidden until opened), the dialogs it finds by tag and those its buttons open.
         static SceneObject[] Games()
         {
-            SceneObject Hidden(string name) => new SceneObject(name, "Untagged") { Active = false };
-            SceneObject Dialog(string name, string tag, Type type, string panel) => new SceneObject(name, tag, type) { Children = { Hidden(panel) } };
             return new[]
             {
                 new SceneObject("GamesController", "Untagged", typeof(Casino.Game.CasinoGamesController))
@@ -80,8 +78,8 @@ namespace Host
             Resources.RegisterNames("Sprites/Avatar", "1", "2", "3", "avatar_vien", "avatar_vien_ngoai", "4", "5", "6", "avatarTimer", "7", "8", "9");
             return new[]
             {
-                new SceneObject("ThongTinController", "Untagged", typeof(Casino.Game.CasinoThongTinController)) { Children = { new SceneObject("panelAvatar", "Untagged") { Active = false } } },
-                new SceneObject("SettingControl", "SettingControl", typeof(SettingDialog)) { Children = { new SceneObject("panel", "Untagged") { Active = false } } },
+                new SceneObject("ThongTinController", "Untagged", typeof(Casino.Game.CasinoThongTinController)) { Children = { Hidden("panelAvatar") } },
+                new SceneObject("SettingControl", "SettingControl", typeof(SettingDialog)) { Children = { Hidden("panel") } },
             };
         }
 
@@ -89,15 +87,13 @@ namespace Host
         static SceneObject[] AdminTaiXiu() => new[]
         {
             new SceneObject("TaiXiuController", "Untagged", typeof(Casino.Game.CasinoTaiXiuController))
-            { Children = { new SceneObject("panelMessageIngame", "Untagged") { Active = false }, new SceneObject("panelTraoHu", "Untagged") { Active = false } } },
+            { Children = { Hidden("panelMessageIngame"), Hidden("panelTraoHu") } },
         };
 
         // The mini-game canvas that MiniGameManager.Show() instantiates: the menu holds the three mini games
         // (named after its fields), each with its history panels; popups go under MiniMessageManager.
         static void MiniGames()
         {
-            SceneObject Panel(string name, Type type, string panel) =>
-                new SceneObject(name, "Untagged", type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
             Resources.Register("Prefaps/MiniGame/GameMiniCanvas", new SceneObject("GameMiniCanvas", "Untagged", typeof(Canvas))
             {
                 Children =
@@ -111,20 +107,20 @@ namespace Host
                                 Arrays = { ["_btnMucCuoc"] = 7 }, Values = { ["_betCash"] = new double[7] },
                                 Children =
                                 {
-                                    Panel("betHistoryPanel", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"),
-                                    Panel("rankPanel", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel"),
-                                    Panel("historyDetailManager", typeof(Casino.TaiXiuMini.HistoryDetailManager), "goContentPanel"),
+                                    Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"),
+                                    Dialog("rankPanel", "Untagged", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel"),
+                                    Dialog("historyDetailManager", "Untagged", typeof(Casino.TaiXiuMini.HistoryDetailManager), "goContentPanel"),
                                 }
                             },
                             new SceneObject("pokerMini", "PokerMini", typeof(Casino.PokerMini.PokerMiniManager), typeof(AudioSource))
                             {
                                 Values = { ["betCurrency"] = "gold" },
-                                Children = { Panel("betHistoryPanel", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Panel("noHuHistoryPanel", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
+                                Children = { Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Dialog("noHuHistoryPanel", "Untagged", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
                             },
                             new SceneObject("vqmmMini", "VQMM", typeof(Casino.VongQuayMM.VongQuayMayManManager), typeof(AudioSource))
                             {
                                 Arrays = { ["bubbles"] = 10, ["itemsManagers"] = 10, ["itemsManagers2"] = 10, ["sectors"] = 10, ["sectors2"] = 10 },
-                                Children = { Panel("betHistoryPanel", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Panel("noHuHistoryPanel", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
+                                Children = { Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Dialog("noHuHistoryPanel", "Untagged", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
                             },
                         }
                     },
@@ -144,8 +140,6 @@ namespace Host
         {
             SceneObject Seat(int i) => new SceneObject(i == 0 ? "OwnerPlayer" : "Player" + i, "Untagged", typeof(Casino.Chan.Player))
             { Field = "ListPlayers[" + i + "]", Arrays = { ["CardHolderBackground"] = 2 }, Values = { ["UserName"] = "" } };
-            // what the table shows only when the game calls for it
-            SceneObject Hidden(string name) => new SceneObject(name, "Untagged") { Active = false };
             SceneObject gm = new SceneObject("GameManager", "GameManager", typeof(Casino.Chan.GameManager), typeof(AudioSource))
             { Arrays = { ["ListPlayers"] = 4 }, Children = { Seat(0), Seat(1), Seat(2), Seat(3) } };
             gm.Children.AddRange(new[] { "_btnReady", "_btnBocBai", "_btnAnBai", "_btnDanhBai", "_btnDuoi", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU",
@@ -199,10 +193,9 @@ namespace Host
             xocDia.Arrays["_txtCuaCuoc"] = 6;
             Scene(GameConfig.SCENE_XOCDIA_GAME, Panels(typeof(Casino.XocDia.ButtonManager), xocDia));
             // Tài Xỉu: the rank panel and the round detail stay closed until opened.
-            SceneObject Closed(string name, string tag, Type type, string panel) => new SceneObject(name, tag, type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
             Scene(GameConfig.SCENE_TAIXIU_GAME, Panels(typeof(Casino.TaiXiu.ButtonManager), new SceneObject("GameManager", "GameManager", typeof(Casino.TaiXiu.GameManager))
-                { Arrays = { ["_btnMucCuoc"] = 4 }, Children = { Closed("_rankPanel", "Untagged", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel") } })
-                .Append(Closed("HistoryDetailManager", "HistoryDetailManager", typeof(Casino.TaiXiu.HistoryDetailManager), "goContentPanel")).ToArray());
+                { Arrays = { ["_btnMucCuoc"] = 4 }, Children = { Dialog("_rankPanel", "Untagged", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel") } })
+                .Append(Dialog("HistoryDetailManager", "HistoryDetailManager", typeof(Casino.TaiXiu.HistoryDetailManager), "goContentPanel")).ToArray());
         }
 
         // A chess table: the GameManager holds the board (pieces under Board, the cells drawn over them under BoardCanMove)
@@ -257,10 +250,9 @@ namespace Host
                 { Children = { new SceneObject("icon", "Untagged", typeof(UnityEngine.UI.Image)), new SceneObject("text", "Untagged", typeof(UnityEngine.UI.Text)) } });
             else
                 lobby.Children.AddRange(new[] { "passwordHintPanel", "createTablePanel", "searchRoomPanel", "leaderboardDialog", "PanelHolderUserInfo", "imgEmailUnread" }
-                    .Select(n => new SceneObject(n, "Untagged") { Active = false }));
-            SceneObject Dialog(string name, Type type, string panel) => new SceneObject(name, name, type) { Children = { new SceneObject(panel, "Untagged") { Active = false } } };
-            Scene(GameConfig.SCENE_CASINO_LOBBY, lobby, Dialog("InboxDialog", typeof(Casino.Game.CasinoHopThu), "PanelHolder"),
-                Dialog("NapTienDialog", typeof(Casino.Game.CasinoNapTien), "PanelHolder"), Dialog("SettingControl", typeof(SettingDialog), "panel"));
+                    .Select(Hidden));
+            Scene(GameConfig.SCENE_CASINO_LOBBY, lobby, Dialog("InboxDialog", "InboxDialog", typeof(Casino.Game.CasinoHopThu), "PanelHolder"),
+                Dialog("NapTienDialog", "NapTienDialog", typeof(Casino.Game.CasinoNapTien), "PanelHolder"), Dialog("SettingControl", "SettingControl", typeof(SettingDialog), "panel"));
         }
 
         // The in-table chat (tag "ChatManager"): closed, its two lists each inside the scroll view that the tabs switch.
@@ -268,8 +260,14 @@ namespace Host
         {
             SceneObject Scroll(string scroll, string list) => new SceneObject(scroll, "Untagged") { Children = { new SceneObject(list, "Untagged") { Field = list } } };
             return new SceneObject("ChatManager", "ChatManager", typeof(Casino.ChatManager))
-            { Children = { new SceneObject("_panelContent", "Untagged") { Active = false }, Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList") } };
+            { Children = { Hidden("_panelContent"), Scroll("QuickChatScroll", "_panelQuickChatList"), Scroll("EmoticonScroll", "_panelEmoticonList") } };
         }
+
+        // What a scene shows only when the game calls for it.
+        static SceneObject Hidden(string name) => new SceneObject(name, "Untagged") { Active = false };
+
+        // A dialog (found by its tag) whose panel stays closed until it is opened.
+        static SceneObject Dialog(string name, string tag, Type type, string panel) => new SceneObject(name, tag, type) { Children = { Hidden(panel) } };
 
         // Every scene holds the shared dialog box.
         static void Scene(string name, params SceneObject[] roots)
