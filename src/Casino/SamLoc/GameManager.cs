@@ -187,20 +187,7 @@ namespace Casino.SamLoc
         // Ghế theo thứ tự vào phòng (PlayerId), mình ở ghế 0; giữ trạng thái sẵn sàng
         private void XepCho()
         {
-            List<string> ready = _players.Where(x => x.IsReady).Select(x => x.UserName).ToList();
-            List<User> users = sfs.LastJoinedRoom.UserList.Where(u => u.PlayerId > 0).OrderBy(u => u.PlayerId).ToList();
-            int me = Math.Max(0, users.FindIndex(u => u.Name == sfs.MySelf.Name));
-            for (int i = 0; i < _players.Length; i++)
-            {
-                if (i >= users.Count)
-                {
-                    _players[i].Leave();
-                    continue;
-                }
-                User u = users[(me + i) % users.Count];
-                _players[i].SetPlayerInfo(u);
-                _players[i].IsReady = ready.Contains(u.Name);
-            }
+            BasePlayer.XepCho(_players, sfs.LastJoinedRoom, sfs.MySelf, out _);
         }
 
         private void GameStart(List<int> cards)

@@ -225,21 +225,10 @@ namespace Casino.TaLa
         // Chờ ván: ghế theo thứ tự vào phòng (PlayerId), mình ở ghế 0; giữ trạng thái sẵn sàng
         private void XepCho()
         {
-            List<string> ready = _players.Where(x => x.IsReady).Select(x => x.UserName).ToList();
-            List<User> users = sfs.LastJoinedRoom.UserList.Where(u => u.PlayerId > 0).OrderBy(u => u.PlayerId).ToList();
-            int me = Math.Max(0, users.FindIndex(u => u.Name == sfs.MySelf.Name));
+            User[] seats = BasePlayer.XepCho(_players, sfs.LastJoinedRoom, sfs.MySelf, out User chuPhong);
             for (int i = 0; i < _players.Length; i++)
-            {
-                if (i >= users.Count)
-                {
-                    _players[i].Leave();
-                    continue;
-                }
-                User u = users[(me + i) % users.Count];
-                _players[i].SetPlayerInfo(u);
-                _players[i].SetPlayerExtraInfo(i, (me + i) % users.Count == 0);
-                _players[i].IsReady = ready.Contains(u.Name);
-            }
+                if (seats[i] != null)
+                    _players[i].SetPlayerExtraInfo(i, seats[i] == chuPhong);
         }
 
         // Vào ván: ghế theo thứ tự đánh của server (listPlayer), người trước mình ở ghế cuối

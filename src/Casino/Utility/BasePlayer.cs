@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Sfs2X.Entities;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,6 +29,31 @@ namespace Casino.Utility
             UserCash = user.ContainsVariable("UserCash") ? user.GetVariable("UserCash").GetDoubleValue() : 0;
             txtCash.text = Commons.GetFriendlyNumber(UserCash);
             HidePlayer(true);
+        }
+
+        /// <summary>
+        /// Xếp người trong phòng vào các ghế theo thứ tự vào phòng (PlayerId), mình ở ghế 0; ghế thừa để trống, giữ trạng thái sẵn sàng.
+        /// Trả về người ở mỗi ghế (null: ghế trống); chuPhong là người vào phòng đầu tiên.
+        /// </summary>
+        public static User[] XepCho(BasePlayer[] players, Room room, User me, out User chuPhong)
+        {
+            List<string> ready = players.Where(x => x.IsReady).Select(x => x.UserName).ToList();
+            List<User> users = room.UserList.Where(u => u.PlayerId > 0).OrderBy(u => u.PlayerId).ToList();
+            int index = Math.Max(0, users.FindIndex(u => u.Name == me.Name));
+            User[] seats = new User[players.Length];
+            for (int i = 0; i < players.Length; i++)
+            {
+                if (i >= users.Count)
+                {
+                    players[i].Leave();
+                    continue;
+                }
+                seats[i] = users[(index + i) % users.Count];
+                players[i].SetPlayerInfo(seats[i]);
+                players[i].IsReady = ready.Contains(seats[i].Name);
+            }
+            chuPhong = users.FirstOrDefault();
+            return seats;
         }
 
         public void HidePlayer(bool isShow)
