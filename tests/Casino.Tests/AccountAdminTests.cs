@@ -12,6 +12,7 @@ using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -20,11 +21,6 @@ namespace Casino.Tests
     {
         static CasinoThongTinController ThongTin => Object.FindObjectOfType<CasinoThongTinController>();
         static CasinoTaiXiuController Admin => Object.FindObjectOfType<CasinoTaiXiuController>();
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
-        }
 
         // Logs in (a new account unless given), opens the account screen from the game list and waits for the user's info.
         static string Open(string user = null, string password = "123456")

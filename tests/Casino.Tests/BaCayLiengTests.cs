@@ -15,6 +15,7 @@ using UnityEngine.UI;
 using Xunit;
 using BaCay = Casino.BaCay;
 using Lieng = Casino.Lieng;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -95,11 +96,6 @@ namespace Casino.Tests
         static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectOfType<T>();
-        }
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
         }
 
         // Enters the table and deals tester1 the ace of spades, the jack of clubs and the king of diamonds.

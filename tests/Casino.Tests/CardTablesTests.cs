@@ -15,6 +15,7 @@ using Xunit;
 using MB = Casino.MauBinh;
 using SL = Casino.SamLoc;
 using TL = Casino.TaLa;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -63,11 +64,6 @@ namespace Casino.Tests
             StringWriter w = new StringWriter();
             Shell.Server.Log = TextWriter.Synchronized(w);
             return w;
-        }
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
         }
 
         // A tap (or a drag to `to`) with the mouse, a frame for each step.

@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -31,7 +32,6 @@ namespace Casino.Tests
         static GameManager GM => GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
         static Player Seat(int i) => GM.ListPlayers[i];
         static Card Card(int id) => GM.ListCards[id].GetComponent<Card>();
-        static string Modal() => ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
         static string[] Toasts() => Engine.Roots.Where(g => g.name == "Message(Clone)").Select(g => g.GetComponentInChildren<Text>().text).ToArray();
 
         static ISFSObject Table()

@@ -14,6 +14,7 @@ using UnityEngine.UI;
 using Xunit;
 using CT = Casino.CoTuong;
 using CU = Casino.CoUp;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -74,11 +75,6 @@ namespace Casino.Tests
             VaoBan(game);
             Server("GAME_START", "{\"nguoiDo\":\"" + nguoiDo + "\",\"nguoiDen\":\"" + nguoiDen + "\",\"timePlayer\":900,\"timeTurn\":60}");
             Game.Until(() => game == "CoTuong" ? CT.BanCo.curPhe == CT.ePhe.DO : CU.BanCo.curPhe == CU.ePhe.DO, "the game");
-        }
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
         }
 
         // Các ô đang đánh dấu có thể đi

@@ -15,6 +15,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -24,11 +25,6 @@ namespace Casino.Tests
     {
         static CasinoGamesController Games => Object.FindObjectOfType<CasinoGamesController>();
         static T Dialog<T>() where T : Object => Object.FindObjectOfType<T>();
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
-        }
 
         // Logs in (a new account when asked) and waits for the game list; returns the user name.
         static string Enter(bool newUser = false)
@@ -81,14 +77,6 @@ namespace Casino.Tests
         }
 
         // Another user's own connection.
-        static SmartFox Client(string user)
-        {
-            SmartFox sfs = new SmartFox();
-            sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(user, "", "InitZone")));
-            sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = "InitZone" });
-            Game.Until(() => { sfs.ProcessEvents(); return sfs.MySelf != null; }, user + " logged in");
-            return sfs;
-        }
 
         // Profile
 

@@ -1,5 +1,10 @@
 using System;
+using Casino.Utility;
 using Host;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Requests;
+using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -60,6 +65,22 @@ namespace Casino.Tests
         public static string Screen(string name = "")
         {
             return Shell.Execute("show " + name);
+        }
+
+        // The message of the shared dialog box, while it is open.
+        public static string Modal()
+        {
+            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
+        }
+
+        // Another user's own connection, logged into a zone (the other side of a table, an invitation or a friend request).
+        public static SmartFox Client(string user, string zone = "InitZone")
+        {
+            SmartFox sfs = new SmartFox();
+            sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(user, "", zone)));
+            sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = zone });
+            Until(() => { sfs.ProcessEvents(); return sfs.MySelf != null; }, user + " logged in");
+            return sfs;
         }
 
         // A new user name for each registration, since accounts live as long as the server.

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -19,11 +20,6 @@ namespace Casino.Tests
     public class GamesTests
     {
         static CasinoGamesController Games => Object.FindObjectOfType<CasinoGamesController>();
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
-        }
 
         // Logs in (the seeded account unless given) and waits for the game list.
         static void Enter(string user = "tester1")
@@ -35,16 +31,6 @@ namespace Casino.Tests
         static void Push(string cmd, string json, string user = "tester1")
         {
             Assert.StartsWith("pushed", Shell.Server.Push(user, cmd, json));
-        }
-
-        // Another user's own connection (the other side of an invitation or a friend request).
-        static SmartFox Client(string user, string zone = "InitZone")
-        {
-            SmartFox sfs = new SmartFox();
-            sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(user, "", zone)));
-            sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = zone });
-            Game.Until(() => { sfs.ProcessEvents(); return sfs.MySelf != null; }, user + " logged in");
-            return sfs;
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using Sfs2X.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -19,11 +20,6 @@ namespace Casino.Tests
     {
         static CasinoLobbyController Lobby => Object.FindObjectOfType<CasinoLobbyController>();
         static RoomLobbyController Levels => Object.FindObjectOfType<RoomLobbyController>();
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
-        }
 
         // Logs in (a new account when user is null), chooses the game in "Games" and waits for "RoomLobby"
         // (the bet levels when the host runs with `--lobby levels`).
@@ -74,14 +70,6 @@ namespace Casino.Tests
         }
 
         // Another user's own connection to the game zone.
-        static SmartFox Client(string user)
-        {
-            SmartFox sfs = new SmartFox();
-            sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(user, "", "Casino_TLMN")));
-            sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = "Casino_TLMN" });
-            Game.Until(() => { sfs.ProcessEvents(); return sfs.MySelf != null; }, user + " logged in");
-            return sfs;
-        }
 
         [Fact]
         public void TheTableListShowsTheCurrencysGroupsAndTheirRoomsSortedByStake()
@@ -103,7 +91,7 @@ namespace Casino.Tests
         public void RoomsAppearCountTheirPlayersAndLeaveLive()
         {
             Enter();
-            SmartFox other = Client("admin1");
+            SmartFox other = Client("admin1", "Casino_TLMN");
             ISFSObject table = new SFSObject();
             table.PutUtfString("roomname", "Bàn khách");
             table.PutUtfString("groupid", "1");

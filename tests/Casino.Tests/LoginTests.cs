@@ -1,16 +1,13 @@
 using Casino.Utility;
 using UnityEngine;
 using Xunit;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
     [Collection("game")]
     public class LoginTests
     {
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
-        }
 
         [Fact]
         public void RegisterCreatesTheAccountAndOpensGames()

@@ -13,6 +13,7 @@ using UnityEngine;
 using Xunit;
 using XocDia = Casino.XocDia;
 using TaiXiu = Casino.TaiXiu;
+using static Casino.Tests.Game;
 
 namespace Casino.Tests
 {
@@ -64,11 +65,6 @@ namespace Casino.Tests
         static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectOfType<T>();
-        }
-
-        static string Modal()
-        {
-            return ModalPanel.Instance().modalPanelObject.activeSelf ? ModalPanel.Instance().txtMessage.text : null;
         }
 
         // A round opens with the four chip levels.
