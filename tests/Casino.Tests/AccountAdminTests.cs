@@ -278,14 +278,10 @@ namespace Casino.Tests
         {
             Open("tester1");
             UnityEngine.SceneManagement.SceneManager.Register(GameConfig.SCENE_TLMN_GAME);
-            SmartFox inviter = new SmartFox();
             ISFSObject join = SFSObject.NewInstance();
             join.PutBool("isplayrandom", true);
             join.PutUtfString("randomGroupName", "1");
-            inviter.AddEventListener(SFSEvent.CONNECTION, e => inviter.Send(new LoginRequest("admin1", "", "Casino_TLMN")));
-            inviter.AddEventListener(SFSEvent.LOGIN, e => inviter.Send(new ExtensionRequest("USER_JOIN_ROOM", join)));
-            inviter.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = "Casino_TLMN" });
-            Game.Until(() => { inviter.ProcessEvents(); return inviter.LastJoinedRoom != null; }, "the inviter's table");
+            SmartFox inviter = Seated("admin1", "Casino_TLMN", join);
             Push("tester1", "FRIEND_REQUEST_INVITE_GAME", "{\"msg\": \"Quản Trị mời bạn chơi Tiến Lên Miền Nam\", \"zone_name\": \"Casino_TLMN\", \"gameName\": \"Tiến Lên Miền Nam\", \"roomID\": "
                 + inviter.LastJoinedRoom.Id + ", \"password\": \"\"}");
             Game.Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");

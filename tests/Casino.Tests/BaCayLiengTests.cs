@@ -64,12 +64,7 @@ namespace Casino.Tests
         // admin1 ("Quản Trị") sits at the same table; returns its player number.
         int SitOther(string zone)
         {
-            other = new SmartFox();
-            other.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = zone });
-            Assert.True(SpinWait.SpinUntil(() => other.IsConnected, 5000), "connect");
-            other.Send(new LoginRequest("admin1", "", zone));
-            other.Send(new ExtensionRequest("USER_JOIN_ROOM", Join()));
-            Assert.True(SpinWait.SpinUntil(() => { other.ProcessEvents(); return other.LastJoinedRoom != null; }, 5000), "join");
+            other = Seated("admin1", zone, Join());
             Game.Until(() => Find<BaCay.GameManager>()._players.Any(p => p.UserName == "admin1"), "admin1 seated");
             return other.MySelf.PlayerId;
         }

@@ -58,15 +58,7 @@ namespace Casino.Tests
 
         static SmartFox Join(string user)
         {
-            SmartFox sfs = new SmartFox();
-            sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = "Casino_Chan" });
-            Game.Until(() => sfs.IsConnected, "the second client");
-            ISFSObject login = SFSObject.NewInstance();
-            login.PutUtfString("type", "login");
-            login.PutUtfString("pass", Util.CalculateMD5Hash("123456"));
-            sfs.Send(new LoginRequest(user, "123456", "Casino_Chan", login));
-            sfs.Send(new ExtensionRequest("USER_JOIN_ROOM", Table()));
-            return sfs;
+            return Seated(user, "Casino_Chan", Table());
         }
 
         static void Push(string cmd, string json)

@@ -54,15 +54,7 @@ namespace Casino.Tests
         // Đối thủ: một client khác ngồi vào cùng bàn
         static SmartFox DoiThu(string game)
         {
-            SmartFox o = new SmartFox();
-            ISFSObject login = new SFSObject();
-            login.PutUtfString("type", "login");
-            login.PutUtfString("pass", Util.CalculateMD5Hash("123456"));
-            o.AddEventListener(SFSEvent.CONNECTION, e => o.Send(new LoginRequest("admin1", "123456", "Casino_" + game, login)));
-            o.AddEventListener(SFSEvent.LOGIN, e => o.Send(new ExtensionRequest("USER_JOIN_ROOM", VaoNgauNhien())));
-            o.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT });
-            Game.Until(() => { o.ProcessEvents(); return o.LastJoinedRoom != null; }, "the opponent");
-            return o;
+            return Seated("admin1", "Casino_" + game, VaoNgauNhien());
         }
 
         static void Server(string cmd, string json)

@@ -3,6 +3,7 @@ using Casino.Utility;
 using Host;
 using Sfs2X;
 using Sfs2X.Core;
+using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Util;
 using UnityEngine;
@@ -80,6 +81,15 @@ namespace Casino.Tests
             sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(user, "", zone)));
             sfs.Connect(new ConfigData { Host = Config.SFS_DEFAULT_HOST, Port = Config.SFS_DEFAULT_TCP_PORT, Zone = zone });
             Until(() => { sfs.ProcessEvents(); return sfs.MySelf != null; }, user + " logged in");
+            return sfs;
+        }
+
+        // Another user's connection at a table of the zone: logged in, then joined through USER_JOIN_ROOM with these params.
+        public static SmartFox Seated(string user, string zone, ISFSObject join)
+        {
+            SmartFox sfs = Client(user, zone);
+            sfs.Send(new ExtensionRequest("USER_JOIN_ROOM", join));
+            Until(() => { sfs.ProcessEvents(); return sfs.LastJoinedRoom != null; }, user + " at a table");
             return sfs;
         }
 
