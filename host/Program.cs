@@ -14,8 +14,17 @@ namespace Host
     {
         public static void Main(string[] args)
         {
-            Shell.Server = new GameServer.Server();
-            Shell.Server.Start();
+            Shell.Server = new GameServer.Server(Casino.Utility.Config.SFS_DEFAULT_TCP_PORT);
+            try
+            {
+                Shell.Server.Start();
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                // the port is taken: another start runs the server; this one is a second player, its client
+                Shell.Server = null;
+                Console.WriteLine("the server runs in another start: playing as its client");
+            }
             Scenes.Register(args);
             SceneManager.LoadScene("Login");
 
@@ -47,7 +56,7 @@ namespace Host
                     Console.WriteLine("error: " + (e.InnerException ?? e).Message);
                 }
             }
-            Shell.Server.Stop();
+            Shell.Server?.Stop();
         }
     }
 }

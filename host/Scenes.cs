@@ -21,6 +21,11 @@ namespace Host
             Scene("Games", Games());
             Scene(GameConfig.SCENE_TAIXIU_ADMIN, AdminTaiXiu());
             Scene(GameConfig.SCENE_CASINO_THONGTIN, ThongTin());
+            // "NapTien": the top-up dialog, shown; "ThongBao": the notices, opened on their news tab once loaded.
+            Scene(GameConfig.SCENE_CASINO_NAPTIEN, new SceneObject("NapTienDialog", "NapTienDialog", typeof(Casino.Game.CasinoNapTien)));
+            Scene(GameConfig.SCENE_CASINO_THONGBAO, new SceneObject("InboxDialog", "InboxDialog", typeof(Casino.Game.CasinoHopThu)));
+            SceneManager.sceneLoaded -= OpenThongBao;
+            SceneManager.sceneLoaded += OpenThongBao;
             Lobby(args);
             MiniGames();
             ChanGame();
@@ -71,6 +76,12 @@ namespace Host
             };
         }
 
+        static void OpenThongBao(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.name == GameConfig.SCENE_CASINO_THONGBAO)
+                UnityEngine.Object.FindObjectOfType<Casino.Game.CasinoHopThu>().Show(0);
+        }
+
         // "ThongTin": the account screen (its avatar picker closed until opened) and the setting dialog of its menu;
         // the avatar sheet holds the frames the picker skips between the avatars.
         static SceneObject[] ThongTin()
@@ -92,6 +103,7 @@ namespace Host
 
         // The mini-game canvas that MiniGameManager.Show() instantiates: the menu holds the three mini games
         // (named after its fields), each with its history panels; popups go under MiniMessageManager.
+        // The menu and the windows start closed (each Show() zooms its window in), their rules, chat and number pad hidden.
         static void MiniGames()
         {
             Resources.Register("Prefaps/MiniGame/GameMiniCanvas", new SceneObject("GameMiniCanvas", "Untagged", typeof(Canvas))
@@ -102,11 +114,13 @@ namespace Host
                     {
                         Children =
                         {
+                            new SceneObject("MenuDetail", "Untagged") { Scale = Vector3.zero },
                             new SceneObject("taiXiuMini", "Untagged", typeof(Casino.TaiXiuMini.TaiXiuMiniManager), typeof(AudioSource))
                             {
-                                Arrays = { ["_btnMucCuoc"] = 7 }, Values = { ["_betCash"] = new double[7] },
+                                Arrays = { ["_btnMucCuoc"] = 7 }, Values = { ["_betCash"] = new double[7] }, Scale = Vector3.zero,
                                 Children =
                                 {
+                                    Hidden("panelLuatChoi"), Hidden("panelChat"), Hidden("panelNumber"),
                                     Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"),
                                     Dialog("rankPanel", "Untagged", typeof(Casino.TaiXiu.TaiXiuRank), "goRankPanel"),
                                     Dialog("historyDetailManager", "Untagged", typeof(Casino.TaiXiuMini.HistoryDetailManager), "goContentPanel"),
@@ -114,13 +128,13 @@ namespace Host
                             },
                             new SceneObject("pokerMini", "PokerMini", typeof(Casino.PokerMini.PokerMiniManager), typeof(AudioSource))
                             {
-                                Values = { ["betCurrency"] = "gold" },
-                                Children = { Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Dialog("noHuHistoryPanel", "Untagged", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
+                                Values = { ["betCurrency"] = "gold" }, Scale = Vector3.zero,
+                                Children = { Hidden("panelLuatChoi"), Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Dialog("noHuHistoryPanel", "Untagged", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
                             },
                             new SceneObject("vqmmMini", "VQMM", typeof(Casino.VongQuayMM.VongQuayMayManManager), typeof(AudioSource))
                             {
-                                Arrays = { ["bubbles"] = 10, ["itemsManagers"] = 10, ["itemsManagers2"] = 10, ["sectors"] = 10, ["sectors2"] = 10 },
-                                Children = { Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Dialog("noHuHistoryPanel", "Untagged", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
+                                Arrays = { ["bubbles"] = 10, ["itemsManagers"] = 10, ["itemsManagers2"] = 10, ["sectors"] = 10, ["sectors2"] = 10 }, Scale = Vector3.zero,
+                                Children = { Hidden("panelLuatChoi"), Dialog("betHistoryPanel", "Untagged", typeof(Casino.MiniGameBetHistory), "goHistoryPanel"), Dialog("noHuHistoryPanel", "Untagged", typeof(Casino.MiniGameNoHuHistory), "goHistoryPanel") }
                             },
                         }
                     },

@@ -27,13 +27,22 @@ namespace Host
                 case "set": return Set(rest);
                 case "show": return Show(rest);
                 case "wait": Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture)); return string.Empty;
-                case "push": return Server.Command(line.Trim());
-                case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(rest); return string.Empty; // a scene a scene button opens
+                case "push": return Server == null ? "push: the server runs in the first start" : Server.Command(line.Trim());
+                case "load": return Load(rest);
                 case "click": return Click(rest);
                 case "mouse": return Mouse(rest);
                 case "": return string.Empty;
                 default: return "unknown command: " + parts[0];
             }
+        }
+
+        // load <scene>: a scene a scene button opens; like the code's scene buttons, it first drops the listeners of the scene it leaves
+        static string Load(string scene)
+        {
+            if (Scripts.Network.ConnectionManager.IsInitialized)
+                Scripts.Network.ConnectionManager.Connection.RemoveAllEventListeners();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+            return string.Empty;
         }
 
         // call <Component>.<Method> [args]
@@ -91,16 +100,21 @@ namespace Host
             return string.Empty;
         }
 
-        // click <object>: a tap on that object's place: the top-most (last drawn) active Button lying there is pressed
-        static string Click(string name)
+        // click <object> [n]: presses the object's own Button (the n-th active object of that name, from 1, in the order show prints them);
+        // an object without one is tapped on its place: the top-most (last drawn) active Button lying there is pressed
+        static string Click(string rest)
         {
+            int n = 1, space = rest.LastIndexOf(' ');
+            string name = space > 0 && int.TryParse(rest.Substring(space + 1), out n) ? rest.Substring(0, space) : rest;
             Transform[] all = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Transform>(false)).ToArray();
-            Transform at = all.FirstOrDefault(t => t.name == name);
+            Transform at = all.Where(t => t.name == name).Skip(Math.Max(n, 1) - 1).FirstOrDefault();
             if (at == null)
-                return "no active " + name;
-            Button top = all.SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable && Vector3.Distance(b.transform.position, at.position) < 1);
+                return "no active " + rest;
+            Button own = at.GetComponent<Button>();
+            Button top = own != null && own.enabled && own.interactable ? own
+                : all.SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable && Vector3.Distance(b.transform.position, at.position) < 1);
             if (top == null)
-                return "no button at " + name;
+                return "no button at " + rest;
             top.onClick.Invoke();
             return string.Empty;
         }
@@ -156,11 +170,24 @@ namespace Host
                 case InputField input: return "[" + input.text + "]";
                 case Toggle toggle: return toggle.isOn ? "(on)" : "(off)";
                 case Slider slider: return "<" + slider.value.ToString(CultureInfo.InvariantCulture) + ">";
-                case Image image: return image.sprite != null ? "{" + image.sprite.name + "}" : null;
+                case Image image: return !image.enabled ? "Image(off)" : image.sprite != null ? "{" + image.sprite.name + "}" : null;
+                case Button button: return button.interactable ? "Button" : "Button(off)";
                 case SpriteRenderer r: return r.transform.parent != null && r.transform.parent.GetComponents<SpriteRenderer>().Length > 0 ? null
                     : string.Format(CultureInfo.InvariantCulture, "@{0:0.##},{1:0.##}", r.transform.position.x, r.transform.position.y);
-                default: return c is Transform ? null : c.GetType().Name;
+                case Transform t: return Place(t);
+                default: return c.GetType().Name;
             }
+        }
+
+        // where an object lies when it is not where it was put: scale, local position, rotation (a window closed at scale 0, a dragged one, a wheel)
+        static string Place(Transform t)
+        {
+            string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "{0:0.##},{1:0.##},{2:0.##}", v.x, v.y, v.z);
+            List<string> s = new List<string>();
+            if (t.localScale.x != 1 || t.localScale.y != 1) s.Add("scale " + V(t.localScale));
+            if (t.localPosition != Vector3.zero) s.Add("at " + V(t.localPosition));
+            if (t.localEulerAngles != Vector3.zero) s.Add("rot " + V(t.localEulerAngles));
+            return s.Count > 0 ? "(" + string.Join(" ", s) + ")" : null;
         }
     }
 }

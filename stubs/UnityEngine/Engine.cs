@@ -23,6 +23,7 @@ namespace UnityEngine
         public Dictionary<string, object> Values = new Dictionary<string, object>();
         public List<SceneObject> Children = new List<SceneObject>();
         public string Field; // the field (or array element, "ListPlayers[0]") of an enclosing object's script that this object fills, when its name differs
+        public Vector3 Scale = Vector3.one; // its local scale (a window that zooms in when opened starts at zero)
         public SceneObject(string name, string tag, params Type[] components) { Name = name; Tag = tag ?? "Untagged"; Components = components ?? Type.EmptyTypes; }
     }
 
@@ -289,6 +290,7 @@ namespace UnityEngine
         {
             var g = new GameObject(so.Name, asset, true) { tg = so.Tag ?? "Untagged", self = so.Active, field = so.Field };
             if (parent != null) { g.transform.p = parent; parent.kids.Add(g.transform); }
+            g.transform.localScale = so.Scale;
             var added = (so.Components ?? Type.EmptyTypes).Select(t => Add(g, t, false)).ToList();
             foreach (var k in so.Children) Build(k, g.transform, asset);
             foreach (var c in added) Fill(c, so.Arrays);
@@ -318,6 +320,7 @@ namespace UnityEngine
                 try { built = SceneManagement.SceneManager.table[name].Select(so => Build(so, null, false)).ToList(); }
                 finally { hold--; }
                 foreach (var g in built) AwakenTree(g);
+                SceneManagement.SceneManager.Loaded(name);
             }
             finally { loading = false; }
             if (!inFrame && pending != null) { var s = pending; pending = null; Load(s); }
@@ -439,11 +442,15 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene { public string name { get; internal set; } }
 
+    public enum LoadSceneMode { Single, Additive }
+
     public static class SceneManager
     {
         internal static readonly Dictionary<string, SceneObject[]> table = new Dictionary<string, SceneObject[]>();
         public static void Register(string sceneName, params SceneObject[] roots) => table[sceneName] = roots;
         public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
         public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded; // after the scene's Awake, before its Start
+        internal static void Loaded(string name) => sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
     }
 }

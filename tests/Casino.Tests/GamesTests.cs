@@ -56,6 +56,16 @@ namespace Casino.Tests
             Assert.Equal("Tiến Lên Miền Nam", GameUserData.GetEnterGame());
         }
 
+        [Fact]
+        public void TheGiftIconOpensTheNoticesOnTheirNewsTab()
+        {
+            Enter();
+            Game.Do("call CasinoGamesController.btnCoQua_Click");
+            Game.Until(() => Object.FindObjectOfType<CasinoHopThu>()?.RecThongBaoContent.childCount > 0, "the news");
+            Assert.Equal("ThongBao", Engine.ActiveScene);
+            Assert.Contains("\"Chào mừng\"", Game.Screen("RecThongBaoContent"));
+        }
+
         [Theory]
         [InlineData("GET_USER_CASH")]
         [InlineData("PLAYER_CHANGE_CASH")]

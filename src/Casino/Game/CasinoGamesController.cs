@@ -785,6 +785,7 @@ namespace Casino.Game
         public void btnCoQua_Click()
         {
             btnQuaTang.GetComponent<Animator>().SetBool("CoQua", false);
+            sfs.RemoveAllEventListeners();
             AutoFade.LoadLevel(GameConfig.SCENE_CASINO_THONGBAO);
         }
 
