@@ -276,9 +276,10 @@ namespace GameServer
                 case "CHANGE_USER_AVATAR":
                     SetAccount(a, "userAvatar", p.GetData("userAvatar"), "UserAvatar", "userAvatar");
                     break;
-                case "UPDATE_USER_INFO": // profile: the new name, phone, email
+                case "UPDATE_USER_INFO": // profile: the new name, phone, email, sex
                     foreach (var k in new[] { "displayName", "mobile", "email" })
                         if (!string.IsNullOrEmpty(p.GetUtfString(k))) SetAccount(a, k, p.GetData(k), k == "displayName" ? new[] { "DisplayName", "displayName" } : new string[0]);
+                    if (p.ContainsKey("sex")) SetAccount(a, "sex", p.GetData("sex"), "Sex");
                     break;
                 case "CHANGE_PASS":
                     if (!Is(a.PassMd5, p.GetUtfString("oldPass"))) return "Mật khẩu cũ không đúng";

@@ -152,6 +152,9 @@ namespace Casino.Tests
             Assert.False(ThongTin.txtMobile.interactable || ThongTin.txtEmail.interactable || ThongTin.toggleFemale.interactable);
             Game.Do("wait 0.5");
             Assert.Equal(0f, ThongTin.UpdateInfoHolder.transform.localScale.x);
+            Game.Do("load Games", "load ThongTin");
+            Game.Until(() => ThongTin.UserName.text.Length > 0, "the user's info again");
+            Assert.Equal("Nữ", ThongTin.Sex.text);
         }
 
         [Fact]

@@ -264,6 +264,15 @@ namespace Casino.Tests
             Assert.Equal(chieu, game == "CoTuong" ? CT.BanCo.ChieuTuong(CT.BanCo.PheDo.qTuong) : CU.BanCo.ChieuTuong(CU.BanCo.PheDo.qTuong));
         }
 
+        [Theory]
+        [InlineData("CoTuong")]
+        [InlineData("CoUp")]
+        public void TheClockShowsTwoDigitSeconds(string game)
+        {
+            BatDau(game);
+            Assert.Matches(@"^\d+:\d\d$", GameObject.Find("_players[0]/txtTimePlay").GetComponent<Text>().text);
+        }
+
         [Fact]
         public void ReadyIsOfferedWhenTheOpponentSitsAndTheServerMarksIt()
         {

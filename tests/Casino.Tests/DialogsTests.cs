@@ -370,8 +370,19 @@ namespace Casino.Tests
             Game.Do("call CasinoGamesController.btnDoiThuong_Click");
             Game.Until(() => Rows<NapTienEntity>(Dialog<CasinoDoiThuong>().RecCardContent).Length == 3, "the cards");
             Game.Do("call CasinoDoiThuong.SendDoiThuong");
+            string id = GameUserData.GetUserID();
+            Assert.Equal("Tài khoản " + id + " chưa xác thực số điện thoại. Soạn tin KH " + id + " gửi 8085 để xác thực.", Modal());
             Assert.Equal("Xác thực", ModalPanel.Instance().txtOk.text);
-            Assert.Contains("OpenURL: sms:", Errors(() => ModalPanel.Instance().btnOk.onClick.Invoke()));
+            Assert.Contains("OpenURL: sms:8085?body=KH " + id, Errors(() => ModalPanel.Instance().btnOk.onClick.Invoke()));
+        }
+
+        [Fact]
+        public void ANewMembersActivationDialogShowsTheServersGuide()
+        {
+            Enter(true);
+            Game.Do("call CasinoGamesController.ShowActiveAccount");
+            Assert.Equal("Soạn tin KH " + GameUserData.GetUserID() + " gửi 8085 để kích hoạt tài khoản.", Games.txtActiveAccountGuide.text);
+            Assert.Contains("OpenURL: sms:8085?body=KH " + GameUserData.GetUserID(), Errors(() => Game.Do("call CasinoGamesController.SubmitActiveAccount")));
         }
 
         [Fact]
@@ -384,7 +395,7 @@ namespace Casino.Tests
             CasinoDoiThuong doiThuong = Dialog<CasinoDoiThuong>();
             Game.Until(() => !Games.imgDoiThuongUnread.gameObject.activeSelf, "the badge cleared");
             DoiThuongGiaoDichEntity row = Rows<DoiThuongGiaoDichEntity>(doiThuong.RecHistoryContent).Single();
-            Assert.Equal(new[] { "Viettel", "10001234567\n912345678901", "31/12/2025" }, new[] { row.txtLoaiThe.text, row.txtSerial.text, row.txtHetHan.text });
+            Assert.Equal(new[] { "Viettel", "10001234567\n912345678901", "31/12/2025", "100K vnd" }, new[] { row.txtLoaiThe.text, row.txtSerial.text, row.txtHetHan.text, row.txtAmt.text });
             Assert.True(doiThuong.PanelHistoryHolder.activeSelf);
         }
 

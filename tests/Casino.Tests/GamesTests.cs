@@ -116,6 +116,7 @@ namespace Casino.Tests
         public void NoticesReachTheTickerAndThePopup()
         {
             Enter();
+            Game.Until(() => Games.TextRunNotification.txtContent.text == "Chào mừng bạn đến với sòng bài! Nạp thẻ hôm nay được thêm 10% vàng.", "the login's text");
             Push("CASINO_NOTIFICATION", "{\"message\": \"Chúc mừng Tester Một nổ hũ 1.000.000\"}");
             Game.Until(() => Games.TextRunNotification.txtContent.text == "Chúc mừng Tester Một nổ hũ 1.000.000", "the ticker");
             Push("CASINO_MESSAGE", "{\"title\": \"Bảo trì\", \"message\": \"Máy chủ bảo trì lúc 23h\"}");
@@ -295,6 +296,17 @@ namespace Casino.Tests
             Game.Until(() => UserFriends.IsFriend("2001") == UserFriends.RELATION_TYPE_FRIEND, "the friendship");
             Push("USER_RELATIONSHIP_UPDATE", "{\"userId\": \"2001\", \"action\": " + UserFriends.USERFRIEND_ACTION_DELETE + "}");
             Game.Until(() => UserFriends.IsFriend("2001") == UserFriends.RELATION_TYPE_NOT_FRIEND, "the removal");
+        }
+
+        [Fact]
+        public void FriendRequestsShowTheirCountOnTheBadge()
+        {
+            Enter();
+            foreach (string id in new[] { "3001", "3002" })
+                Push("FRIEND_REQUEST_NOTIFY", "{\"userId\": \"" + id + "\", \"username\": \"ban" + id + "\", \"displayName\": \"Bạn\", \"avatar\": \"4\", \"state\": 1}");
+            Game.Until(() => Games.txtFriendRequests.text == "2" && Games.imgFriendRequests.gameObject.activeSelf, "two requests");
+            Push("USER_RELATIONSHIP_UPDATE", "{\"userId\": \"3001\", \"action\": " + UserFriends.USERFRIEND_ACTION_REJECT + "}");
+            Game.Until(() => Games.txtFriendRequests.text == "1", "one request left");
         }
 
         [Fact]

@@ -194,6 +194,8 @@ namespace Casino.Tests
             Run("call PokerMiniManager.Spin", "wait 0.3");
             Assert.Contains("\"pokerMiniBetRank\":{\"t\":\"int\",\"v\":4}", log.ToString());
             Assert.Contains("\"currencyCode\":{\"t\":\"utf\",\"v\":\"silver\"}", log.ToString());
+            Run("push tester1 POKER_MINI_GOLD_BAGS {'pokerMiniGoldBags:double[]':[100000,200000,300000,400000,500000,600000]}", "wait 1.2");
+            Assert.Equal(new object[] { 0, "100", string.Format("{0:N0}", 100000) }, new object[] { pm.betRank, pm.btnBet1.GetComponentInChildren<Text>().text, pm.txtQuyMiniPoker.text });
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Casino.CoTuong
                 this._timePlay = value;
                 int p = (int)value / 60;
                 int s = (int)value - p * 60;
-                txtTimePlay.text = string.Format("{0}:{1}", p, s);
+                txtTimePlay.text = string.Format("{0}:{1:00}", p, s);
             }
         }
 

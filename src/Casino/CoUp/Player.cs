@@ -54,7 +54,7 @@ namespace Casino.CoUp
                 _timePlay = value;
                 int minute = (int)value / 60;
                 int second = (int)value - (minute * 60);
-                txtTimePlay.text = String.Format("{0}:{1}", minute, second);
+                txtTimePlay.text = String.Format("{0}:{1:00}", minute, second);
             }
         }
 

@@ -271,8 +271,8 @@ namespace Casino.Game {
 				var _gItem = new GiaoDichDoiThuongItem();
 				_gItem.donviThe = _objTemp.GetUtfString("priceProductCurrencyCode");
 				_gItem.dvGiaBan = _objTemp.GetUtfString("priceCurrencyCode");
-				_gItem.giaBan  = _objTemp.GetDouble("priceProductAmt");
-				_gItem.giaThe  = _objTemp.GetDouble("priceAmt");
+				_gItem.giaBan  = _objTemp.GetDouble("priceAmt");
+				_gItem.giaThe  = _objTemp.GetDouble("priceProductAmt");
 				_gItem.serial 	= _objTemp.GetUtfString("cardSerial");
 				_gItem.code = _objTemp.GetUtfString("cardCode");
 				_gItem.ngayHetHan = _objTemp.GetUtfString("expiredDate");

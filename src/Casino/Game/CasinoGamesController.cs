@@ -451,6 +451,7 @@ namespace Casino.Game
                     string avatar = pms.GetUtfString("avatar");
                     int state = pms.GetInt("state");
                     UserFriends.AddFriendRequest(userId, userName, displayName, star, avatar, state);
+                    UpdateFriendRequest();
                 }
             }
             else if (cmd == "USER_RELATIONSHIP_UPDATE")
@@ -461,6 +462,7 @@ namespace Casino.Game
                     int action = pms.GetInt("action");
 
                     UserFriends.ChangeUserRelation(userId, action);
+                    UpdateFriendRequest();
                 }
             }
             else if (cmd == "FRIEND_REQUEST_INVITE_GAME")

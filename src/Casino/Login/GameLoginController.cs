@@ -89,6 +89,7 @@ namespace Casino.Login
             GameUserData.SetInactiveGames(_data.GetUtfStringArray("inactiveGames"));
             GameUserData.SetFBShareLink(_data.GetUtfString("fbShareLink"));
             GameUserData.SetBonusLoginCoin(_data.GetDouble("bonusLoginCoin"));
+            GameUserData.SetServerTexts(_data);
             GameUserData.SetLoadNotification(true);
             StartCoroutine(UserFriends.ChangeState(UserFriends.USER_STATE_ONLINE, GameUserData.GetGameServerId()));
             UserFriends.CleanFriendList();

@@ -177,6 +177,7 @@ namespace Casino.Login
             GameUserData.SetUserID(_data.GetUtfString("userID"));
             GameUserData.SetUserAvatar(_data.GetUtfString("userAvatar"));
             GameUserData.SetGameServerId(!_data.ContainsKey("game_server_id") ? Config.SFS_DEFAULT_HOST : _data.GetUtfString("game_server_id"));
+            GameUserData.SetServerTexts(_data);
 
             //Set User online
 

@@ -475,8 +475,8 @@ namespace Casino.PokerMini
                 if (this.betRank == i)
                     this.StartCoroutine(Commons.CurrencyChangeOrigin(this.txtQuyMiniPoker, 0, pokerMiniGoldBags[i], 1f, dotformat: true));
             }
-            BtnBetChange_OnClick(1);
             betCurrency = "gold";
+            BtnBetChange_OnClick(1);
             btnBet1.GetComponentInChildren<Text>().text = "100";
             btnBet10.GetComponentInChildren<Text>().text = "1K";
             btnBet100.GetComponentInChildren<Text>().text = "10K";

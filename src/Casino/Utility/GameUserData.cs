@@ -83,11 +83,24 @@ namespace Casino.Utility
         // Các giá trị do server cấu hình; chưa có nơi nào gán nên giữ mặc định.
         public static bool IsAppInfo() { return true; }
         public static bool IsBlockInvite() { return false; }
-        public static string GetNotificationScreenGameList() { return string.Empty; }
-        public static string GetSmsActiveAccountNumber() { return string.Empty; }
-        public static string GetSmsActiveAccountContentVT() { return string.Empty; }
-        public static string GetSmsActiveAccountContent() { return string.Empty; }
-        public static string GetActiveAccountGuide() { return string.Empty; }
-        public static string GetNotVerifyAccountMobile() { return string.Empty; }
+
+        // Các chữ server gửi kèm khi đăng nhập: dòng chữ chạy, tin nhắn kích hoạt tài khoản, hướng dẫn; "[user-id]" do nơi dùng thay.
+        private static string notificationScreenGameList = string.Empty, smsActiveAccountNumber = string.Empty, smsActiveAccountContentVT = string.Empty,
+            smsActiveAccountContent = string.Empty, activeAccountGuide = string.Empty, notVerifyAccountMobile = string.Empty;
+        public static void SetServerTexts(Sfs2X.Entities.Data.ISFSObject data)
+        {
+            notificationScreenGameList = data.GetUtfString("notificationScreenGameList") ?? string.Empty;
+            smsActiveAccountNumber = data.GetUtfString("smsActiveAccountNumber") ?? string.Empty;
+            smsActiveAccountContentVT = data.GetUtfString("smsActiveAccountContentVT") ?? string.Empty;
+            smsActiveAccountContent = data.GetUtfString("smsActiveAccountContent") ?? string.Empty;
+            activeAccountGuide = data.GetUtfString("activeAccountGuide") ?? string.Empty;
+            notVerifyAccountMobile = data.GetUtfString("notVerifyAccountMobile") ?? string.Empty;
+        }
+        public static string GetNotificationScreenGameList() { return notificationScreenGameList; }
+        public static string GetSmsActiveAccountNumber() { return smsActiveAccountNumber; }
+        public static string GetSmsActiveAccountContentVT() { return smsActiveAccountContentVT; }
+        public static string GetSmsActiveAccountContent() { return smsActiveAccountContent; }
+        public static string GetActiveAccountGuide() { return activeAccountGuide; }
+        public static string GetNotVerifyAccountMobile() { return notVerifyAccountMobile; }
     }
 }
