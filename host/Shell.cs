@@ -101,7 +101,7 @@ namespace Host
         }
 
         // click <object> [n]: presses the object's own Button (the n-th active object of that name, from 1, in the order show prints them);
-        // an object without one is tapped on its place: the top-most (last drawn) active Button lying there is pressed
+        // an object without one is tapped on its place: the top-most (last drawn) active Button lying there is pressed, its own children's first
         static string Click(string rest)
         {
             int n = 1, space = rest.LastIndexOf(' ');
@@ -110,9 +110,9 @@ namespace Host
             Transform at = all.Where(t => t.name == name).Skip(Math.Max(n, 1) - 1).FirstOrDefault();
             if (at == null)
                 return "no active " + rest;
-            Button own = at.GetComponent<Button>();
-            Button top = own != null && own.enabled && own.interactable ? own
-                : all.SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable && Vector3.Distance(b.transform.position, at.position) < 1);
+            Button own = at.GetComponents<Button>().FirstOrDefault(b => b.enabled && b.interactable); // looked up without adding one to a placeholder
+            Button top = own ?? at.GetComponentsInChildren<Transform>(false).SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable) // drawn over it: its children
+                ?? all.SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable && Vector3.Distance(b.transform.position, at.position) < 1);
             if (top == null)
                 return "no button at " + rest;
             top.onClick.Invoke();
