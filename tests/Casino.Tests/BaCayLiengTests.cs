@@ -134,6 +134,27 @@ namespace Casino.Tests
             Assert.Equal(GameConfig.SCENE_BACAY_GAME, Engine.ActiveScene);
         }
 
+        // "Đúng vậy" during a hand: the table stays until the hand's GAME_FINISH, then the lobby.
+        [Theory]
+        [InlineData(BaCayZone, " 0")]
+        [InlineData(LiengZone, "")]
+        public void LeavingDuringTheGameLeavesAtItsFinish(string zone, string baiType)
+        {
+            Enter(zone);
+            BasePlayer me = zone == BaCayZone ? Find<BaCay.GameManager>()._players[0] : Find<Lieng.GameManager>()._players[0];
+            Game.Do("call ButtonManager.Ready_OnClick" + baiType);
+            Game.Until(() => me.IsReady, "ready");
+            Push("GAME_START", "{\"cardInHand\": [1, 2, 3]}");
+            Game.Until(() => Hand(zone)[2].back.gameObject.activeInHierarchy, "the deal");
+            Game.Do("call ButtonManager.Back_OnClick");
+            ModalPanel.Instance().btnOk.onClick.Invoke();
+            Assert.True(Sent("PLAYER_LEAVE").GetBool("isLeave"));
+            Engine.Run(0.3f);
+            Assert.NotEqual(GameConfig.SCENE_CASINO_LOBBY, Engine.ActiveScene);
+            Push("GAME_FINISH", "{}");
+            Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_LOBBY, "the lobby");
+        }
+
         [Theory]
         [InlineData(BaCayZone)]
         [InlineData(LiengZone)]

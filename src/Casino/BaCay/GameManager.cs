@@ -29,7 +29,7 @@ namespace Casino.BaCay
         private const float timeAutoReady = 15f;
         private SmartFox sfs;
         private ModalPanel PanelModal;
-        private bool isPlaying;
+        private bool isPlaying, regLeave;
         private Coroutine autoReady;
         private CuocBien cuocBien;
 
@@ -104,7 +104,8 @@ namespace Casino.BaCay
             switch (cmd)
             {
                 case "PLAYER_LEAVE":
-                    if (pars.GetBool("isLeave") && (!isPlaying || !_players[0].IsReady))
+                    regLeave = pars.GetBool("isLeave");
+                    if (regLeave && (!isPlaying || !_players[0].IsReady))
                         ForceLeaveRoom();
                     else
                         _btnBack.interactable = true;
@@ -143,6 +144,11 @@ namespace Casino.BaCay
                     SetBetInfo(cmd == "PLAYER_KE_CUA", GetSeat(pars.GetInt("noFromPlayer")), GameCash * pars.GetInt("betRate"));
                     break;
                 case "GAME_FINISH":
+                    if (regLeave)
+                    {
+                        ForceLeaveRoom();
+                        return;
+                    }
                     WaitNewGame();
                     autoReady = StartCoroutine(AutoReady());
                     break;

@@ -27,7 +27,7 @@ namespace Casino.Lieng
         private const float timeAutoReady = 15f;
         private SmartFox sfs;
         private ModalPanel PanelModal;
-        private bool isPlaying;
+        private bool isPlaying, regLeave;
         private Coroutine autoReady;
 
         void Awake()
@@ -110,7 +110,8 @@ namespace Casino.Lieng
             switch (cmd)
             {
                 case "PLAYER_LEAVE":
-                    if (pars.GetBool("isLeave") && (!isPlaying || !_players[0].IsReady))
+                    regLeave = pars.GetBool("isLeave");
+                    if (regLeave && (!isPlaying || !_players[0].IsReady))
                         ForceLeaveRoom();
                     else
                         _btnBack.interactable = true;
@@ -147,6 +148,11 @@ namespace Casino.Lieng
                         ShowResult(GetPlayer(list.GetSFSObject(i).GetUtfString("userName")), list.GetSFSObject(i));
                     break;
                 case "GAME_FINISH":
+                    if (regLeave)
+                    {
+                        ForceLeaveRoom();
+                        return;
+                    }
                     WaitNewGame();
                     autoReady = StartCoroutine(AutoReady());
                     break;
