@@ -162,11 +162,11 @@ namespace Host
         {
             SceneObject Table(string name, Type gm, Type seat, int seats, string array = null, int count = 0, string gmArray = null, int gmCount = 0)
             {
-                SceneObject o = new SceneObject(name, gm == null ? "Untagged" : "GameManager", gm == null ? new Type[0] : new[] { gm });
+                SceneObject o = new SceneObject(name, "GameManager", gm);
                 o.Arrays["_players"] = seats;
                 if (gmArray != null) o.Arrays[gmArray] = gmCount;
                 for (int i = 0; i < seats; i++)
-                    o.Children.Add(new SceneObject("Player" + i, "Untagged", seat) { Field = gm == null ? null : "_players[" + i + "]", Arrays = { [array ?? "-"] = count } });
+                    o.Children.Add(new SceneObject("Player" + i, "Untagged", seat) { Field = "_players[" + i + "]", Arrays = { [array ?? "-"] = count } });
                 return o;
             }
             SceneObject[] Panels(Type buttons, SceneObject table) => new[]
@@ -187,7 +187,7 @@ namespace Host
             Scene(GameConfig.SCENE_TALA_GAME, Panels(typeof(Casino.TaLa.ButtonManager),
                 Table("GameManager", typeof(Casino.TaLa.GameManager), typeof(Casino.TaLa.Player), 4, "EatCardBackground", 3)));
             foreach (var (scene, seats) in new[] { (GameConfig.SCENE_TLMN_GAME, 4), (GameConfig.SCENE_TLMN_SOLO_GAME, 2) })
-                Scene(scene, Panels(null, Table("Players", null, typeof(Casino.TLMN.Player), seats)));
+                Scene(scene, Panels(null, Table("GameManager", typeof(Casino.TLMN.GameManager), typeof(Casino.TLMN.Player), seats)));
             Scene(GameConfig.SCENE_XITO_GAME, Panels(null, Table("GameManager", typeof(Casino.XiTo.GameManager), typeof(Casino.XiTo.Player), 4, "cardsArray", 5)));
             SceneObject xocDia = Table("GameManager", typeof(Casino.XocDia.GameManager), typeof(Casino.XocDia.Player), 8, null, 0, "_btnMucCuoc", 5);
             xocDia.Arrays["_txtCuaCuoc"] = 6;

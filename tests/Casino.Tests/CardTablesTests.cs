@@ -484,6 +484,27 @@ namespace Casino.Tests
             Assert.False(seat.TotalBet.activeSelf || seat.cardsArray[0].gameObject.activeSelf || seat.gameObject.activeSelf);
         }
 
+        // admin1 ("Quản Trị") sits down after tester1, the owner: both seats show name and cash; admin1 leaves, its seat empties.
+        [Theory]
+        [InlineData("Casino_TLMN", "TLMN Game")]
+        [InlineData("Casino_TLMNSoLo", "TLMNSolo Game")]
+        public void TlmnAndXiToSeatTheRoomsUsers(string zone, string scene)
+        {
+            Join<Component>(zone, scene);
+            BasePlayer[] seats = GameObject.FindGameObjectWithTag("GameManager").GetComponentsInChildren<BasePlayer>(true);
+            ISFSObject p = new SFSObject();
+            p.PutBool("isplayrandom", true);
+            p.PutUtfString("randomGroupName", "1");
+            SmartFox other = Seated("admin1", zone, p);
+            Game.Until(() => seats[1].gameObject.activeSelf, "admin1 seated");
+            Assert.Equal(new[] { "tester1", "admin1" }, seats.Take(2).Select(x => x.UserName));
+            Assert.Equal("Quản Trị", seats[1].txtName.text);
+            Assert.Equal(Commons.GetFriendlyNumber(50000000), seats[1].txtCash.text);
+            Assert.Equal(new[] { true, false }, seats.Take(2).Select(x => x.transform.Find("imgChuPhong").gameObject.activeSelf));
+            other.Disconnect();
+            Game.Until(() => !seats[1].gameObject.activeSelf, "admin1 gone");
+        }
+
         // ---------------- The toolbar ----------------
 
         [Theory]
