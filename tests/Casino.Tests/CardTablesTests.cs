@@ -488,6 +488,7 @@ namespace Casino.Tests
         [Theory]
         [InlineData("Casino_TLMN", "TLMN Game")]
         [InlineData("Casino_TLMNSoLo", "TLMNSolo Game")]
+        [InlineData("Casino_XiTo", "XiTo Game")]
         public void TlmnAndXiToSeatTheRoomsUsers(string zone, string scene)
         {
             Join<Component>(zone, scene);
