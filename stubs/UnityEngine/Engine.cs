@@ -12,7 +12,8 @@ namespace UnityEngine
 {
     // What a scene (or a prefab) holds: an object with a name, a tag, component types, children,
     // the length of the array/List fields of its components (elements are placeholders),
-    // and inspector values of other fields (Values: field name -> value, arrays are copied).
+    // and inspector values of other fields (Values: field name -> value, arrays are copied);
+    // OnClick: what the scene wires to its Button's onClick, "Component.Method" of a scene object, called when pressed.
     public class SceneObject
     {
         public string Name;
@@ -22,6 +23,7 @@ namespace UnityEngine
         public Dictionary<string, int> Arrays = new Dictionary<string, int>();
         public Dictionary<string, object> Values = new Dictionary<string, object>();
         public List<SceneObject> Children = new List<SceneObject>();
+        public string OnClick;
         public string Field; // the field (or array element, "ListPlayers[0]") of an enclosing object's script that this object fills, when its name differs
         public SceneObject(string name, string tag, params Type[] components) { Name = name; Tag = tag ?? "Untagged"; Components = components ?? Type.EmptyTypes; }
     }
@@ -294,7 +296,16 @@ namespace UnityEngine
             foreach (var c in added) Fill(c, so.Arrays);
             foreach (var c in added)
                 foreach (var kv in so.Values) c.GetType().GetField(kv.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, kv.Value is Array a ? a.Clone() : kv.Value);
+            if (so.OnClick != null) g.GetComponent<UI.Button>().onClick.AddListener(() => Press(so.OnClick));
             return g;
+        }
+
+        // A scene's onClick call: the method of the live component named "Type.Method".
+        static void Press(string call)
+        {
+            int dot = call.IndexOf('.');
+            var m = mbs.FirstOrDefault(x => Ok(x) && x.GetType().Name == call.Substring(0, dot));
+            if (m != null) Call(m, call.Substring(dot + 1));
         }
 
         internal static GameObject BuildAsset(Func<GameObject> make) { hold++; try { return make(); } finally { hold--; } }
