@@ -140,14 +140,18 @@ namespace Host
         {
             SceneObject Seat(int i) => new SceneObject(i == 0 ? "OwnerPlayer" : "Player" + i, "Untagged", typeof(Casino.Chan.Player))
             { Field = "ListPlayers[" + i + "]", Arrays = { ["CardHolderBackground"] = 2 }, Values = { ["UserName"] = "" } };
+            // a button the scene wires to the ButtonManager's handler of that name (_btnDuoi, _btnXuongTuDong: the code sends nothing for them)
+            SceneObject Button(string name, bool active = false) => new SceneObject(name, "Untagged", typeof(UnityEngine.UI.Button))
+            { Active = active, OnClick = "ButtonManager." + name.TrimStart('_').Replace("btn", "") + "_OnClick" };
             SceneObject gm = new SceneObject("GameManager", "GameManager", typeof(Casino.Chan.GameManager), typeof(AudioSource))
             { Arrays = { ["ListPlayers"] = 4 }, Children = { Seat(0), Seat(1), Seat(2), Seat(3) } };
-            gm.Children.AddRange(new[] { "_btnReady", "_btnBocBai", "_btnAnBai", "_btnDanhBai", "_btnDuoi", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU",
-                "_btnXuongTuDong", "_btnXemNoc", "ChooseResultDialog", "_txtCardRemain" }.Select(Hidden));
+            gm.Children.AddRange(new[] { "_btnReady", "_btnBocBai", "_btnAnBai", "_btnDanhBai", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU", "_btnXemNoc" }.Select(b => Button(b)));
+            gm.Children.AddRange(new[] { "_btnDuoi", "_btnXuongTuDong", "_txtCardRemain" }.Select(Hidden));
+            gm.Children.Add(new SceneObject("ChooseResultDialog", "Untagged") { Active = false, Children = { Button("btnXuong", true) } });
             SceneObject chat = ChatPanel();
             chat.Field = "_chatManager";
             gm.Children.Add(chat);
-            Scene(GameConfig.SCENE_CHAN_GAME, gm,
+            Scene(GameConfig.SCENE_CHAN_GAME, gm, new SceneObject("ButtonManager", "Untagged", typeof(Casino.Chan.ButtonManager)),
                 new SceneObject("InviteManager", "InviteManager", typeof(Casino.InviteManager)) { Children = { Hidden("_panelContent") } },
                 new SceneObject("UserInfoInGame", "UserInfoInGame", typeof(Casino.GetUserInfoInGame)) { Children = { Hidden("PanelHolder") } },
                 new SceneObject("XuongUManager", "XuongUManager", typeof(Casino.Chan.XuongU_Manager)) { Children = { Hidden("ItemTemplate") } },

@@ -210,6 +210,8 @@ namespace GameServer
                 var msg = new JsonObject { ["ev"] = "invitation", ["user"] = s.Json(), ["params"] = Wire.Encode(inv) };
                 foreach (var t in sessions.Where(x => string.Equals(x.Name, p.GetUtfString("userName"), StringComparison.OrdinalIgnoreCase))) t.Send(msg);
             }
+            if (cmd == "PLAYER_READY" && !r.ContainsKey("userName"))
+                r.PutUtfString("userName", s.Name); // the ready answer names who is ready (Chắn tells its own by it)
             if (cmd == "USER_SUBSCRIBE_GROUP_ID")
             {
                 // the group the lobby reads back as the chosen one

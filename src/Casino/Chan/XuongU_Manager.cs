@@ -29,6 +29,12 @@ namespace Casino.Chan
             }
         }
 
+        // Mã các cước đang chọn
+        public List<int> GetSelected()
+        {
+            return items.Where(item => item.isOn).Select(item => int.Parse(item.name)).ToList();
+        }
+
         public void ClearSelected()
         {
             foreach (Toggle item in items)
