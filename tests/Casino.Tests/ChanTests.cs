@@ -192,6 +192,52 @@ namespace Casino.Tests
             Assert.True(GM.ListCards[50].activeSelf && GM.ListCards[41].activeSelf);
         }
 
+        // A button pressed as the scene wires it (its onClick calls the table's ButtonManager).
+        static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
+
+        // Your turn to discard: you raise 44 and press Đánh; the data file's answer (turnCard echoed) lays it in your discard row.
+        static void Throw44()
+        {
+            Playing("4, 8, 44, 60");
+            Push("NEXT_PLAYER", """{ "timeRemain:float": 15, "playerState": 3, "currentPlayer": 0 }""");
+            Game.Until(() => GM._btnDanhBai.activeSelf && Card(44).CanSelect, "your discard");
+            GM.ListCards[44].SendMessage("MouseDown");
+            Press(GM._btnDanhBai);
+            Assert.False(GM._btnDanhBai.activeSelf);
+            Game.Until(() => Seat(0).CardRight.Contains(44), "the throw's answer");
+        }
+
+        [Fact]
+        public void DanhThrowsTheRaisedCardToYourDiscardRow()
+        {
+            Throw44();
+            Vector3 row = Seat(0).CardHolderBackground[1].transform.position;
+            Game.Until(() => GM.ListCards[44].transform.position == new Vector3(row.x, row.y - 0.5f), "44 on the row, raised as the turning card");
+        }
+
+        [Fact]
+        public void AnEatsTheDiscardWithTheRaisedCard()
+        {
+            Playing("4, 8, 40, 60, 61, 62, 96");
+            Push("PLAYER_THROW_CARD", """{ "currentPlayer": 1, "turnCard": 41, "cardRight": [41] }""");
+            Push("NEXT_PLAYER", """{ "timeRemain:float": 15, "playerState": 0, "currentPlayer": 0 }""");
+            Game.Until(() => GM._btnAnBai.activeSelf && Card(40).WasSelected, "the hint raising 40");
+            Press(GM._btnAnBai);
+            Assert.Empty(Buttons());
+            Game.Until(() => GM._btnDanhBai.activeSelf, "your discard after eating");
+            Assert.Equal(new[] { 40, 41 }, Seat(0).CardLeft);
+            Assert.Empty(Seat(2).CardRight);
+        }
+
+        [Fact]
+        public void ARefusedThrowShowsDanhAgain()
+        {
+            Throw44();
+            Push("PLAYER_THROW_CARD", """{ "status": false, "message": "Không được đánh" }""");
+            Game.Until(() => GM._btnDanhBai.activeSelf, "Đánh again");
+            Assert.Contains("Không được đánh", Toasts());
+        }
+
         [Fact]
         public void ChiuSelectsYourThreeAndLaysTheFourThenUWaitShowsItsButtons()
         {
