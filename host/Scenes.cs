@@ -178,9 +178,9 @@ namespace Host
         // the toolbar's ButtonManager and the panels it finds by tag; each game's card prefab.
         static void CardTables()
         {
-            SceneObject Table(string name, Type gm, Type seat, int seats, string array = null, int count = 0, string gmArray = null, int gmCount = 0)
+            SceneObject Table(Type gm, Type seat, int seats, string array = null, int count = 0, string gmArray = null, int gmCount = 0)
             {
-                SceneObject o = new SceneObject(name, "GameManager", gm);
+                SceneObject o = new SceneObject("GameManager", "GameManager", gm);
                 o.Arrays["_players"] = seats;
                 if (gmArray != null) o.Arrays[gmArray] = gmCount;
                 for (int i = 0; i < seats; i++)
@@ -199,15 +199,15 @@ namespace Host
             Resources.Register("Prefaps/SamLoc/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.SamLoc.Card)));
             Resources.Register("Prefaps/TaLa/Card", new SceneObject("Card", "Untagged", typeof(SpriteRenderer), typeof(Casino.TaLa.Card)));
             Scene(GameConfig.SCENE_MAUBINH_GAME, Panels(typeof(Casino.MauBinh.ButtonManager),
-                Table("GameManager", typeof(Casino.MauBinh.GameManager), typeof(Casino.MauBinh.Player), 4, "cardsArray", 13, "_txtTenChi", 3)));
+                Table(typeof(Casino.MauBinh.GameManager), typeof(Casino.MauBinh.Player), 4, "cardsArray", 13, "_txtTenChi", 3)));
             foreach (var (scene, seats) in new[] { (GameConfig.SCENE_SAMLOC_GAME, 4), (GameConfig.SCENE_SAMLOC_SOLO_GAME, 2) })
-                Scene(scene, Panels(typeof(Casino.SamLoc.ButtonManager), Table("GameManager", typeof(Casino.SamLoc.GameManager), typeof(Casino.SamLoc.Player), seats)));
+                Scene(scene, Panels(typeof(Casino.SamLoc.ButtonManager), Table(typeof(Casino.SamLoc.GameManager), typeof(Casino.SamLoc.Player), seats)));
             Scene(GameConfig.SCENE_TALA_GAME, Panels(typeof(Casino.TaLa.ButtonManager),
-                Table("GameManager", typeof(Casino.TaLa.GameManager), typeof(Casino.TaLa.Player), 4, "EatCardBackground", 3)));
+                Table(typeof(Casino.TaLa.GameManager), typeof(Casino.TaLa.Player), 4, "EatCardBackground", 3)));
             foreach (var (scene, seats) in new[] { (GameConfig.SCENE_TLMN_GAME, 4), (GameConfig.SCENE_TLMN_SOLO_GAME, 2) })
-                Scene(scene, Panels(null, Table("GameManager", typeof(Casino.TLMN.GameManager), typeof(Casino.TLMN.Player), seats)));
-            Scene(GameConfig.SCENE_XITO_GAME, Panels(null, Table("GameManager", typeof(Casino.XiTo.GameManager), typeof(Casino.XiTo.Player), 4, "cardsArray", 5)));
-            SceneObject xocDia = Table("GameManager", typeof(Casino.XocDia.GameManager), typeof(Casino.XocDia.Player), 8, null, 0, "_btnMucCuoc", 5);
+                Scene(scene, Panels(null, Table(typeof(Casino.TLMN.GameManager), typeof(Casino.TLMN.Player), seats)));
+            Scene(GameConfig.SCENE_XITO_GAME, Panels(null, Table(typeof(Casino.XiTo.GameManager), typeof(Casino.XiTo.Player), 4, "cardsArray", 5)));
+            SceneObject xocDia = Table(typeof(Casino.XocDia.GameManager), typeof(Casino.XocDia.Player), 8, null, 0, "_btnMucCuoc", 5);
             xocDia.Arrays["_txtCuaCuoc"] = 6;
             Scene(GameConfig.SCENE_XOCDIA_GAME, Panels(typeof(Casino.XocDia.ButtonManager), xocDia));
             // Tài Xỉu: the rank panel and the round detail stay closed until opened.
