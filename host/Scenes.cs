@@ -159,6 +159,10 @@ namespace Host
             { Active = active, OnClick = "ButtonManager." + name.TrimStart('_').Replace("btn", "") + "_OnClick" };
             SceneObject gm = new SceneObject("GameManager", "GameManager", typeof(Casino.Chan.GameManager), typeof(AudioSource))
             { Arrays = { ["ListPlayers"] = 4 }, Children = { Seat(0), Seat(1), Seat(2), Seat(3) } };
+            // your hand fans out from your avatar, at the bottom of the table; a card is narrow and turns about its foot
+            gm.Children[0].Children.Add(new SceneObject("imgAvatar", "Untagged") { Position = new Vector3(0, -4, 0) });
+            Resources.Register("Prefaps/Chan/ChanCard", new SceneObject("ChanCard", "Untagged", typeof(RectTransform), typeof(Casino.Chan.Card))
+            { Values = { ["sizeDelta"] = new Vector2(4, 16), ["pivot"] = new Vector2(.5f, 0) } });
             gm.Children.AddRange(new[] { "_btnReady", "_btnBocBai", "_btnAnBai", "_btnDanhBai", "_btnChiu", "_btnBoChiu", "_btnU", "_btnBoU", "_btnXemNoc" }.Select(b => Button(b)));
             gm.Children.AddRange(new[] { "_btnDuoi", "_btnXuongTuDong", "_txtCardRemain" }.Select(Hidden));
             gm.Children.Add(new SceneObject("ChooseResultDialog", "Untagged") { Active = false, Children = { Button("btnXuong", true) } });

@@ -114,9 +114,27 @@ namespace Host
             Button top = own ?? at.GetComponentsInChildren<Transform>(false).SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable) // drawn over it: its children
                 ?? all.SelectMany(t => t.GetComponents<Button>()).LastOrDefault(b => b.interactable && Vector3.Distance(b.transform.position, at.position) < 1);
             if (top == null)
-                return "no button at " + rest;
+                return Tap(at) ? string.Empty : "no button at " + rest;
             top.onClick.Invoke();
             return string.Empty;
+        }
+
+        // no Button there either: the mouse taps a point of the object that nothing beside it covers (a card of a fanned hand)
+        static bool Tap(Transform at)
+        {
+            Vector3[] c = new Vector3[4];
+            ((RectTransform)at).GetWorldCorners(c);
+            RectTransform[] beside = at.parent == null ? new RectTransform[0] : at.parent.Cast<RectTransform>().Where(t => t != at && t.gameObject.activeSelf).ToArray();
+            foreach (float fy in new[] { .9f, .7f, .5f, .3f, .1f })
+                foreach (float fx in new[] { .5f, .2f, .8f })
+                {
+                    Vector3 p = c[0] + (c[3] - c[0]) * fx + (c[1] - c[0]) * fy;
+                    if (beside.Any(b => RectTransformUtility.RectangleContainsScreenPoint(b, p, null)))
+                        continue;
+                    Mouse(string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y));
+                    return true;
+                }
+            return false;
         }
 
         static object Convert(string value, Type type)

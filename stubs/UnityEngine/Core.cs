@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Object, GameObject, Component, Transform, RectTransform, Behaviour, MonoBehaviour.
+// Stand-in for the Unity engine: Object, GameObject, Component, Transform, RectTransform, RectTransformUtility, Behaviour, MonoBehaviour.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -223,9 +223,19 @@ namespace UnityEngine
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
         public void GetWorldCorners(Vector3[] c)
         {
-            var r = rect; var s = lossyScale; var o = position;
-            Vector3 W(float x, float y) => o + new Vector3(x * s.x, y * s.y, 0);
+            var r = rect; var s = lossyScale; var o = position; var q = rotation;
+            Vector3 W(float x, float y) => o + q * new Vector3(x * s.x, y * s.y, 0);
             c[0] = W(r.xMin, r.yMin); c[1] = W(r.xMin, r.yMax); c[2] = W(r.xMax, r.yMax); c[3] = W(r.xMax, r.yMin);
+        }
+    }
+
+    // Screen and world points are the same here; a rect lies around its pivot and turns with its object.
+    public static class RectTransformUtility
+    {
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Vector3 d = Quaternion.Inverse(rect.rotation) * ((Vector3)screenPoint - rect.position), s = rect.lossyScale;
+            return s.x != 0 && s.y != 0 && rect.rect.Contains(new Vector2(d.x / s.x, d.y / s.y));
         }
     }
 

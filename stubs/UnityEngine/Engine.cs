@@ -26,6 +26,7 @@ namespace UnityEngine
         public string OnClick;
         public string Field; // the field (or array element, "ListPlayers[0]") of an enclosing object's script that this object fills, when its name differs
         public Vector3 Scale = Vector3.one; // its local scale (a window that zooms in when opened starts at zero)
+        public Vector3 Position; // its local position (a seat where the scene puts it)
         public SceneObject(string name, string tag, params Type[] components) { Name = name; Tag = tag ?? "Untagged"; Components = components ?? Type.EmptyTypes; }
     }
 
@@ -293,6 +294,7 @@ namespace UnityEngine
             var g = new GameObject(so.Name, asset, true) { tg = so.Tag ?? "Untagged", self = so.Active, field = so.Field };
             if (parent != null) { g.transform.p = parent; parent.kids.Add(g.transform); }
             g.transform.localScale = so.Scale;
+            g.transform.localPosition = so.Position;
             var added = (so.Components ?? Type.EmptyTypes).Select(t => Add(g, t, false)).ToList();
             foreach (var k in so.Children) Build(k, g.transform, asset);
             foreach (var c in added) Fill(c, so.Arrays);

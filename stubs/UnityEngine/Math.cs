@@ -69,6 +69,13 @@ namespace UnityEngine
             return A(ey, 1) * A(ex, 0) * A(ez, 2);
         }
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+        // A vector turned by the rotation.
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            Vector3 t = 2 * new Vector3(q.y * v.z - q.z * v.y, q.z * v.x - q.x * v.z, q.x * v.y - q.y * v.x);
+            return v + q.w * t + new Vector3(q.y * t.z - q.z * t.y, q.z * t.x - q.x * t.z, q.x * t.y - q.y * t.x);
+        }
         public Vector3 eulerAngles
         {
             get
@@ -141,6 +148,7 @@ namespace UnityEngine
         public Vector2 size => new Vector2(width, height);
         public Vector2 center => new Vector2(x + width / 2, y + height / 2);
         public float xMin => x; public float yMin => y; public float xMax => x + width; public float yMax => y + height;
+        public bool Contains(Vector2 p) => xMin <= p.x && p.x < xMax && yMin <= p.y && p.y < yMax;
     }
 
     public struct Bounds

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Casino.Chan;
 using Casino.Utility;
@@ -195,22 +196,26 @@ namespace Casino.Tests
         // A button pressed as the scene wires it (its onClick calls the table's ButtonManager).
         static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
 
-        // Your turn to discard: you raise 44 and press Đánh; the data file's answer (turnCard echoed) lays it in your discard row.
+        // Your turn to discard: you tap 60, then 44 instead, and press Đánh; the data file's answer (turnCard echoed) lays it in your discard row.
         static void Throw44()
         {
             Playing("4, 8, 44, 60");
             Push("NEXT_PLAYER", """{ "timeRemain:float": 15, "playerState": 3, "currentPlayer": 0 }""");
             Game.Until(() => GM._btnDanhBai.activeSelf && Card(44).CanSelect, "your discard");
-            GM.ListCards[44].SendMessage("MouseDown");
+            Game.Do("click card_60", "click card_44");
             Press(GM._btnDanhBai);
             Assert.False(GM._btnDanhBai.activeSelf);
             Game.Until(() => Seat(0).CardRight.Contains(44), "the throw's answer");
         }
 
         [Fact]
-        public void DanhThrowsTheRaisedCardToYourDiscardRow()
+        public void DanhThrowsTheTappedCardToYourDiscardRow()
         {
-            Throw44();
+            StringWriter sent = new StringWriter();
+            Shell.Server.Log = TextWriter.Synchronized(sent);
+            try { Throw44(); }
+            finally { Shell.Server.Log = null; }
+            Assert.Contains(sent.ToString().Split('\n'), l => l.Contains("PLAYER_THROW_CARD") && l.Contains("\"turnCard\":{\"t\":\"int\",\"v\":44}"));
             Vector3 row = Seat(0).CardHolderBackground[1].transform.position;
             Game.Until(() => GM.ListCards[44].transform.position == new Vector3(row.x, row.y - 0.5f), "44 on the row, raised as the turning card");
         }
@@ -279,16 +284,22 @@ namespace Casino.Tests
             Assert.Equal(picked, string.Join(" ", hand.Split(", ").Select(int.Parse).Where(id => Card(id).WasSelected)));
         }
 
+        // Any card of a full fan can be tapped alone; a second tap lowers it.
         [Fact]
-        public void ClickingACardRaisesItAndLowersTheRest()
+        public void TappingACardRaisesItAndLowersTheRest()
         {
-            Playing("40, 44, 60, 61");
-            Game.Until(() => Card(61).CanSelect, "your hand");
-            GM.ListCards[60].SendMessage("MouseDown");
-            GM.ListCards[44].SendMessage("MouseDown");
-            Assert.Equal(new[] { 44 }, new[] { 40, 44, 60, 61 }.Where(id => Card(id).WasSelected));
-            Assert.Equal(0.175f, GM.ListCards[44].transform.localScale.x, 3);
-            Assert.Equal(0.15f, GM.ListCards[60].transform.localScale.x, 3);
+            int[] hand = Enumerable.Range(0, 20).Select(i => i * 5).ToArray();
+            Playing(string.Join(", ", hand));
+            Game.Until(() => Card(95).CanSelect, "your hand");
+            foreach (int id in hand)
+            {
+                Game.Do("click card_" + id);
+                Assert.Equal(new[] { id }, hand.Where(x => Card(x).WasSelected));
+            }
+            Assert.Equal(0.175f, GM.ListCards[95].transform.localScale.x, 3);
+            Assert.Equal(0.15f, GM.ListCards[90].transform.localScale.x, 3);
+            Game.Do("click card_95");
+            Assert.DoesNotContain(hand, x => Card(x).WasSelected);
         }
 
         [Fact]

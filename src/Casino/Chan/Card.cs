@@ -89,8 +89,12 @@ namespace Casino.Chan
         void Update()
         {
 
-            if (Input.GetMouseButton(0))
+            if (Input.GetMouseButtonDown(0))
             {
+                if (RectTransformUtility.RectangleContainsScreenPoint(GetComponent<RectTransform>(), Input.mousePosition, Camera.main))
+                {
+                    MouseDown();
+                }
             }
         }
 
