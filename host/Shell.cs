@@ -87,17 +87,22 @@ namespace Host
         static string Mouse(string rest)
         {
             float[] v = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-            Input.mousePosition = new Vector3(v[0], v[1], 0);
+            Press(new Vector3(v[0], v[1], 0), v.Length > 3 ? new Vector3(v[2], v[3], 0) : (Vector3?)null);
+            return string.Empty;
+        }
+
+        static void Press(Vector3 at, Vector3? to)
+        {
+            Input.mousePosition = at;
             Input.SetMouseButton(true);
             Engine.Frame();
-            if (v.Length > 3)
+            if (to != null)
             {
-                Input.mousePosition = new Vector3(v[2], v[3], 0);
+                Input.mousePosition = to.Value;
                 Engine.Frame();
             }
             Input.SetMouseButton(false);
             Engine.Frame();
-            return string.Empty;
         }
 
         // click <object> [n]: presses the object's own Button (the n-th active object of that name, from 1, in the order show prints them);
@@ -131,7 +136,7 @@ namespace Host
                     Vector3 p = c[0] + (c[3] - c[0]) * fx + (c[1] - c[0]) * fy;
                     if (beside.Any(b => RectTransformUtility.RectangleContainsScreenPoint(b, p, null)))
                         continue;
-                    Mouse(string.Format(CultureInfo.InvariantCulture, "{0} {1}", p.x, p.y));
+                    Press(p, null);
                     return true;
                 }
             return false;

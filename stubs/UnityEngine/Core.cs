@@ -180,7 +180,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => p is null ? lr : p.rotation * lr;
-            set { var q = p is null ? Quaternion.identity : p.rotation; lr = new Quaternion(-q.x, -q.y, -q.z, q.w) * value; }
+            set => lr = p is null ? value : Quaternion.Inverse(p.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
