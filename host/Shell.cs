@@ -124,21 +124,23 @@ namespace Host
             return string.Empty;
         }
 
-        // no Button there either: the mouse taps a point of the object that nothing beside it covers (a card of a fanned hand)
+        // no Button there either: the mouse taps a point of the object that nothing beside it covers, else nothing drawn over it (a card of a fanned hand)
         static bool Tap(Transform at)
         {
             Vector3[] c = new Vector3[4];
             ((RectTransform)at).GetWorldCorners(c);
             RectTransform[] beside = at.parent == null ? new RectTransform[0] : at.parent.Cast<RectTransform>().Where(t => t != at && t.gameObject.activeSelf).ToArray();
-            foreach (float fy in new[] { .9f, .7f, .5f, .3f, .1f })
-                foreach (float fx in new[] { .5f, .2f, .8f })
-                {
-                    Vector3 p = c[0] + (c[3] - c[0]) * fx + (c[1] - c[0]) * fy;
-                    if (beside.Any(b => RectTransformUtility.RectangleContainsScreenPoint(b, p, null)))
-                        continue;
-                    Press(p, null);
-                    return true;
-                }
+            // a point that nothing beside it covers, else one that nothing drawn over it (a later sibling) covers
+            foreach (RectTransform[] cover in new[] { beside, beside.Where(b => b.GetSiblingIndex() > at.GetSiblingIndex()).ToArray() })
+                foreach (float fy in new[] { .9f, .7f, .5f, .3f, .1f })
+                    foreach (float fx in new[] { .5f, .2f, .8f })
+                    {
+                        Vector3 p = c[0] + (c[3] - c[0]) * fx + (c[1] - c[0]) * fy;
+                        if (cover.Any(b => RectTransformUtility.RectangleContainsScreenPoint(b, p, null)))
+                            continue;
+                        Press(p, null);
+                        return true;
+                    }
             return false;
         }
 
