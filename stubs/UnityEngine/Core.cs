@@ -261,7 +261,7 @@ namespace UnityEngine
             c.stack.Push(routine); Engine.routines.Add(c); Engine.Step(c);
             return c;
         }
-        public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
+        public void StopCoroutine(Coroutine c) { if (c is null) throw new NullReferenceException("routine is null"); c.done = true; }
         public void StopCoroutine(IEnumerator e) { foreach (var c in Engine.routines) if (c.owner == this && c.root == e) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.routines) if (c.owner == this) c.done = true; }
         public static void print(object message) => Debug.Log(message);

@@ -345,13 +345,15 @@ namespace Casino.MauBinh
 
         public void CancelAutoReady()
         {
-            StopCoroutine(_autoReady);
+            if (_autoReady != null)
+                StopCoroutine(_autoReady);
             _autoReady = null;
         }
 
         public void CancelAutoQuit()
         {
-            StopCoroutine(_autoQuit);
+            if (_autoQuit != null)
+                StopCoroutine(_autoQuit);
             _autoQuit = null;
         }
 

@@ -327,7 +327,8 @@ namespace Casino.SamLoc
 
         public void CancelAutoReady()
         {
-            StopCoroutine(_autoReady);
+            if (_autoReady != null)
+                StopCoroutine(_autoReady);
             _autoReady = null;
         }
 

@@ -406,7 +406,8 @@ namespace Casino.TaLa
 
         public void CancelAutoReady()
         {
-            StopCoroutine(_autoReady);
+            if (_autoReady != null)
+                StopCoroutine(_autoReady);
             _autoReady = null;
         }
 
