@@ -363,6 +363,21 @@ namespace Casino.Tests
                 Assert.All(Find<Lieng.GameManager>()._btnLatBai, b => Assert.False(b.activeSelf));
         }
 
+        // The next hand deals the same cards again: they lie face down, as dealt.
+        [Theory]
+        [InlineData(BaCayZone)]
+        [InlineData(LiengZone)]
+        public void TheSameCardsDealtAgainLieFaceDown(string zone)
+        {
+            Deal(zone);
+            Game.Do("mouse 0 0");
+            Push("GAME_FINISH", "{}");
+            Game.Until(() => !Hand(zone)[2].back.gameObject.activeInHierarchy, "the table cleared");
+            Push("GAME_START", "{\"cardInHand\": [1, 42, 52]}");
+            Game.Until(() => Hand(zone)[2].back.gameObject.activeInHierarchy, "the deal");
+            Assert.All(Hand(zone), c => Assert.Equal(1, c.back.localScale.x));
+        }
+
         [Theory]
         [InlineData("LatLa1_OnClick", true, false, false)]
         [InlineData("LatLa2_OnClick", false, true, false)]

@@ -29,7 +29,10 @@ namespace Casino.BaCay
             set
             {
                 if (value < 0)
+                {
                     this.gameObject.SetActive(false);
+                    _cardNumber = value;
+                }
                 else
                 {
                     this.gameObject.SetActive(true);

@@ -31,6 +31,7 @@ namespace Casino.Lieng
                 if (value < 0)
                 {
                     gameObject.SetActive(false);
+                    this._cardNumber = value;
                 }
                 else
                 {
