@@ -303,7 +303,7 @@ namespace Casino.Tests
         }
 
         [Fact]
-        public void TheGaPotTakesItsShareAndPaysOut()
+        public void TheGaPotTakesItsSharePaysOutAndRefillsFromNothing()
         {
             Playing();
             Push("GOP_GA", """{ "message": "Góp gà", "listPlayer": [{ "userName": "tester1", "cashAffect:double": 500, "userCash:double": 99500 }] }""");
@@ -312,6 +312,8 @@ namespace Casino.Tests
             Assert.Equal("99.5K", Seat(0).txtCash.text);
             Push("CHIA_GA", """{ "message": "Ăn gà", "cashAffect:double": 3500, "tienGa:double": 0 }""");
             Game.Until(() => GM._txtGa.text == "$0", "the gà pot paid out", 5);
+            Push("GOP_GA", """{ "message": "Góp gà", "listPlayer": [{ "userName": "tester1", "cashAffect:double": 500, "userCash:double": 99000 }] }""");
+            Game.Until(() => GM._txtGa.text == "$500", "the next share alone in the pot", 8);
         }
 
         [Fact]

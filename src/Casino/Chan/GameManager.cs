@@ -198,6 +198,7 @@ namespace Casino.Chan
             {
                 if (value == 0)
                 {
+                    this.tienGa = value;
                     _txtGa.text = "$0";
                 }
                 else
