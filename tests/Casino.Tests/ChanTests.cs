@@ -422,6 +422,19 @@ namespace Casino.Tests
             Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_LOBBY, "the lobby");
         }
 
+        // Refused at the table, you go back to the game list and the table stops listening: a later refusal leaves the list alone.
+        [Fact]
+        public void ARefusedEntryGoesBackToTheGameListForGood()
+        {
+            Enter();
+            Push("PLAYER_ENTER_ROOM", """{ "status": false }""");
+            Game.Until(() => Engine.ActiveScene == "Games", "the game list");
+            Casino.Game.CasinoGamesController list = UnityEngine.Object.FindObjectOfType<Casino.Game.CasinoGamesController>();
+            Push("PLAYER_ENTER_ROOM", """{ "status": false }""");
+            Engine.Run(1f);
+            Assert.Same(list, UnityEngine.Object.FindObjectOfType<Casino.Game.CasinoGamesController>());
+        }
+
         [Fact]
         public void LeavingWhilePlayingIsAskedAndDoneWhenTheHandEnds()
         {

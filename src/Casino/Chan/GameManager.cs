@@ -344,6 +344,7 @@ namespace Casino.Chan
                         break;
 
                     case Commands.PLAYER_ENTER_ROOM://chan not process
+                        reset();
                         AutoFade.LoadLevel(GameConfig.SCENE_CASINO_GAME);
                         break;
 
