@@ -163,6 +163,20 @@ namespace Casino.Tests
             Assert.True(gm._cards[gm._cardInHand[0] - 5].activeSelf);
         }
 
+        // A seat's card shown at the result draws only its own face: a number card its big suit, a face card its picture.
+        [Fact]
+        public void MauBinhAResultCardShowsOnlyItsOwnFace()
+        {
+            MB.GameManager gm = Join<MB.GameManager>("Casino_MauBinh", GameConfig.SCENE_MAUBINH_GAME);
+            MB.Card card = gm._players[0].cardsArray[0];
+            foreach (int n in new[] { C(3, 2), C(13, 4), C(3, 2) })
+            {
+                Push("GAME_RESULT", "{\"listResult\":[{\"userName\":\"tester1\",\"cardInHand\":[" + n + "]}]}", () => card.cardNumber == n);
+                Assert.Equal(n == C(3, 2) ? "tepto" : null, card.HoaTo.sprite?.name);
+                Assert.Equal(n == C(3, 2) ? null : "quankdo", card.Anh.sprite?.name);
+            }
+        }
+
         // Each type beats the one before it; the same type compares rank by rank; A-2-3-4-5 is the lowest straight.
         [Fact]
         public void MauBinhChiTypesRankInOrderAndTheWheelIsTheLowestStraight()

@@ -211,10 +211,12 @@ namespace Casino.MauBinh
                 if (val < 11)
                 {
                     HoaTo.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    Anh.sprite = null;
                 }
                 else
                 {
                     Anh.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    HoaTo.sprite = null;
                 }
             }
             
