@@ -195,11 +195,13 @@ namespace Casino.MauBinh
                 if (val < 11)
                 {
                     BaiChat2.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    BaiChat2.gameObject.SetActive(true);
                     BaiChat3.gameObject.SetActive(false);
                 }
                 else
                 {
                     BaiChat3.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    BaiChat3.gameObject.SetActive(true);
                     BaiChat2.gameObject.SetActive(false);
                 }
             }
