@@ -393,7 +393,7 @@ namespace Casino.MauBinh
                 timeSinceStarted = timeSinceStarted + Time.deltaTime;
                 if (timeSinceStarted >= timeDelay)
                 {
-                    float rate = timeSinceStarted / timeMove;
+                    float rate = (timeSinceStarted - timeDelay) / timeMove;
                     if (rate > 1) rate = 1;
                     transform.position = Vector3.Lerp(transform.position, newPos, rate);
                     transform.localScale = Vector3.Lerp(transform.localScale, newScale, rate);
