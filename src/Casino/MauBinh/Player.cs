@@ -19,7 +19,7 @@ namespace Casino.MauBinh
 
         private bool _isOwner;
 
-        private Coroutine avatarCoroutine;
+        private Coroutine avatarCoroutine, dangXepCoroutine;
 
         public bool IsConfirm
         {
@@ -92,7 +92,11 @@ namespace Casino.MauBinh
             imgStatus.transform.GetComponentInChildren<Text>().alignment = TextAnchor.MiddleCenter;
 
             if(val == "Đang xếp")
-                StartCoroutine(DangXepCorotine());
+            {
+                if (dangXepCoroutine != null)
+                    StopCoroutine(dangXepCoroutine);
+                dangXepCoroutine = StartCoroutine(DangXepCorotine());
+            }
         }
 
         IEnumerator DangXepCorotine()
