@@ -110,8 +110,13 @@ namespace Casino.MauBinh
                     ShowModal(pars.GetUtfString("message"));
                 if (cmd == "PLAYER_READY")
                     _btnReady.SetActive(true);
-                else if (cmd == "PLAYER_CONFIRM" || cmd == "PLAYER_UNCONFIRM")
-                    XepLaiBai(isMe ? _players[0] : null, cmd == "PLAYER_CONFIRM");
+                else if (cmd == "PLAYER_CONFIRM")
+                    XepLaiBai(isMe ? _players[0] : null, true);
+                else if (cmd == "PLAYER_UNCONFIRM" && isMe)
+                {
+                    XepBaiConfirm();
+                    _btnXepLai.SetActive(true);
+                }
                 return;
             }
             switch (cmd)
