@@ -96,6 +96,8 @@ namespace Casino.BaCay
                     StartCoroutine(Commons.ShowMessage(pars.GetUtfString("message"), Vector3.zero, 3f));
                 if (cmd == "PLAYER_READY")
                     _btnReady.gameObject.SetActive(true);
+                else if (cmd == "PLAYER_LEAVE")
+                    _btnBack.interactable = true;
                 return;
             }
             // lệnh của người khác có userName, trả lời lệnh của mình thì không
