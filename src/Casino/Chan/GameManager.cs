@@ -429,7 +429,7 @@ namespace Casino.Chan
             SFSObject data = (SFSObject)evt.Params["data"];
             bool isIcon = data.GetBool("isIcon");
             int idx = GetPlayerIndex(sender.Name, false);
-            if (idx < 0) {
+            if (idx < 0 || ListPlayers[idx].UserName != sender.Name) {
                 Vector3 pos = new Vector3(0, 4);
                 StartCoroutine(Commons.ShowMessage(pMessage, pos, 3f));
             } else {
