@@ -61,7 +61,7 @@ namespace Casino.TLMN
 				BoLuot = boLuot;
 			} else {
 				IsConfirm = false;
-				_boLuot = false;
+				BoLuot = false;
 			}
 			ClearGameInfo ();
 		}
