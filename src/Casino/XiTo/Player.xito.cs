@@ -33,6 +33,7 @@ namespace Casino.XiTo
             {
                 if (value < 0.0F)
                 {
+                    _totalBet = value;
                     TotalBet.SetActive(false);
                     return;
                 }
