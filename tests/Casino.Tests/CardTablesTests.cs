@@ -163,6 +163,20 @@ namespace Casino.Tests
             Assert.True(gm._cards[gm._cardInHand[0] - 5].activeSelf);
         }
 
+        // admin1 sits down at the waiting table: its seat shows no cards before the deal.
+        [Fact]
+        public void MauBinhASeatTakenBeforeTheDealShowsNoCards()
+        {
+            MB.GameManager gm = Join<MB.GameManager>("Casino_MauBinh", GameConfig.SCENE_MAUBINH_GAME);
+            ISFSObject p = new SFSObject();
+            p.PutBool("isplayrandom", true);
+            p.PutUtfString("randomGroupName", "1");
+            SmartFox other = Seated("admin1", "Casino_MauBinh", p);
+            Game.Until(() => gm._players[1].gameObject.activeSelf, "admin1 seated");
+            other.Disconnect();
+            Assert.DoesNotContain(gm._players[1].cardsArray, c => c.gameObject.activeSelf);
+        }
+
         // A seat's card shown at the result draws only its own face: a number card its big suit, a face card its picture.
         [Fact]
         public void MauBinhAResultCardShowsOnlyItsOwnFace()

@@ -121,7 +121,7 @@ namespace Casino.MauBinh
             get { return _cardNumber; }
             set
             {
-                gameObject.SetActive(true);
+                gameObject.SetActive(value >= 0);
                 if (_cardNumber == value) {
                     return;
                 }
