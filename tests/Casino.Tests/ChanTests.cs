@@ -303,7 +303,7 @@ namespace Casino.Tests
         }
 
         [Fact]
-        public void TheGaPotTakesItsShareAndPaysOut()
+        public void TheGaPotTakesItsSharePaysOutAndRefillsFromNothing()
         {
             Playing();
             Push("GOP_GA", """{ "message": "Góp gà", "listPlayer": [{ "userName": "tester1", "cashAffect:double": 500, "userCash:double": 99500 }] }""");
@@ -312,6 +312,8 @@ namespace Casino.Tests
             Assert.Equal("99.5K", Seat(0).txtCash.text);
             Push("CHIA_GA", """{ "message": "Ăn gà", "cashAffect:double": 3500, "tienGa:double": 0 }""");
             Game.Until(() => GM._txtGa.text == "$0", "the gà pot paid out", 5);
+            Push("GOP_GA", """{ "message": "Góp gà", "listPlayer": [{ "userName": "tester1", "cashAffect:double": 500, "userCash:double": 99000 }] }""");
+            Game.Until(() => GM._txtGa.text == "$500", "the next share alone in the pot", 8);
         }
 
         [Fact]
@@ -418,6 +420,19 @@ namespace Casino.Tests
             Enter();
             Game.Do("call GameManager.PlayerLeaveRoom");
             Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_LOBBY, "the lobby");
+        }
+
+        // Refused at the table, you go back to the game list and the table stops listening: a later refusal leaves the list alone.
+        [Fact]
+        public void ARefusedEntryGoesBackToTheGameListForGood()
+        {
+            Enter();
+            Push("PLAYER_ENTER_ROOM", """{ "status": false }""");
+            Game.Until(() => Engine.ActiveScene == "Games", "the game list");
+            Casino.Game.CasinoGamesController list = UnityEngine.Object.FindObjectOfType<Casino.Game.CasinoGamesController>();
+            Push("PLAYER_ENTER_ROOM", """{ "status": false }""");
+            Engine.Run(1f);
+            Assert.Same(list, UnityEngine.Object.FindObjectOfType<Casino.Game.CasinoGamesController>());
         }
 
         [Fact]

@@ -198,6 +198,7 @@ namespace Casino.Chan
             {
                 if (value == 0)
                 {
+                    this.tienGa = value;
                     _txtGa.text = "$0";
                 }
                 else
@@ -343,6 +344,7 @@ namespace Casino.Chan
                         break;
 
                     case Commands.PLAYER_ENTER_ROOM://chan not process
+                        reset();
                         AutoFade.LoadLevel(GameConfig.SCENE_CASINO_GAME);
                         break;
 
@@ -427,7 +429,7 @@ namespace Casino.Chan
             SFSObject data = (SFSObject)evt.Params["data"];
             bool isIcon = data.GetBool("isIcon");
             int idx = GetPlayerIndex(sender.Name, false);
-            if (idx < 0) {
+            if (idx < 0 || ListPlayers[idx].UserName != sender.Name) {
                 Vector3 pos = new Vector3(0, 4);
                 StartCoroutine(Commons.ShowMessage(pMessage, pos, 3f));
             } else {

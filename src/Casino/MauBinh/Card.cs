@@ -121,7 +121,7 @@ namespace Casino.MauBinh
             get { return _cardNumber; }
             set
             {
-                gameObject.SetActive(true);
+                gameObject.SetActive(value >= 0);
                 if (_cardNumber == value) {
                     return;
                 }
@@ -195,11 +195,13 @@ namespace Casino.MauBinh
                 if (val < 11)
                 {
                     BaiChat2.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    BaiChat2.gameObject.SetActive(true);
                     BaiChat3.gameObject.SetActive(false);
                 }
                 else
                 {
                     BaiChat3.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    BaiChat3.gameObject.SetActive(true);
                     BaiChat2.gameObject.SetActive(false);
                 }
             }
@@ -211,10 +213,12 @@ namespace Casino.MauBinh
                 if (val < 11)
                 {
                     HoaTo.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    Anh.sprite = null;
                 }
                 else
                 {
                     Anh.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    HoaTo.sprite = null;
                 }
             }
             
@@ -389,7 +393,7 @@ namespace Casino.MauBinh
                 timeSinceStarted = timeSinceStarted + Time.deltaTime;
                 if (timeSinceStarted >= timeDelay)
                 {
-                    float rate = timeSinceStarted / timeMove;
+                    float rate = (timeSinceStarted - timeDelay) / timeMove;
                     if (rate > 1) rate = 1;
                     transform.position = Vector3.Lerp(transform.position, newPos, rate);
                     transform.localScale = Vector3.Lerp(transform.localScale, newScale, rate);
