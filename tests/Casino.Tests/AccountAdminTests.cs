@@ -286,7 +286,7 @@ namespace Casino.Tests
             join.PutUtfString("randomGroupName", "1");
             SmartFox inviter = Seated("admin1", "Casino_TLMN", join);
             Push("tester1", "FRIEND_REQUEST_INVITE_GAME", "{\"msg\": \"Quản Trị mời bạn chơi Tiến Lên Miền Nam\", \"zone_name\": \"Casino_TLMN\", \"gameName\": \"Tiến Lên Miền Nam\", \"roomID\": "
-                + inviter.LastJoinedRoom.Id + ", \"password\": \"\"}");
+                + inviter.LastJoinedRoom.Id + ", \"password\": \"\", \"host\": \"127.0.0.2\", \"port\": " + Config.SFS_DEFAULT_TCP_PORT + "}"); // a host the client does not know
             Game.Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");
             ModalPanel.Instance().btnOk.onClick.Invoke();
             Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_TLMN_GAME, "the table");

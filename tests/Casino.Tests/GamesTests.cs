@@ -56,6 +56,22 @@ namespace Casino.Tests
             Assert.Equal("Tiến Lên Miền Nam", GameUserData.GetEnterGame());
         }
 
+        // A game whose server is on a host of its own is reached there, and that host is the one invitations name.
+        [Fact]
+        public void AGameOnAHostOfItsOwnIsReachedThere()
+        {
+            Enter();
+            SceneManager.Register(GameConfig.SCENE_CASINO_LOBBY);
+            try
+            {
+                Game.Do("call CasinoGamesController.ShowGameTable Casino_TLMN TLMN localhost " + Config.SFS_DEFAULT_TCP_PORT + " 1");
+                Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_LOBBY, "the lobby");
+                Assert.Equal(new[] { "Casino_TLMN", "localhost", "localhost" },
+                    new[] { ConnectionManager.Connection.CurrentZone, ConnectionManager.Connection.Config.Host, GameUserData.GetSfsHost() });
+            }
+            finally { GameUserData.SetSfsHost(Config.SFS_DEFAULT_HOST); }
+        }
+
         [Fact]
         public void TheGiftIconOpensTheNoticesOnTheirNewsTab()
         {
@@ -203,6 +219,8 @@ namespace Casino.Tests
             ISFSObject invite = SFSObject.NewInstance(), pars = SFSObject.NewInstance();
             invite.PutUtfString("msg", "Quản Trị mời bạn chơi Tiến Lên Miền Nam");
             invite.PutUtfString("gameName", "Tiến Lên Miền Nam");
+            invite.PutUtfString("host", "127.0.0.2"); // a host the client does not know: it joins through its own server
+            invite.PutInt("port", Config.SFS_DEFAULT_TCP_PORT);
             invite.PutInt("roomID", inviter.LastJoinedRoom.Id);
             invite.PutUtfString("password", "");
             pars.PutUtfString("userName", "tester1");

@@ -197,6 +197,32 @@ namespace Casino.Tests
             Assert.Equal(new[] { "tester1", "admin1" }, Items<UserLeaderBoardGameEntity>(Lobby.leaderboardItemPanel).Select(e => e.txtUserName.text));
         }
 
+        // An invitation to another zone naming a host the client does not know joins through the client's own server.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnInvitationsUnknownHostIsNotFollowed(bool levels)
+        {
+            Enter(levels, "Casino_MauBinh");
+            ISFSObject join = SFSObject.NewInstance(), invite = SFSObject.NewInstance(), pars = SFSObject.NewInstance();
+            join.PutBool("isplayrandom", true);
+            join.PutUtfString("randomGroupName", "1");
+            SmartFox inviter = Seated("admin1", "Casino_TLMN", join);
+            invite.PutUtfString("msg", "Quản Trị mời bạn chơi Tiến Lên Miền Nam");
+            invite.PutUtfString("host", "127.0.0.2");
+            invite.PutInt("port", Config.SFS_DEFAULT_TCP_PORT);
+            invite.PutInt("roomID", inviter.LastJoinedRoom.Id);
+            invite.PutUtfString("password", "");
+            pars.PutUtfString("userName", "tester1");
+            pars.PutSFSObject("inviteParam", invite);
+            inviter.Send(new ExtensionRequest("SEND_INVITE_REQUEST", pars));
+            Game.Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");
+            ModalPanel.Instance().btnOk.onClick.Invoke();
+            Assert.Equal(inviter.LastJoinedRoom.Id, InTable().Id);
+            Assert.Equal(Config.SFS_DEFAULT_HOST, ConnectionManager.Connection.Config.Host);
+            inviter.Disconnect();
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

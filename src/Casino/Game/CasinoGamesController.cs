@@ -914,6 +914,11 @@ namespace Casino.Game
         {
             Waiting.Start();
             isPlayGame = true;
+            if (invitationHost != Config.SFS_DEFAULT_HOST && invitationHost != GameUserData.GetSfsHost())
+            {
+                invitationHost = Config.SFS_DEFAULT_HOST;
+                invitationPort = Config.SFS_DEFAULT_TCP_PORT;
+            }
             if (invitationZone != string.Empty && invitationZone != sfs.CurrentZone)
             {
                 JoinOtherZone(invitationZone, invitationHost, invitationPort, invitationGameServerId);
@@ -971,10 +976,10 @@ namespace Casino.Game
             sfs.AddEventListener(SFSEvent.INVITATION, OnInvitation);
 
             ConfigData cfg = new ConfigData();
-            cfg.Host = Config.SFS_DEFAULT_HOST;
+            cfg.Host = host;
             cfg.Port = port;
             cfg.Zone = otherZone;
-            GameUserData.SetSfsHost(Config.SFS_DEFAULT_HOST);
+            GameUserData.SetSfsHost(host);
             GameUserData.SetSfsPort(port);
             GameUserData.SetGameServerId(serverId);
 

@@ -621,6 +621,11 @@ namespace Casino.Game
 		
 		void InvitationOK()
 		{
+			if((invitationHost != Config.SFS_DEFAULT_HOST) && (invitationHost != GameUserData.GetSfsHost()))
+			{
+				invitationHost = Config.SFS_DEFAULT_HOST;
+				invitationPort = Config.SFS_DEFAULT_TCP_PORT;
+			}
 			if((invitationZone != string.Empty) && (invitationZone != sfs.CurrentZone))
 			{
 				JoinOtherZone(invitationZone, invitationHost, invitationPort, invitationGameServerId);
