@@ -1,4 +1,6 @@
+using System.IO;
 using Casino.Utility;
+using Host;
 using UnityEngine;
 using Xunit;
 using static Casino.Tests.Game;
@@ -45,6 +47,45 @@ namespace Casino.Tests
                     "call GameRegisterController.RegisterClick");
             Game.Until(() => Modal() != null, "the error");
             Assert.Equal("Register", Engine.ActiveScene);
+        }
+
+        // Register over the shared connection while it is still connected: its answer is handled, with the partner as on a new connection.
+        [Fact]
+        public void RegisterOverTheConnectedConnectionOpensGames()
+        {
+            Game.Login();
+            StringWriter sent = new StringWriter();
+            Shell.Server.Log = TextWriter.Synchronized(sent);
+            try
+            {
+                Game.Do("load Register",
+                        "set GameRegisterController.txtUserName " + Game.NewName(),
+                        "set GameRegisterController.txtPassword 123456",
+                        "set GameRegisterController.txtConfirmPassword 123456",
+                        "call GameRegisterController.RegisterClick");
+                Game.Until(() => Engine.ActiveScene == "Games", "Games");
+            }
+            finally { Shell.Server.Log = null; }
+            Assert.Contains(sent.ToString().Split('\n'), l => l.Contains("\"register\"") && l.Contains("\"partnerId\""));
+        }
+
+        [Fact]
+        public void AnUnreachableServerStopsTheWait()
+        {
+            Game.Start("Register");
+            int port = Config.SFS_DEFAULT_TCP_PORT;
+            Config.SFS_DEFAULT_TCP_PORT = 1;
+            try
+            {
+                Game.Do("set GameRegisterController.txtUserName " + Game.NewName(),
+                        "set GameRegisterController.txtPassword 123456",
+                        "set GameRegisterController.txtConfirmPassword 123456",
+                        "call GameRegisterController.RegisterClick");
+                Game.Until(() => Modal() != null, "the message");
+            }
+            finally { Config.SFS_DEFAULT_TCP_PORT = port; }
+            Assert.Equal("Connection failed; is the server running at all?", Modal());
+            Assert.False(Waiting.IsShowing);
         }
 
         [Fact]

@@ -25,6 +25,9 @@ namespace Casino.Login
             if (ConnectionManager.IsInitialized)
             {
                 this.sfs = ConnectionManager.Connection;
+                this.sfs.AddEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, this.OnResponse);
+                this.sfs.AddEventListener(Sfs2X.Core.SFSEvent.LOGIN, this.OnLogin);
+                this.sfs.AddEventListener(Sfs2X.Core.SFSEvent.LOGIN_ERROR, this.OnLoginError);
             }
             this.modalPanel = ModalPanel.Instance();
             this.modalPanel.Opacity = 0.9f;
@@ -98,6 +101,7 @@ namespace Casino.Login
                     ConnectionManager.Connection = this.sfs;
                     ISFSObject _sfsObject = SFSObject.NewInstance();
                     _sfsObject.PutUtfString("type", "register");
+                    _sfsObject.PutUtfString("partnerId", GameConfig.PARTNER_ID);
                     _sfsObject.PutUtfString("pass", _passwordMD5);
                     this.sfs.Send(new LoginRequest(_userName, _passwordMD5, "InitZone", _sfsObject));
                 }
@@ -127,6 +131,7 @@ namespace Casino.Login
             }
             else
             {
+                Waiting.Stop();
                 this.modalPanel.Show("Connection failed; is the server running at all?");
             }
         }
@@ -212,6 +217,8 @@ namespace Casino.Login
 
         public void BackLoginScene()
         {
+            if (this.sfs != null)
+                this.sfs.RemoveAllEventListeners();
             AutoFade.LoadLevel(GameConfig.SCENE_LOGIN);
         }
 
