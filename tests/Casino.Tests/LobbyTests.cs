@@ -87,6 +87,17 @@ namespace Casino.Tests
             Assert.Equal(new[] { "BÀN CHIP" }, Items<GroupEntity>(Lobby.groupListPanel).Select(g => g.groupName.text));
         }
 
+        // The server's groups answered again without a Chip group: choosing Chip shows no group.
+        [Fact]
+        public void ACurrencyWithoutGroupsShowsNone()
+        {
+            Enter();
+            Assert.StartsWith("pushed", Shell.Server.Push("tester1", "GET_ROOM_TYPES", "{\"roomTypeID\": [\"1\"], \"roomTypeName\": [\"Bàn Vàng\"], \"roomTypeCurrency\": [\"Gold\"]}"));
+            Game.Until(() => Items<GroupEntity>(Lobby.groupListPanel).Length == 1, "the gold group alone");
+            Game.Do("call CasinoLobbyController.ChangeCurrencyCode silver", "wait 0.1");
+            Assert.Empty(Items<GroupEntity>(Lobby.groupListPanel));
+        }
+
         [Fact]
         public void RoomsAppearCountTheirPlayersAndLeaveLive()
         {

@@ -600,7 +600,8 @@ namespace Casino.Game
             }
             BindGroupData();
             Commons.WriteLog("groupIndexSelected " + groupIndexSelected);
-            LoadRoomData(groupList[groupIndexSelected].groupName, groupList[groupIndexSelected].groupID);
+            if (groupIndexSelected >= 0)
+                LoadRoomData(groupList[groupIndexSelected].groupName, groupList[groupIndexSelected].groupID);
         }
 
         private void BindData()
@@ -620,6 +621,8 @@ namespace Casino.Game
         private void AddGroupData(ISFSObject pms)
         {
             groupList.Clear();
+            firstGroupIndexKrao = -1;
+            firstGroupIndexSiling = -1;
             String[] groupId = pms.GetUtfStringArray(GameConfig.SFS_PARAM_TABLE_LIST_ROOM_TYPE_ID);
             String[] groupName = pms.GetUtfStringArray(GameConfig.SFS_PARAM_TABLE_LIST_ROOM_TYPE_NAME);
             String[] currency = pms.GetUtfStringArray(GameConfig.SFS_PARAM_TABLE_LIST_ROOM_TYPE_CURRENCY);
