@@ -414,6 +414,18 @@ namespace Casino.Tests
 
         // Game rules
 
+        // The game list answered again: one rules tab per game.
+        [Fact]
+        public void ASecondGameListKeepsOneRulesTabPerGame()
+        {
+            Enter();
+            CasinoLuatChoi luatChoi = Dialog<CasinoLuatChoi>();
+            Push("GET_GAME_TYPES", "{\"gameTypeID\": [\"Casino_TLMN\", \"Casino_MauBinh\"], \"gameTypeName\": [\"Tiến Lên Miền Nam\", \"Mậu Binh\"], "
+                + "\"gameTypeIcon\": [\"icon_tlmn\", \"icon_maubinh\"], \"gameServerId:utf[]\": [], \"gameHost:utf[]\": [], \"gamePort:int[]\": []}");
+            Game.Until(() => luatChoi.transformBtnGameType.childCount == 2, "the two tabs");
+            Assert.Equal(2, luatChoi.lstButtonGameTypes.Count);
+        }
+
         [Fact]
         public void TheRulesStartAtTheLastGameAndFollowTheTab()
         {

@@ -88,6 +88,12 @@ namespace Casino.Game
         public void BindGameTypes(ISFSObject pms)
         {
             isGetGameType = true;
+            lstGameTypes.Clear();
+            lstButtonGameTypes.Clear();
+            foreach (Transform child in transformBtnGameType.transform)
+            {
+                Destroy(child.gameObject);
+            }
             string[] game_names = pms.GetUtfStringArray(GameConfig.SFS_PARAM_GAME_LIST_GAME_TYPE_NAME);
             string[] game_ids = pms.GetUtfStringArray(GameConfig.SFS_PARAM_GAME_LIST_GAME_TYPE_ID);
 
