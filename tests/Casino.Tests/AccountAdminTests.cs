@@ -276,6 +276,25 @@ namespace Casino.Tests
             Game.Until(() => Modal() == message, message);
         }
 
+        // The user's info answered again once the screen is left for the top-up: the gone screen takes no part.
+        [Fact]
+        public void TopUpLeavesTheScreenWithoutItsListeners()
+        {
+            Open("tester1");
+            Game.Do("call CasinoThongTinController.NapGold");
+            Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_NAPTIEN, "the top-up");
+            StringWriter err = new StringWriter();
+            TextWriter stderr = System.Console.Error;
+            System.Console.SetError(err);
+            try
+            {
+                Push("tester1", "GET_USER_INFO", "{\"userName\": \"tester1\", \"userID\": \"1001\", \"displayName\": \"Tester Một\", \"vipName\": \"VIP 1\"}");
+                Game.Do("wait 0.3");
+            }
+            finally { System.Console.SetError(stderr); }
+            Assert.DoesNotContain("Exception", err.ToString());
+        }
+
         [Fact]
         public void AnAcceptedInvitationLogsIntoTheOtherZoneAndOpensTheTable()
         {

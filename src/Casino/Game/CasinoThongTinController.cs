@@ -472,7 +472,7 @@ namespace Casino.Game
             modalPanel.Show("Tạo tài khoản thành công");
             UserName.text = txtCreateUserName.text;
             btnChangeInfo.gameObject.SetActive(true);
-            btnTradeCash.gameObject.SetActive(true);
+            btnTradeCash.gameObject.SetActive(GameUserData.IsAppInfo());
             btnChangePass.gameObject.SetActive(true);
             btnTradePass.gameObject.SetActive(true);
             btnCreateUser.gameObject.SetActive(false);
@@ -788,6 +788,7 @@ namespace Casino.Game
         /*** Từ đây là các method dùng chung cho Chiến Công*/
         public void NapGold()
         {
+            reset();
             AutoFade.LoadLevel(GameConfig.SCENE_CASINO_NAPTIEN);
         }
 
