@@ -48,6 +48,7 @@ namespace UnityEngine
         internal static readonly Stopwatch clock = Stopwatch.StartNew();
         internal static int hold, frame, depth;
         internal static float now, dt;
+        internal static bool endOfFrame; // while a coroutine resumes from WaitForEndOfFrame: the frame is drawn
         static bool inFrame, loading;
         static string pending;
         static readonly List<Type> fillPath = new List<Type>();
@@ -73,7 +74,7 @@ namespace UnityEngine
                 {
                     if (c.done) continue;
                     if (c.owner.dead || !c.owner.go.activeInHierarchy) c.done = true;
-                    else if (Ready(c)) Step(c);
+                    else if (Ready(c)) { endOfFrame = c.wait is WaitForEndOfFrame; Step(c); endOfFrame = false; }
                 }
                 routines.RemoveAll(c => c.done);
                 var due = doomed.Where(d => d.t <= now).ToList();

@@ -171,8 +171,13 @@ namespace Casino.Tests
         public void CameraSavesTheScreenUnderTheGamesName(string zone, string game)
         {
             Enter(zone);
-            Game.Do("call ButtonManager.Camera_OnClick");
+            StringWriter err = new StringWriter();
+            TextWriter stderr = Console.Error;
+            Console.SetError(err);
+            try { Game.Do("call ButtonManager.Camera_OnClick", "wait 0.1"); }
+            finally { Console.SetError(stderr); }
             CaptureScreen capture = Find<CaptureScreen>();
+            Assert.DoesNotContain("ReadPixels", err.ToString()); // read once the frame is drawn
             Assert.Matches("^" + game + @"_\d{14}\.png$", capture.filename);
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, capture.filename)));
             Assert.True(capture.panel.activeSelf);

@@ -519,6 +519,7 @@ namespace Casino.Tests
             Game.Do("call ButtonManager.Chat_OnClick", "call ButtonManager.Camera_OnClick", "call ButtonManager.Setting_OnClick", "call ButtonManager.NapTien_OnClick");
             Assert.True(UnityEngine.Object.FindObjectOfType<ChatManager>()._panelContent.activeSelf);
             CaptureScreen capture = UnityEngine.Object.FindObjectOfType<CaptureScreen>();
+            Game.Do("wait 0.1");
             Assert.StartsWith(game + "_", capture.filename);
             Assert.True(capture.panel.activeSelf && File.Exists(Path.Combine(Application.persistentDataPath, capture.filename)));
             Assert.True(UnityEngine.Object.FindObjectOfType<SettingDialog>().panel.activeSelf);

@@ -347,7 +347,7 @@ namespace Casino.Tests
         {
             VaoBan(game);
             GameObject.Find(panel)?.SetActive(false);
-            Game.Do("call ButtonManager." + button);
+            Game.Do("call ButtonManager." + button, "wait 0.1"); // the screenshot is taken once the frame is drawn
             Assert.NotNull(GameObject.Find(panel));
         }
     }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using UnityEngine;
 
@@ -13,6 +14,13 @@ namespace Casino.Utility
 
         public void Show()
         {
+            StartCoroutine(Capture());
+        }
+
+        // The screen can be read once the frame is drawn.
+        IEnumerator Capture()
+        {
+            yield return new WaitForEndOfFrame();
             Texture2D texture = new Texture2D(Screen.width, Screen.height);
             texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             texture.Apply();
