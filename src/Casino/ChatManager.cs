@@ -74,6 +74,12 @@ namespace Casino
                 sfs.ProcessEvents();
         }
 
+        void OnDestroy()
+        {
+            if (sfs != null)
+                sfs.RemoveEventListener(SFSEvent.PUBLIC_MESSAGE, OnPublicMessage);
+        }
+
         public void SetQuickChatList(List<string> list)
         {
             _quickChatList = new List<string>(list);

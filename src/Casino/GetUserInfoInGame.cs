@@ -65,9 +65,9 @@ namespace Casino
 
 		private void ResponseReceived(BaseEvent evt)
 		{
-			Waiting.Stop();
-
 			string cmd = (string)evt.Params["cmd"];
+			if (cmd == "GET_USER_INFO" || cmd == "KICK_USER")
+				Waiting.Stop();
 			SFSObject pars = (SFSObject)evt.Params["params"];
 			bool success = pars.GetBool("status");
 
@@ -220,6 +220,8 @@ namespace Casino
 		{
 			Waiting.Start();
 			getCount = 1;
+			if (cGetInfo != null)
+				StopCoroutine(cGetInfo);
 			cGetInfo = StartCoroutine(getInfo());
 		}
 
@@ -233,6 +235,7 @@ namespace Casino
 			sfs.Send(new ExtensionRequest("GET_USER_INFO", pars, sfs.LastJoinedRoom));
 			getCount++;
 			yield return new WaitForSeconds(15);
+			_userName = string.Empty;
 			Waiting.Stop();
 			Close_OnClick();
 			var _modalPanel = ModalPanel.Instance();

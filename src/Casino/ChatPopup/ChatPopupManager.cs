@@ -62,6 +62,12 @@ namespace Casino.ChatPopup
                 sfs.ProcessEvents();
         }
 
+        void OnDestroy()
+        {
+            if (sfs != null)
+                sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
+        }
+
         private void LoadData(ISFSObject pars)
         {
             foreach (Transform child in listRoomPanel.transform)
@@ -282,7 +288,12 @@ namespace Casino.ChatPopup
         {
             WWW www = new WWW(url);
             yield return www;
-            sms.avatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            if (string.IsNullOrEmpty(www.error))
+            {
+                Texture2D texture = www.texture;
+                sms.avatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
+            }
+            www.Dispose();
         }
 
         private void ReceiveMessage(ISFSObject pars)
@@ -371,6 +382,7 @@ namespace Casino.ChatPopup
             {
                 ISFSObject parameters = SFSObject.NewInstance();
                 sfs.Send(new ExtensionRequest("CHAT_DEACTIVED", parameters));
+                sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
             }
 
             StartCoroutine(Commons.MoveObjectToLocalPos(chatPopupPanel.gameObject, chatPopupPanel.transform.localPosition, Vector3.zero, 0.3f, true, false, 0f));

@@ -62,6 +62,11 @@ namespace Casino.Game {
 
 		}
 
+		void OnDestroy () {
+			if (sfs != null)
+				sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
+		}
+
 		void ResponseReceived(BaseEvent evt)
 		{
 			Waiting.Stop();

@@ -410,6 +410,7 @@ namespace Casino.Game
                     else
                     {
                         imgEmailUnread.gameObject.SetActive(false);
+                        countEmailUnread = 0;
                     }
                 }
             }

@@ -519,6 +519,7 @@ namespace Casino.Game
                     else
                     {
                         imgEmailUnread.gameObject.SetActive(false);
+                        this.countEmailUnread = 0;
                     }
                 }
             }
