@@ -414,7 +414,7 @@ namespace Casino.Tests
 
         // Game rules
 
-        // The game list answered again: one rules tab per game.
+        // The game list answered again: one rules tab and one leaderboard tab per game.
         [Fact]
         public void ASecondGameListKeepsOneRulesTabPerGame()
         {
@@ -424,6 +424,7 @@ namespace Casino.Tests
                 + "\"gameTypeIcon\": [\"icon_tlmn\", \"icon_maubinh\"], \"gameServerId:utf[]\": [], \"gameHost:utf[]\": [], \"gamePort:int[]\": []}");
             Game.Until(() => luatChoi.transformBtnGameType.childCount == 2, "the two tabs");
             Assert.Equal(2, luatChoi.lstButtonGameTypes.Count);
+            Assert.Equal(2, Dialog<CasinoXepHang>().lstButtonGameTypes.Count);
         }
 
         [Fact]

@@ -152,6 +152,12 @@ namespace Casino.Game
             {
                 return;
             }
+            foreach (Button btn in lstButtonGameTypes)
+            {
+                Destroy(btn.gameObject);
+            }
+            lstButtonGameTypes.Clear();
+            lstGameTypes.Clear();
             btnDaiGia.transform.SetParent(transformBtnGameType);
             btnDaiGia.transform.localScale = new Vector3(1f, 1f, 0f);
 
