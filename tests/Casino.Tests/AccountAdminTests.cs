@@ -276,6 +276,25 @@ namespace Casino.Tests
             Game.Until(() => Modal() == message, message);
         }
 
+        // The user's info answered again once the screen is left for the top-up: the gone screen takes no part.
+        [Fact]
+        public void TopUpLeavesTheScreenWithoutItsListeners()
+        {
+            Open("tester1");
+            Game.Do("call CasinoThongTinController.NapGold");
+            Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_CASINO_NAPTIEN, "the top-up");
+            StringWriter err = new StringWriter();
+            TextWriter stderr = System.Console.Error;
+            System.Console.SetError(err);
+            try
+            {
+                Push("tester1", "GET_USER_INFO", "{\"userName\": \"tester1\", \"userID\": \"1001\", \"displayName\": \"Tester Một\", \"vipName\": \"VIP 1\"}");
+                Game.Do("wait 0.3");
+            }
+            finally { System.Console.SetError(stderr); }
+            Assert.DoesNotContain("Exception", err.ToString());
+        }
+
         [Fact]
         public void AnAcceptedInvitationLogsIntoTheOtherZoneAndOpensTheTable()
         {
@@ -286,7 +305,7 @@ namespace Casino.Tests
             join.PutUtfString("randomGroupName", "1");
             SmartFox inviter = Seated("admin1", "Casino_TLMN", join);
             Push("tester1", "FRIEND_REQUEST_INVITE_GAME", "{\"msg\": \"Quản Trị mời bạn chơi Tiến Lên Miền Nam\", \"zone_name\": \"Casino_TLMN\", \"gameName\": \"Tiến Lên Miền Nam\", \"roomID\": "
-                + inviter.LastJoinedRoom.Id + ", \"password\": \"\"}");
+                + inviter.LastJoinedRoom.Id + ", \"password\": \"\", \"host\": \"127.0.0.2\", \"port\": " + Config.SFS_DEFAULT_TCP_PORT + "}"); // a host the client does not know
             Game.Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");
             ModalPanel.Instance().btnOk.onClick.Invoke();
             Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_TLMN_GAME, "the table");

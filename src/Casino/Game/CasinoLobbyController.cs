@@ -519,6 +519,7 @@ namespace Casino.Game
                     else
                     {
                         imgEmailUnread.gameObject.SetActive(false);
+                        this.countEmailUnread = 0;
                     }
                 }
             }
@@ -600,7 +601,8 @@ namespace Casino.Game
             }
             BindGroupData();
             Commons.WriteLog("groupIndexSelected " + groupIndexSelected);
-            LoadRoomData(groupList[groupIndexSelected].groupName, groupList[groupIndexSelected].groupID);
+            if (groupIndexSelected >= 0)
+                LoadRoomData(groupList[groupIndexSelected].groupName, groupList[groupIndexSelected].groupID);
         }
 
         private void BindData()
@@ -620,6 +622,8 @@ namespace Casino.Game
         private void AddGroupData(ISFSObject pms)
         {
             groupList.Clear();
+            firstGroupIndexKrao = -1;
+            firstGroupIndexSiling = -1;
             String[] groupId = pms.GetUtfStringArray(GameConfig.SFS_PARAM_TABLE_LIST_ROOM_TYPE_ID);
             String[] groupName = pms.GetUtfStringArray(GameConfig.SFS_PARAM_TABLE_LIST_ROOM_TYPE_NAME);
             String[] currency = pms.GetUtfStringArray(GameConfig.SFS_PARAM_TABLE_LIST_ROOM_TYPE_CURRENCY);
@@ -1497,6 +1501,11 @@ namespace Casino.Game
 
         private void InvitationOK()
         {
+            if (invitationHost != Config.SFS_DEFAULT_HOST && invitationHost != GameUserData.GetSfsHost())
+            {
+                invitationHost = Config.SFS_DEFAULT_HOST;
+                invitationPort = Config.SFS_DEFAULT_TCP_PORT;
+            }
             if (invitationZone != string.Empty && invitationZone != sfs.CurrentZone)
             {
                 JoinOtherZone(invitationZone, invitationHost, invitationPort, invitationGameServerId);
