@@ -28,8 +28,8 @@ namespace UnityEngine
         }
         // The loaded PNG, else a blank 1x1 PNG.
         public byte[] EncodeToPNG() => png ?? Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
-        // Reads nothing; outside a drawn frame Unity logs its error.
-        public void ReadPixels(Rect source, int destX, int destY) { if (!Engine.endOfFrame) Debug.LogError("ReadPixels was called to read pixels from system frame buffer, while not inside drawing frame."); }
+        // Reads nothing; outside a drawn frame (WaitForEndOfFrame) the screen can't be read, and the engine says so.
+        public void ReadPixels(Rect source, int destX, int destY) { if (!Engine.endOfFrame) Debug.LogError("ReadPixels: the screen is read outside a drawn frame"); }
         public void Apply() { }
     }
 
