@@ -93,6 +93,22 @@ namespace Casino.Tests
             return sfs;
         }
 
+        // The inviter (at its table) invites tester1 through the server, naming a host the client does not know.
+        public static void Invite(SmartFox inviter)
+        {
+            ISFSObject invite = SFSObject.NewInstance(), pars = SFSObject.NewInstance();
+            invite.PutUtfString("msg", "Quản Trị mời bạn chơi Tiến Lên Miền Nam");
+            invite.PutUtfString("gameName", "Tiến Lên Miền Nam");
+            invite.PutUtfString("host", "127.0.0.2");
+            invite.PutInt("port", Config.SFS_DEFAULT_TCP_PORT);
+            invite.PutInt("roomID", inviter.LastJoinedRoom.Id);
+            invite.PutUtfString("password", "");
+            pars.PutUtfString("userName", "tester1");
+            pars.PutSFSObject("inviteParam", invite);
+            inviter.Send(new ExtensionRequest("SEND_INVITE_REQUEST", pars));
+            Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");
+        }
+
         // A new user name for each registration, since accounts live as long as the server.
         public static string NewName()
         {

@@ -216,17 +216,7 @@ namespace Casino.Tests
             join.PutUtfString("randomGroupName", "1");
             inviter.Send(new ExtensionRequest("USER_JOIN_ROOM", join));
             Game.Until(() => { inviter.ProcessEvents(); return inviter.LastJoinedRoom != null; }, "the inviter's table");
-            ISFSObject invite = SFSObject.NewInstance(), pars = SFSObject.NewInstance();
-            invite.PutUtfString("msg", "Quản Trị mời bạn chơi Tiến Lên Miền Nam");
-            invite.PutUtfString("gameName", "Tiến Lên Miền Nam");
-            invite.PutUtfString("host", "127.0.0.2"); // a host the client does not know: it joins through its own server
-            invite.PutInt("port", Config.SFS_DEFAULT_TCP_PORT);
-            invite.PutInt("roomID", inviter.LastJoinedRoom.Id);
-            invite.PutUtfString("password", "");
-            pars.PutUtfString("userName", "tester1");
-            pars.PutSFSObject("inviteParam", invite);
-            inviter.Send(new ExtensionRequest("SEND_INVITE_REQUEST", pars));
-            Game.Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");
+            Invite(inviter); // naming a host the client does not know: it joins through its own server
             ModalPanel.Instance().btnOk.onClick.Invoke();
             Game.Until(() => Engine.ActiveScene == GameConfig.SCENE_TLMN_GAME, "the table");
             Assert.Equal("Casino_TLMN", ConnectionManager.Connection.CurrentZone);

@@ -215,19 +215,11 @@ namespace Casino.Tests
         public void AnInvitationsUnknownHostIsNotFollowed(bool levels)
         {
             Enter(levels, "Casino_MauBinh");
-            ISFSObject join = SFSObject.NewInstance(), invite = SFSObject.NewInstance(), pars = SFSObject.NewInstance();
+            ISFSObject join = SFSObject.NewInstance();
             join.PutBool("isplayrandom", true);
             join.PutUtfString("randomGroupName", "1");
             SmartFox inviter = Seated("admin1", "Casino_TLMN", join);
-            invite.PutUtfString("msg", "Quản Trị mời bạn chơi Tiến Lên Miền Nam");
-            invite.PutUtfString("host", "127.0.0.2");
-            invite.PutInt("port", Config.SFS_DEFAULT_TCP_PORT);
-            invite.PutInt("roomID", inviter.LastJoinedRoom.Id);
-            invite.PutUtfString("password", "");
-            pars.PutUtfString("userName", "tester1");
-            pars.PutSFSObject("inviteParam", invite);
-            inviter.Send(new ExtensionRequest("SEND_INVITE_REQUEST", pars));
-            Game.Until(() => Modal() == "Quản Trị mời bạn chơi Tiến Lên Miền Nam", "the invitation");
+            Invite(inviter);
             ModalPanel.Instance().btnOk.onClick.Invoke();
             Assert.Equal(inviter.LastJoinedRoom.Id, InTable().Id);
             Assert.Equal(Config.SFS_DEFAULT_HOST, ConnectionManager.Connection.Config.Host);
