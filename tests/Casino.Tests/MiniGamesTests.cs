@@ -228,10 +228,12 @@ namespace Casino.Tests
             Run("push tester1 VQMM_GAME_STATE {'goldBag:double':250000}", "call VongQuayMayManManager.Spin");
             Game.Until(() => vq.inAction, "the spin");
             Assert.False(vq.centerButton.interactable);
-            Game.Until(() => !vq.inAction, "the stop", 30);
-            // item k stops within 18 degrees of 360 - 36k, its sector lit
+            Game.Until(() => !vq.inAction && !vq.inAction2, "the stop", 30);
+            // item k stops within 18 degrees of 360 - 36k, its sector lit; the second wheel's items are 11..20
             Assert.InRange(vq.wheel1.transform.localRotation.eulerAngles.z, 252 - 18, 252 + 18);
             Assert.Equal(new[] { 3 }, vq.sectors.Select((s, i) => s.enabled ? i : -1).Where(i => i >= 0));
+            Assert.InRange(vq.wheel2.transform.localRotation.eulerAngles.z, 216 - 18, 216 + 18);
+            Assert.Equal(new[] { 4 }, vq.sectors2.Select((s, i) => s.enabled ? i : -1).Where(i => i >= 0));
             Assert.True(vq.centerButton.interactable);
             Assert.Equal(new[] { string.Format("+{0:N0}", 5000) }, Popups());
             Assert.Equal("250000", vq.txtQuyVQMM.text);

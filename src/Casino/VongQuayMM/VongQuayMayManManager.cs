@@ -416,8 +416,10 @@ namespace Casino.VongQuayMM
             _allowSpeedChange = true;
 
             UpdateBubblesView(activeBubble);
+            UpdateBubbles2View(activeBubble);
             centerButton.interactable = false;
             inAction = true;
+            inAction2 = true;
         }
 
 
@@ -448,6 +450,7 @@ namespace Casino.VongQuayMM
             UpdateBubbles2View(activeBubble);
             centerButton.interactable = false;
             inAction = true;
+            inAction2 = true;
         }
 
         public void SetWinData(int itemId)
@@ -538,6 +541,73 @@ namespace Casino.VongQuayMM
                     }
                 }
             }
+
+            if (_allowRotate2 && _rotateCurrentSpeed2 > 1.5f)
+            {
+                wheel2.transform.Rotate(0, 0, -_rotateCurrentSpeed2);
+                if (_allowSpeedChange)
+                {
+                    if (_rotateCurrentSpeed2 > 2.5f)
+                    {
+                        _rotateCurrentSpeed2 -= 0.0068f;
+                    }
+                    else if (_rotateCurrentSpeed2 > 2)
+                    {
+                        _rotateCurrentSpeed2 -= 0.01015f;
+                    }
+                    else
+                    {
+                        _rotateCurrentSpeed2 -= 0.0135f;
+                    }
+                }
+                FixBubbles2();
+                FixPointer2();
+            }
+
+            if (_allowRotate2 && _rotateCurrentSpeed2 <= 1.5f)
+            {
+                wheel2.transform.Rotate(0, 0, -_rotateCurrentSpeed2);
+                if (_fixedSpeedChange2 == 0)
+                {
+                    _fixedSpeedChange2 = GetFixedSpeedChange2();
+                }
+                if (_fixedSpeedChange2 != 0)
+                {
+                    _rotateCurrentSpeed2 -= _fixedSpeedChange2;
+                }
+
+                FixBubbles2();
+                float pointerMultpiler2 = FixPointer2();
+                if (_rotateCurrentSpeed2 > 0 && _rotateCurrentSpeed2 < 0.02f)
+                {
+                    float correctAngle2 = (360 - _targetItemNum2 * 36);
+                    if (wheel2.transform.localRotation.eulerAngles.z - correctAngle2 >= 14)
+                    {
+                        _rotateCurrentSpeed2 += 0.005f;
+                    }
+                    if (wheel2.transform.localRotation.eulerAngles.z - correctAngle2 <= -14)
+                    {
+                        _rotateCurrentSpeed2 = -0.005f;
+                        wheel2.transform.Rotate(0, 0, -_rotateCurrentSpeed2);
+                    }
+                }
+                if (_rotateCurrentSpeed2 <= 0)
+                {
+                    _allowRotate2 = false;
+                    if (pointerMultpiler2 < 6 || pointerMultpiler2 > 33)
+                    {
+                        StartCoroutine(FinishRotation2(0.05f, 1));
+                    }
+                    else if (pointerMultpiler2 > 30)
+                    {
+                        StartCoroutine(FinishRotation2(0.025f, -1));
+                    }
+                    else
+                    {
+                        Done2();
+                    }
+                }
+            }
         }
 
 
@@ -604,7 +674,7 @@ namespace Casino.VongQuayMM
             float multiplier;
             Vector3 eulerAngle;
             eulerAngle = wheel2.transform.localRotation.eulerAngles;
-            multiplier = (Mathf.Abs(eulerAngle.z) - _pointerWheelShift) % _pointerWheelDelta;
+            multiplier = (Mathf.Abs(eulerAngle.z) + _pointerWheelShift) % _pointerWheelDelta;
 
             int sector = Mathf.FloorToInt((eulerAngle.z + _pointerWheelShift) / _pointerWheelDelta);
 
