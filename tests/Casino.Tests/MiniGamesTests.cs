@@ -152,6 +152,18 @@ namespace Casino.Tests
         }
 
         [Fact]
+        public void TaiXiuRowsDroppedByANewStateTakeNoMoreAnswers()
+        {
+            TaiXiuMiniManager txm = OpenTaiXiu();
+            TaiXiuMiniHistory old = txm.panelHistoryDetail.GetComponentInChildren<TaiXiuMiniHistory>();
+            Run("push tester1 TAIXIU_GAME_STATE " + State);
+            Game.Until(() => old == null, "the new rows");
+            Run("call TaiXiuMiniHistory.ViewDetail_OnClick");
+            Game.Until(() => txm.historyDetailManager.goContentPanel.activeSelf, "the detail");
+            Assert.Empty(old.xiuCuocList);
+        }
+
+        [Fact]
         public void TaiXiuChat()
         {
             TaiXiuMiniManager txm = OpenTaiXiu();

@@ -269,6 +269,19 @@ namespace Casino.Tests
         }
 
         [Fact]
+        public void TaiXiuRowsDroppedByANewStateTakeNoMoreAnswers()
+        {
+            SmartFox sfs = Enter("Casino_TaiXiu");
+            TaiXiu.GameManager gm = TaiXiuTable(sfs);
+            TaiXiu.TaiXiuHistory old = gm._panelHistory.transform.GetChild(0).GetComponent<TaiXiu.TaiXiuHistory>();
+            TaiXiuTable(sfs);
+            Game.Until(() => old == null, "the new rows");
+            gm._panelHistory.transform.GetChild(0).GetComponent<TaiXiu.TaiXiuHistory>().ViewDetail_OnClick();
+            Game.Until(() => Find<TaiXiu.HistoryDetailManager>().goContentPanel.activeSelf && !Waiting.IsShowing, "the detail");
+            Assert.Empty(old.xiuCuocList);
+        }
+
+        [Fact]
         public void TaiXiuRankPanelShowsTheTopWinners()
         {
             Enter("Casino_TaiXiu");

@@ -33,6 +33,14 @@ namespace Casino.TaiXiu
             sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
         }
 
+        private void OnDestroy()
+        {
+            if (sfs != null)
+            {
+                sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
+            }
+        }
+
         void ResponseReceived(BaseEvent evt)
         {
             string dataCmd = (string)evt.Params["cmd"];

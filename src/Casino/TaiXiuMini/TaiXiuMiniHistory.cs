@@ -23,6 +23,10 @@ namespace Casino.TaiXiuMini {
             sfs = Scripts.Network.ConnectionManager.Connection;
 			sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
 		}
+		private void OnDestroy(){
+			if(sfs != null)
+				sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
+		}
 		private void ResponseReceived(BaseEvent evt){
 		
 			string cmd = (string)evt.Params["cmd"];
