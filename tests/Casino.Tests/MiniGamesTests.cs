@@ -88,6 +88,14 @@ namespace Casino.Tests
         }
 
         [Fact]
+        public void TaiXiuOnSilverShowsTheSilverCash()
+        {
+            TaiXiuMiniManager txm = Open<TaiXiuMiniManager>("TaiXiu_OnClick");
+            Run("push tester1 TAIXIU_GAME_STATE " + State.Replace("'gold'", "'silver'"));
+            Game.Until(() => txm.txtPlayerCash.text == "50K", "the silver cash");
+        }
+
+        [Fact]
         public void TaiXiuBetsOnTai()
         {
             TaiXiuMiniManager txm = OpenTaiXiu();

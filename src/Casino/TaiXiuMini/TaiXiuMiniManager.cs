@@ -442,7 +442,7 @@ namespace Casino.TaiXiuMini
             txtCashBetXiu.text = "Đặt";
 
             currencyCode = pars.GetUtfString("currencyCode"); ;
-            PlayerCash = sfs.MySelf.GetVariable("UserCash").GetDoubleValue(); ;
+            PlayerCash = sfs.MySelf.GetVariable(currencyCode == "gold" ? "UserCash" : "UserCash_S").GetDoubleValue(); ;
             _gameBetList = pars.GetDoubleArray("betCashList").ToList();
             this.LoadPetRank(_gameBetList);
 
