@@ -121,7 +121,7 @@ namespace Casino
                 StopCoroutine(cMenuAntimation);
             }
             isShowMenu = true;
-            StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition,Vector3.one,0.3f,true,false, 0));
+            cMenuAntimation = StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition,Vector3.one,0.3f,true,false, 0));
             MenuDetail.transform.SetAsLastSibling();
         }
 
@@ -132,7 +132,7 @@ namespace Casino
                 StopCoroutine(cMenuAntimation);
             }
             isShowMenu = false;
-            StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition, Vector3.zero, 0.3f, true, false, 0));
+            cMenuAntimation = StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition, Vector3.zero, 0.3f, true, false, 0));
         }
     }
 }
