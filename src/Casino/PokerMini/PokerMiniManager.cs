@@ -594,8 +594,14 @@ namespace Casino.PokerMini
             WWW www = new WWW(url);
             yield return www;
             Waiting.Stop();
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                www.Dispose();
+                yield break;
+            }
             this.isLoadLuatChoi = true;
             this.imgLuatChoi.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0f, 0f));
+            www.Dispose();
 
         }
     }
