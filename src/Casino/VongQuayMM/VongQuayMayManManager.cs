@@ -873,7 +873,7 @@ namespace Casino.VongQuayMM
                 yield break;
 
 
-            GameObject go = (GameObject)Instantiate(Resources.Load("Prefaps/GameEffect/WonCash"));
+            GameObject go = null;
             if (currencyCode == "gold")
             {
                 go = (GameObject)Instantiate(Resources.Load("Prefaps/GameEffect/WonCash"));
