@@ -339,6 +339,7 @@ namespace Casino.TaiXiuMini
 
         private void GameStop()
         {
+            _gameState = GameState.KET_THUC;
             TaiUserBetCash = 0;
             XiuUserBetCash = 0;
             TaiTotalCash = 0;
