@@ -12,10 +12,13 @@ namespace Casino
         public float height = 400f;
         public float time = 2f;
 
+        private Coroutine cShowMotion;
+
         public void ShowMotion()
         {
-            StopAllCoroutines();
-            StartCoroutine(showMotion());
+            if (cShowMotion != null)
+                StopCoroutine(cShowMotion);
+            cShowMotion = StartCoroutine(showMotion());
         }
 
         IEnumerator showMotion()
