@@ -339,6 +339,7 @@ namespace Casino.TaiXiuMini
 
         private void GameStop()
         {
+            _gameState = GameState.KET_THUC;
             TaiUserBetCash = 0;
             XiuUserBetCash = 0;
             TaiTotalCash = 0;
@@ -442,7 +443,7 @@ namespace Casino.TaiXiuMini
             txtCashBetXiu.text = "Đặt";
 
             currencyCode = pars.GetUtfString("currencyCode"); ;
-            PlayerCash = sfs.MySelf.GetVariable("UserCash").GetDoubleValue(); ;
+            PlayerCash = sfs.MySelf.GetVariable(currencyCode == "gold" ? "UserCash" : "UserCash_S").GetDoubleValue(); ;
             _gameBetList = pars.GetDoubleArray("betCashList").ToList();
             this.LoadPetRank(_gameBetList);
 
