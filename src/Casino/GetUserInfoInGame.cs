@@ -63,6 +63,12 @@ namespace Casino
 			Clear();
 		}
 
+		void OnDestroy()
+		{
+			if (sfs != null)
+				sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
+		}
+
 		private void ResponseReceived(BaseEvent evt)
 		{
 			string cmd = (string)evt.Params["cmd"];
