@@ -47,7 +47,7 @@ namespace Casino.CoUp
             {
                 for (int j = 0; j < 10; j++)
                 {
-                    ViTri[i, j] = (Instantiate(Resources.Load<OCo>("Prefaps/CoUp/OCo")) as OCo);
+                    ViTri[i, j] = Instantiate(Resources.Load<OCo>("Prefaps/CoUp/OCo"));
                     ViTri[i, j].name = string.Format("OCo[{0},{1}]", i, j);
                     ViTri[i, j].transform.SetParent(BoardCanMove);
                     ViTri[i, j].transform.localScale = Vector3.one;
@@ -107,69 +107,69 @@ namespace Casino.CoUp
 
         private static GameObject InstantiateQuanCo(Transform Board, eQuanCo ten, ePhe phe, int thutu = 0)
         {
-            GameObject godj = (GameObject)Instantiate(Resources.Load("Prefaps/CoUp/QuanCo"));
+            GameObject quanco = (GameObject)Instantiate(Resources.Load("Prefaps/CoUp/QuanCo"));
             switch (ten)
             {
                 case eQuanCo.TUONG:
-                    godj.AddComponent<Tuong>();
-                    godj.GetComponent<Tuong>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Tuong>();
+                    quanco.GetComponent<Tuong>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
                 case eQuanCo.SY:
-                    godj.AddComponent<Sy>();
-                    godj.GetComponent<Sy>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Sy>();
+                    quanco.GetComponent<Sy>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
                 case eQuanCo.TINH:
-                    godj.AddComponent<Tinh>();
-                    godj.GetComponent<Tinh>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Tinh>();
+                    quanco.GetComponent<Tinh>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
                 case eQuanCo.XE:
-                    godj.AddComponent<Xe>();
-                    godj.GetComponent<Xe>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Xe>();
+                    quanco.GetComponent<Xe>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
                 case eQuanCo.PHAO:
-                    godj.AddComponent<Phao>();
-                    godj.GetComponent<Phao>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Phao>();
+                    quanco.GetComponent<Phao>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
                 case eQuanCo.MA:
-                    godj.AddComponent<Ma>();
-                    godj.GetComponent<Ma>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Ma>();
+                    quanco.GetComponent<Ma>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
                 case eQuanCo.TOT:
-                    godj.AddComponent<Tot>();
-                    godj.GetComponent<Tot>().imgQuanCo = godj.transform.GetChild(0).GetComponent<Image>();
+                    quanco.AddComponent<Tot>();
+                    quanco.GetComponent<Tot>().imgQuanCo = quanco.transform.GetChild(0).GetComponent<Image>();
                     break;
             };
 
-            godj.name = ten.ToString();
-            godj.transform.SetParent(Board);
-            godj.transform.localScale = Vector3.one;
+            quanco.name = ten.ToString();
+            quanco.transform.SetParent(Board);
+            quanco.transform.localScale = Vector3.one;
 
             switch (ten)
             {
                 case eQuanCo.TUONG:
-                    godj.GetComponent<Tuong>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Tuong>().Init(ten, phe, thutu);
                     break;
                 case eQuanCo.SY:
-                    godj.GetComponent<Sy>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Sy>().Init(ten, phe, thutu);
                     break;
                 case eQuanCo.TINH:
-                    godj.GetComponent<Tinh>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Tinh>().Init(ten, phe, thutu);
                     break;
                 case eQuanCo.XE:
-                    godj.GetComponent<Xe>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Xe>().Init(ten, phe, thutu);
                     break;
                 case eQuanCo.PHAO:
-                    godj.GetComponent<Phao>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Phao>().Init(ten, phe, thutu);
                     break;
                 case eQuanCo.MA:
-                    godj.GetComponent<Ma>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Ma>().Init(ten, phe, thutu);
                     break;
                 case eQuanCo.TOT:
-                    godj.GetComponent<Tot>().Init(ten, phe, thutu);
+                    quanco.GetComponent<Tot>().Init(ten, phe, thutu);
                     break;
             };
-            godj.SetActive(false);
-            return godj;
+            quanco.SetActive(false);
+            return quanco;
         }
 
         public static void ResetCanMove()
