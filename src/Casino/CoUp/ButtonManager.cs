@@ -26,9 +26,9 @@ namespace Casino.CoUp
 
         public void Camera_OnClick()
         {
-            var chat = GameObject.FindGameObjectWithTag("CaptureDialog").GetComponent<CaptureScreen>();
-            chat.filename = string.Format("CoUp_{0}.png", System.DateTime.Now.ToString("yyyyMMddHHmmss"));
-            chat.Show();
+            var dlg = GameObject.FindGameObjectWithTag("CaptureDialog").GetComponent<CaptureScreen>();
+            dlg.filename = string.Format("CoUp_{0}.png", System.DateTime.Now.ToString("yyyyMMddHHmmss"));
+            dlg.Show();
         }
 
         public void NapTien_OnClick()
