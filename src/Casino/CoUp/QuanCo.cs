@@ -221,26 +221,26 @@ namespace Casino.CoUp
             int old_Cot = Cot;
             int old_Hang = Hang;
 
-            QuanCo quanbiit = null;
-            cPhe pquanbiit;
+            QuanCo quanBiAn = null;
+            cPhe pheBiAn;
             if (BanCo.ViTri[cot, hang].TenQuanCo != eQuanCo.KHONG_CO) //an quân kia
             {
-                pquanbiit = new cPhe();
+                pheBiAn = new cPhe();
                 if (BanCo.ViTri[cot, hang].Phe == ePhe.DO)
-                    pquanbiit = BanCo.PheDo;
+                    pheBiAn = BanCo.PheDo;
                 else
-                    pquanbiit = BanCo.PheDen;
+                    pheBiAn = BanCo.PheDen;
 
                 switch (BanCo.ViTri[cot, hang].TenQuanCo)
                 {
                     case eQuanCo.TUONG:
                         {
-                            quanbiit = pquanbiit.qTuong;
+                            quanBiAn = pheBiAn.qTuong;
                             break;
                         }
                     default:
                         {
-                            quanbiit = pquanbiit.qCo[BanCo.ViTri[cot, hang].ThuTu];
+                            quanBiAn = pheBiAn.qCo[BanCo.ViTri[cot, hang].ThuTu];
                             break;
                         }
                 }
@@ -258,8 +258,8 @@ namespace Casino.CoUp
             this.Hang = hang;
             this.Cot = cot;
 
-            if (quanbiit != null)
-                quanbiit.IsDead = true;
+            if (quanBiAn != null)
+                quanBiAn.IsDead = true;
 
 
             cPhe playerphe;
@@ -272,12 +272,12 @@ namespace Casino.CoUp
             if (BanCo.ChieuTuong(playerphe.qTuong))  //Neu bi chieu tuong thi k duoc di
                 lIsKingSafe = false;
 
-            if (quanbiit != null)
+            if (quanBiAn != null)
             {
-                quanbiit.IsDead = false;
-                BanCo.ViTri[cot, hang].TenQuanCo = quanbiit.Ten;
-                BanCo.ViTri[cot, hang].Phe = quanbiit.Phe;
-                BanCo.ViTri[cot, hang].ThuTu = quanbiit.ThuTu;
+                quanBiAn.IsDead = false;
+                BanCo.ViTri[cot, hang].TenQuanCo = quanBiAn.Ten;
+                BanCo.ViTri[cot, hang].Phe = quanBiAn.Phe;
+                BanCo.ViTri[cot, hang].ThuTu = quanBiAn.ThuTu;
             }
             else
             {
