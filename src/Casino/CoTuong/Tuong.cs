@@ -87,16 +87,16 @@ namespace Casino.CoTuong
                     else
                         hang2 = hang;
                 }
-                bool blocked = true;
+                bool doiMat = true;
                 for (int i = hang1; i < hang2; i++)
                 {
                     if (BanCo.ViTri[cot, i].TenQuanCo != eQuanCo.KHONG_CO)
                     {
-                        blocked = false;
+                        doiMat = false;
                         break;
                     }
                 }
-                if (blocked)
+                if (doiMat)
                 {
                     return false;
                 }
