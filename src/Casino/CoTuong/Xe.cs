@@ -89,7 +89,7 @@ namespace Casino.CoTuong
 
             if (BanCo.PheDo.qTuong.Cot == BanCo.PheDen.qTuong.Cot && Cot == BanCo.PheDo.qTuong.Cot)
             {
-                var flag = false;
+                var blocked = false;
                 if (cot != this.Cot)
                 {
                     var beginH = BanCo.PheDo.qTuong.Hang;
@@ -106,13 +106,13 @@ namespace Casino.CoTuong
 
                         if (BanCo.ViTri[Cot, i].TenQuanCo != eQuanCo.KHONG_CO)
                         {
-                            flag = true;
+                            blocked = true;
                             
                             break;
                         }
                     }
 
-                    if (!flag)
+                    if (!blocked)
                         return false;
                 }
                 
