@@ -131,7 +131,7 @@ namespace Casino.Game
             if (ConnectionManager.IsInitialized)
             {
                 sfs = ConnectionManager.Connection;
-                sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, (EventListenerDelegate)OnResponse);
+                sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnResponse);
                 sfs.AddEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
                 sfs.AddEventListener(SFSEvent.INVITATION, OnInvitation);
             }

@@ -1244,8 +1244,8 @@ namespace Casino.Game
             }
             if (roomMoneyCashRange.Length > 0)
             {
-                sliderCreateTableMoney.minValue = (float)0;
-                sliderCreateTableMoney.maxValue = (float)(lstMoneyCash.Count - 1);
+                sliderCreateTableMoney.minValue = 0;
+                sliderCreateTableMoney.maxValue = lstMoneyCash.Count - 1;
                 sliderCreateTableMoney.value = 0;
             }
             sliderCreateTablePerson.maxValue = roomMaxUser;
@@ -1328,7 +1328,7 @@ namespace Casino.Game
             ISFSObject pms = SFSObject.NewInstance();
             pms.PutUtfString("roomname", roomName);
             pms.PutUtfString("groupid", groupIDSelected);
-            pms.PutDouble("roomcash", double.Parse(roomCash.ToString()));
+            pms.PutDouble("roomcash", roomCash);
             pms.PutInt("maxuser", roomMaxUser);
             pms.PutUtfString("zonename", sfs.CurrentZone);
             pms.PutUtfString("password", roomPassword);

@@ -196,7 +196,7 @@ namespace Casino.Game
         #region GetRequest
         public void GetGameTypes()
         {
-            SFSObject pms = (SFSObject)SFSObject.NewInstance();
+            SFSObject pms = SFSObject.NewInstance();
             pms.PutUtfString("token", GameUserData.GetUserToken());
 
             ConnectionManager.SendRequest(GameConfig.SFS_CMD_GET_GAME_TYPE_DATA, pms);
@@ -221,7 +221,7 @@ namespace Casino.Game
         public void GetConfig(string zoneName)
         {
             Waiting.Start();
-            SFSObject pms = (SFSObject)SFSObject.NewInstance();
+            SFSObject pms = SFSObject.NewInstance();
             pms.PutUtfString("configKey", zoneName);
 
             ConnectionManager.SendRequest("GET_CONFIG", pms);

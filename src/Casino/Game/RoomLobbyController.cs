@@ -101,7 +101,7 @@ namespace Casino.Game
 
 			BindData();
 			
-			googleAnalytics.LogScreen(string.Format("{0}_Waiting", (object)sfs.CurrentZone));
+			googleAnalytics.LogScreen(string.Format("{0}_Waiting", sfs.CurrentZone));
 		}
 
 		void Start()
