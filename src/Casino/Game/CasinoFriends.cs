@@ -150,8 +150,8 @@ namespace Casino.Game {
 			}
 			entity.btnAccept.onClick = item.btnAccept;
 			entity.btnRemove.onClick = item.btnRemove;
-			entity.btnAccept.gameObject.SetActive(type == 2);
-			if(type == 0 || type == 1){
+			entity.btnAccept.gameObject.SetActive(type == UserFriends.RELATION_TYPE_ACCEPT_AWAIT);
+			if(type == UserFriends.RELATION_TYPE_FRIEND || type == UserFriends.RELATION_TYPE_REQUEST_AWAIT){
 				entity.btnRemove.transform.GetComponentInChildren<Text>().text = "Bỏ kết bạn";
 			}
 			cloneElement.transform.SetParent(RecFriendsContent);
@@ -159,7 +159,7 @@ namespace Casino.Game {
 		}
 		
 		public void btnAccept_Click(int type, string userId) {
-			if(type == 2)
+			if(type == UserFriends.RELATION_TYPE_ACCEPT_AWAIT)
 				StartCoroutine(UserFriends.FriendsAction(GameUserData.GetUserID(),userId,UserFriends.USERFRIEND_ACTION_ACCEPT, (bool callBack) => {
 					BtnTab_OnClick(type);
 				}));
@@ -167,7 +167,7 @@ namespace Casino.Game {
 		}
 		
 		public void btnRemove_Click(int type, string userId) {
-			int _action = type == 0 ? UserFriends.USERFRIEND_ACTION_DELETE : UserFriends.USERFRIEND_ACTION_REJECT;
+			int _action = type == UserFriends.RELATION_TYPE_FRIEND ? UserFriends.USERFRIEND_ACTION_DELETE : UserFriends.USERFRIEND_ACTION_REJECT;
 			StartCoroutine(UserFriends.FriendsAction(GameUserData.GetUserID(),userId,_action, (bool callBack) => {
 				BtnTab_OnClick(type);
 			}));
@@ -194,9 +194,9 @@ namespace Casino.Game {
 			transform.SetAsLastSibling();
 			StartCoroutine(Commons.MoveObjectToPos(_panelContent,_panelContent.transform.position,Vector3.one,0.3f,true));
 			if(UserFriends.GetFriendsByRelationType(UserFriends.RELATION_TYPE_ACCEPT_AWAIT).Count > 0) {
-				BtnTab_OnClick(2);
+				BtnTab_OnClick(UserFriends.RELATION_TYPE_ACCEPT_AWAIT);
 			}else{
-				BtnTab_OnClick(0);
+				BtnTab_OnClick(UserFriends.RELATION_TYPE_FRIEND);
 			}
 		}
 		
