@@ -871,8 +871,8 @@ namespace Casino.Game
 
         public void btnLeaderBoard_Click()
         {
-            CasinoXepHang casinoprofile = GameObject.FindGameObjectWithTag("XepHangDialog").GetComponent<CasinoXepHang>();
-            casinoprofile.Show();
+            CasinoXepHang casinoXepHang = GameObject.FindGameObjectWithTag("XepHangDialog").GetComponent<CasinoXepHang>();
+            casinoXepHang.Show();
         }
 
         void modelPanelOkClick()
@@ -1441,14 +1441,14 @@ namespace Casino.Game
 
         private void BindChat(ISFSObject pars)
         {
-            string _text1 = pars.GetUtfString("chatText");
-            string _name1 = pars.GetUtfString("playerName");
-            Commons.WriteLog("BindText :" + _name1 + " - " + _text1);
+            string chatText = pars.GetUtfString("chatText");
+            string playerName = pars.GetUtfString("playerName");
+            Commons.WriteLog("BindText :" + playerName + " - " + chatText);
 
-            GameObject chatItem = _text1.Length <= 17 ? (GameObject)Instantiate(Resources.Load("Prefaps/Chat/chatItem")) : (GameObject)Instantiate(Resources.Load("Prefaps/Chat/chatItemLongText"));
+            GameObject chatItem = chatText.Length <= 17 ? (GameObject)Instantiate(Resources.Load("Prefaps/Chat/chatItem")) : (GameObject)Instantiate(Resources.Load("Prefaps/Chat/chatItemLongText"));
             ChatEntity chatEntity = chatItem.GetComponent<ChatEntity>();
-            chatEntity.playerName.text = _name1;
-            chatEntity.chatText.text = _text1;
+            chatEntity.playerName.text = playerName;
+            chatEntity.chatText.text = chatText;
             chatItem.transform.SetParent(RectChatContent);
             chatItem.transform.localScale = new Vector3(1f, 1f, 0);
             Vector3 newPos = chatItem.transform.localPosition;

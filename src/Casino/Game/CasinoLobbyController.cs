@@ -1089,16 +1089,16 @@ namespace Casino.Game
 
         public void btnEmail_Click()
         {
-            CasinoHopThu temp = GameObject.FindGameObjectWithTag("InboxDialog").GetComponent<CasinoHopThu>();
-            temp.isCanvasOverlay = false;
-            temp.Show(countEmailUnread);
+            CasinoHopThu casinoHopThu = GameObject.FindGameObjectWithTag("InboxDialog").GetComponent<CasinoHopThu>();
+            casinoHopThu.isCanvasOverlay = false;
+            casinoHopThu.Show(countEmailUnread);
         }
 
         public void btnNapTien_Click(int index)
         {
-            CasinoNapTien temp = GameObject.FindGameObjectWithTag("NapTienDialog").GetComponent<CasinoNapTien>();
-            temp.isCanvasOverlay = false;
-            temp.Show();
+            CasinoNapTien casinoNapTien = GameObject.FindGameObjectWithTag("NapTienDialog").GetComponent<CasinoNapTien>();
+            casinoNapTien.isCanvasOverlay = false;
+            casinoNapTien.Show();
         }
 
         public void SettingClick()
@@ -1409,9 +1409,9 @@ namespace Casino.Game
 
         public void ForceLeaveModalNapTien()
         {
-            CasinoNapTien temp = GameObject.FindGameObjectWithTag("NapTienDialog").GetComponent<CasinoNapTien>();
-            temp.isCanvasOverlay = false;
-            temp.Show();
+            CasinoNapTien casinoNapTien = GameObject.FindGameObjectWithTag("NapTienDialog").GetComponent<CasinoNapTien>();
+            casinoNapTien.isCanvasOverlay = false;
+            casinoNapTien.Show();
         }
 
         //---------------------------------------

@@ -210,11 +210,11 @@ namespace Casino.Game
         public void ChangeTab_Click(int index, string zoneName)
         {
             currentZoneName = zoneName;
-            Color alpha = new Color(1, 1, 1, 0);
-            Color _1 = new Color(1, 1, 1, 1);
+            Color transparent = new Color(1, 1, 1, 0);
+            Color opaque = new Color(1, 1, 1, 1);
             for (int i = 0; i < lstButtonGameTypes.Count; i++)
             {
-                lstButtonGameTypes[i].GetComponentsInChildren<Image>()[1].color = (index != i) ? alpha : _1;
+                lstButtonGameTypes[i].GetComponentsInChildren<Image>()[1].color = (index != i) ? transparent : opaque;
             }
             GetConfig(zoneName);
         }

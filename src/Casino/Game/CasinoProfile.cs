@@ -369,10 +369,10 @@ public class CasinoProfile : MonoBehaviour
 		}
 		for (int i = 0; i < lstAvatar.Count; i++) {
 			GameObject button = (GameObject)Instantiate(Resources.Load ("Prefaps/Lobby/ButtonAvatar"));
-			AvatarEntity buttonFriend = button.GetComponent<AvatarEntity>();
-			buttonFriend.avatarname = lstAvatar[i].avatarName;
-			buttonFriend.imgAvatar.sprite = Resources.Load<Sprite> ("Sprites/Avatar/" + lstAvatar[i].avatarName);
-			buttonFriend.button.onClick = lstAvatar[i].changeAvatar;
+			AvatarEntity avatarEntity = button.GetComponent<AvatarEntity>();
+			avatarEntity.avatarname = lstAvatar[i].avatarName;
+			avatarEntity.imgAvatar.sprite = Resources.Load<Sprite> ("Sprites/Avatar/" + lstAvatar[i].avatarName);
+			avatarEntity.button.onClick = lstAvatar[i].changeAvatar;
 			button.transform.SetParent (panelAvatarScrollContent);
 			button.transform.localScale = new Vector3 (1, 1, 0);
 		}
@@ -480,23 +480,23 @@ public class CasinoProfile : MonoBehaviour
 			button.transform.localScale = Vector3.one;
 			button.transform.localPosition = Vector3.one;
 
-			UserGamesRecordItem user = button.GetComponent<UserGamesRecordItem>();
-			user.SetIcon (jArr [i] ["zone_name"].Value);
+			UserGamesRecordItem recordItem = button.GetComponent<UserGamesRecordItem>();
+			recordItem.SetIcon (jArr [i] ["zone_name"].Value);
 
 			if (jArr[i] ["zone_name"].Value == "Casino_CoTuong" ||
 				jArr[i] ["zone_name"].Value == "Casino_CoUp") {
-				user.Level.text = jArr[i] ["total_exp"].Value;
+				recordItem.Level.text = jArr[i] ["total_exp"].Value;
 			} else {
-				user.Level.text = jArr[i] ["level"].Value;
+				recordItem.Level.text = jArr[i] ["level"].Value;
 			}
-			user.GameName.text = jArr[i] ["game_name"].Value;
+			recordItem.GameName.text = jArr[i] ["game_name"].Value;
 			if (jArr[i] ["zone_name"].Value == "Casino_TLMN") {
-				user.GameName.text = "TLMN";
+				recordItem.GameName.text = "TLMN";
 			} else if (jArr[i] ["zone_name"].Value == "Casino_TLMNSoLo") {
-				user.GameName.text = "TLMN Solo";
+				recordItem.GameName.text = "TLMN Solo";
 			}
-			user.TotalPlays.text = jArr[i] ["total_game"].Value;
-			user.TotalWins.text = jArr[i] ["total_win"].Value;
+			recordItem.TotalPlays.text = jArr[i] ["total_game"].Value;
+			recordItem.TotalWins.text = jArr[i] ["total_win"].Value;
 		}
 		yield return new WaitForSeconds (0.3f);
 	}

@@ -1168,19 +1168,19 @@ namespace Casino.Game
                 temp.transform.localScale = Vector3.one;
                 temp.transform.localPosition = Vector3.one;
 
-                UserGamesRecordItem urgi = temp.GetComponent<UserGamesRecordItem>();
-                urgi.SetIcon(jArr[i]["zone_name"].Value);
+                UserGamesRecordItem recordItem = temp.GetComponent<UserGamesRecordItem>();
+                recordItem.SetIcon(jArr[i]["zone_name"].Value);
                 if (jArr[i]["zone_name"].Value == "Casino_CoTuong" || jArr[i]["zone_name"].Value == "Casino_CoUp")
                 {
-                    urgi.Level.text = jArr[i]["total_exp"].Value;
+                    recordItem.Level.text = jArr[i]["total_exp"].Value;
                 }
                 else
                 {
-                    urgi.Level.text = jArr[i]["level"].Value;
+                    recordItem.Level.text = jArr[i]["level"].Value;
                 }
-                urgi.GameName.text = jArr[i]["game_name"].Value.ToUpper();
-                urgi.TotalPlays.text = jArr[i]["total_game"].Value;
-                urgi.TotalWins.text = jArr[i]["total_win"].Value;
+                recordItem.GameName.text = jArr[i]["game_name"].Value.ToUpper();
+                recordItem.TotalPlays.text = jArr[i]["total_game"].Value;
+                recordItem.TotalWins.text = jArr[i]["total_win"].Value;
             }
             yield return new WaitForSeconds(0.3f);
             ScrollRect sr = panelChienCong.transform.GetChild(0).GetComponent<ScrollRect>();

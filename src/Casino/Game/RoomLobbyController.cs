@@ -794,9 +794,9 @@ namespace Casino.Game
             chatItem.chatText.text = val;
             newChat.transform.SetParent(RectChatContent.transform);
 			newChat.transform.localScale = new Vector3(1,1,0);
-			Vector3 scalePos = newChat.transform.localPosition;
-			scalePos.z = 0;
-			newChat.transform.localPosition = scalePos;
+			Vector3 localPos = newChat.transform.localPosition;
+			localPos.z = 0;
+			newChat.transform.localPosition = localPos;
             scrollChat.velocity = new Vector2(0, 1000);
         }
 
