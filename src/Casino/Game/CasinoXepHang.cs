@@ -271,7 +271,7 @@ namespace Casino.Game
 
                 // Logci Top user
                 _entity.imgTop1.gameObject.SetActive(false);
-                // (9.) Trophy
+                // Trophy
                 if (item.stt > 1)
                 {
                     _entity.imgHuyChuong.gameObject.SetActive(false);
