@@ -38,6 +38,6 @@ namespace Casino.Game {
 		public static string FB_INVITE = "CASINO-PROM-FB-INVITE";
 		public static string FB_SHARE = "CASINO-PROM-FB-SHARE";
 		public static string FB_LIKE = "CASINO-PROM-FB-LIKE";
-		public static string RARE_APP = "CASINO-PROM-RATE-APP";
+		public static string RATE_APP = "CASINO-PROM-RATE-APP";
 	}
 }
