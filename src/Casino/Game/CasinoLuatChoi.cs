@@ -196,7 +196,7 @@ namespace Casino.Game
         #region GetRequest
         public void GetGameTypes()
         {
-            SFSObject pms = (SFSObject)SFSObject.NewInstance();
+            SFSObject pms = SFSObject.NewInstance();
             pms.PutUtfString("token", GameUserData.GetUserToken());
 
             ConnectionManager.SendRequest(GameConfig.SFS_CMD_GET_GAME_TYPE_DATA, pms);
@@ -210,18 +210,18 @@ namespace Casino.Game
         public void ChangeTab_Click(int index, string zoneName)
         {
             currentZoneName = zoneName;
-            Color alpha = new Color(1, 1, 1, 0);
-            Color _1 = new Color(1, 1, 1, 1);
+            Color transparent = new Color(1, 1, 1, 0);
+            Color opaque = new Color(1, 1, 1, 1);
             for (int i = 0; i < lstButtonGameTypes.Count; i++)
             {
-                lstButtonGameTypes[i].GetComponentsInChildren<Image>()[1].color = (index != i) ? alpha : _1;
+                lstButtonGameTypes[i].GetComponentsInChildren<Image>()[1].color = (index != i) ? transparent : opaque;
             }
             GetConfig(zoneName);
         }
         public void GetConfig(string zoneName)
         {
             Waiting.Start();
-            SFSObject pms = (SFSObject)SFSObject.NewInstance();
+            SFSObject pms = SFSObject.NewInstance();
             pms.PutUtfString("configKey", zoneName);
 
             ConnectionManager.SendRequest("GET_CONFIG", pms);
