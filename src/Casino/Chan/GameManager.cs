@@ -10,8 +10,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Core;
 using UnityEngine;
-using Hashtable = Sfs2X.Entities.Data.SFSObject;
-using ArrayList = Sfs2X.Entities.Data.SFSArray;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -181,7 +179,7 @@ namespace Casino.Chan
         {
             get
             {
-                if (_timeWaiting <= 0) return 15;
+                if (_timeWaiting <= 0) return defaultThinkingTime;
                 return _timeWaiting;
             }
             set
@@ -867,7 +865,7 @@ namespace Casino.Chan
 
         private void GoiY()
         {
-            GameObject cardNull = Instantiate(DockCard) as GameObject;
+            GameObject cardNull = Instantiate(DockCard);
             Card cardNullInfo = cardNull.GetComponent<Card>();
             cardNullInfo.CardId = turningCard;
 
@@ -928,7 +926,7 @@ namespace Casino.Chan
             float timeDelay = 0.06f;
             GameObject cardNull;
 			for (int i= 0; i<round*4; i++) {
-				cardNull = Instantiate(DockCard) as GameObject;
+				cardNull = Instantiate(DockCard);
 				listCardNull[i %4].Add(cardNull);
 				cardNull.transform.SetParent(PanelChiaBai.transform);
 				cardNull.transform.position = DockCard.transform.position;
@@ -956,7 +954,7 @@ namespace Casino.Chan
             yield return new WaitForSeconds(timeDelay);
 
             Commons.SoundPlay(this, Audios.AUDIO_XEP_BAI, mainAudioSource);
-			cardNull = Instantiate(ListCards[firstCard]) as GameObject;
+			cardNull = Instantiate(ListCards[firstCard]);
 			cardNull.transform.SetParent(PanelChiaBai.transform);
 			cardNull.transform.position = new Vector3(0, _openCardPaddingTop);
 			cardNull.transform.localScale = ListCards[0].transform.localScale;
@@ -1862,7 +1860,7 @@ namespace Casino.Chan
 				CurrentPlayer = idx;
 			}
 			if (_currentPlayerClient == 0) {
-				GameObject cardNull = Instantiate(DockCard) as GameObject;
+				GameObject cardNull = Instantiate(DockCard);
 				Card cardNullInfo = cardNull.GetComponent<Card>();
 				cardNullInfo.CardId = turningCard;
 				for (int i = 0; i < ListPlayers[0].CardInHand.Count; i++) {
@@ -1933,7 +1931,7 @@ namespace Casino.Chan
 				if(pid == 0){
                     if (HuongDan)//highlight card u
                     {
-                        GameObject cardNull = Instantiate(DockCard) as GameObject;
+                        GameObject cardNull = Instantiate(DockCard);
                         Card cardNullInfo = cardNull.GetComponent<Card>();
                         cardNullInfo.CardId = turningCard;
                         for (int ii = 0; ii < ListPlayers[0].CardInHand.Count; ii++)
