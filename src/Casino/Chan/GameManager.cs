@@ -1368,9 +1368,9 @@ namespace Casino.Chan
 		private void XepDanhSachPlayer(ISFSArray players){
 			UpdateOwner(players);//Update player
 			int numOfActive = 0;
-			int sid = players.Count;
+			int playerCount = players.Count;
 			if (!_xepLaiPlayer) {// Kiem tra xem co user thoat game hay ko?
-				for (int j = 0; j < sid; j++) {
+				for (int j = 0; j < playerCount; j++) {
 					ISFSObject u = players.GetSFSObject(j);
 					bool isExist = false;
 					for (int i = 0; i < ListPlayers.Length; i++) {
@@ -1400,7 +1400,7 @@ namespace Casino.Chan
 					if (_xepLaiPlayer) break;
 				}
 			}
-			if (!_xepLaiPlayer && numOfActive == sid) {
+			if (!_xepLaiPlayer && numOfActive == playerCount) {
 				return;
 			}
 			_xepLaiPlayer = false;
@@ -2292,7 +2292,6 @@ namespace Casino.Chan
 			if (_gameState == GameState.ANIMATION) {
 				timeDelay = 0.02f;
 				for (int i = soLuong - 1; i >= 0; i--) {
-					Card _cardSelected = ListCards[listNoc[i]].GetComponent<Card>();
 					ListCards[listNoc[i]].SetActive(false);
 					yield return new WaitForSeconds(timeDelay);
 				}
