@@ -190,26 +190,26 @@ namespace Casino.BaCay
                     break;
             }
             var so1 = cardFront.GetChild(0).GetComponent<Image>();
-            so1.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai", new object[0]))
+            so1.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai")
                 .FirstOrDefault(p => p.name.Equals(strso));
 
             var matchu1 = cardFront.GetChild(1).GetComponent<Image>();
-            matchu1.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai", new object[0]))
+            matchu1.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai")
                 .FirstOrDefault(p => p.name.Equals(chat + "be"));
 
             var so2 = cardFront.GetChild(2).GetComponent<Image>();
             var matchu2 = cardFront.GetChild(3).GetComponent<Image>();
             if(so < 11)
             {
-                so2.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai", new object[0]))
+                so2.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai")
                     .FirstOrDefault(p => p.name.Equals(chat + "to"));
-                matchu2.sprite = Resources.Load<Sprite>(string.Format("Sprites/Background/1pixel", new object[0]));
+                matchu2.sprite = Resources.Load<Sprite>("Sprites/Background/1pixel");
             }
             else
             {
-                so2.sprite = Resources.Load<Sprite>(string.Format("Sprites/Background/1pixel", new object[0]));
+                so2.sprite = Resources.Load<Sprite>("Sprites/Background/1pixel");
 
-                matchu2.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai", new object[0]))
+                matchu2.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai")
                     .FirstOrDefault(p => p.name.Equals(string.Format("quan{0}", strso)));
             }
         }

@@ -189,10 +189,10 @@ namespace Casino.Lieng
             }
 
             Image so_pic = cardFront.GetChild(0).GetComponent<Image>();
-            so_pic.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sSo));
+            so_pic.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sSo));
 
             Image chat = cardFront.GetChild(1).GetComponent<Image>();
-            chat.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "be"));
+            chat.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "be"));
 
             Image bg_chat;
             Image bg_card; 
@@ -200,13 +200,13 @@ namespace Casino.Lieng
             bg_card = cardFront.GetChild(3).GetComponent<Image>();
             if (so < 11)
             {
-                bg_chat.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                bg_chat.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "to"));
                 bg_card.sprite = Resources.Load<Sprite>("Sprites/Background/1pixel");
             }
             else
             {
                 bg_chat.sprite = Resources.Load<Sprite>("Sprites/Background/1pixel");
-                bg_card.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan"+sSo));
+                bg_card.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals("quan"+sSo));
             }
         }
 

@@ -190,34 +190,34 @@ namespace Casino.MauBinh
                 Image BaiChat2 = cardFront.GetChild(2).GetComponent<Image>();
                 Image BaiChat3 = cardFront.GetChild(3).GetComponent<Image>();
 
-                BaiHoa.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sSo));
-                BaiChat1.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "be"));
+                BaiHoa.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sSo));
+                BaiChat1.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "be"));
                 if (val < 11)
                 {
-                    BaiChat2.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    BaiChat2.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "to"));
                     BaiChat2.gameObject.SetActive(true);
                     BaiChat3.gameObject.SetActive(false);
                 }
                 else
                 {
-                    BaiChat3.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    BaiChat3.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals("quan" + sSo));
                     BaiChat3.gameObject.SetActive(true);
                     BaiChat2.gameObject.SetActive(false);
                 }
             }
             else
             {
-                So.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sSo));
-                HoaNho.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "be"));
+                So.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sSo));
+                HoaNho.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "be"));
 
                 if (val < 11)
                 {
-                    HoaTo.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    HoaTo.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "to"));
                     Anh.sprite = null;
                 }
                 else
                 {
-                    Anh.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    Anh.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals("quan" + sSo));
                     HoaTo.sprite = null;
                 }
             }
