@@ -159,15 +159,15 @@ namespace Casino.MauBinh
             int id = _cardNumber % 4;
 
             string sChat = string.Empty;
-            string shuongX = string.Empty;
+            string sColor = string.Empty;
             switch (id)
             {
-                case 0: sChat = "co"; shuongX = "do"; break;
-                case 1: sChat = "bich"; shuongX = "den"; break;
-                case 2: sChat = "tep"; shuongX = "den"; break;
-                case 3: sChat = "ro"; shuongX = "do"; break;
+                case 0: sChat = "co"; sColor = "do"; break;
+                case 1: sChat = "bich"; sColor = "den"; break;
+                case 2: sChat = "tep"; sColor = "den"; break;
+                case 3: sChat = "ro"; sColor = "do"; break;
             }
-            int val = (int)System.Math.Ceiling((double)(_cardNumber / 4f));
+            int val = (int)System.Math.Ceiling(_cardNumber / 4f);
             if (val > 13)
             {
                 val -= 13;
@@ -176,11 +176,11 @@ namespace Casino.MauBinh
 
             switch (val)
             {
-                case 1: sSo = string.Format("at{0}", shuongX); break;
-                case 2: case 3: case 4: case 5: case 6: case 7: case 8: case 9: case 10: sSo = string.Format("{0}{1}", val, shuongX); break;
-                case 11: sSo = string.Format("j{0}", shuongX); break;
-                case 12: sSo = string.Format("q{0}", shuongX); break;
-                case 13: sSo = string.Format("k{0}", shuongX); break;
+                case 1: sSo = string.Format("at{0}", sColor); break;
+                case 2: case 3: case 4: case 5: case 6: case 7: case 8: case 9: case 10: sSo = string.Format("{0}{1}", val, sColor); break;
+                case 11: sSo = string.Format("j{0}", sColor); break;
+                case 12: sSo = string.Format("q{0}", sColor); break;
+                case 13: sSo = string.Format("k{0}", sColor); break;
             }
 
             if (So == null)
