@@ -50,8 +50,7 @@ namespace Casino.SamLoc
             obj.PutBool("isReady", true);
             obj.PutInt("baiType", bai_type);
             SmartFox sfs = Scripts.Network.ConnectionManager.Connection;
-            ExtensionRequest requestt = new ExtensionRequest("PLAYER_READY", obj, sfs.LastJoinedRoom);
-            sfs.Send(requestt);
+            sfs.Send(new ExtensionRequest("PLAYER_READY", obj, sfs.LastJoinedRoom));
         }
         public void Sam_OnClick()
         {
@@ -60,8 +59,7 @@ namespace Casino.SamLoc
             gm._btnKhongSam.SetActive(false);
             ISFSObject obj = new SFSObject();
             SmartFox sfs = Scripts.Network.ConnectionManager.Connection;
-            ExtensionRequest requestt = new ExtensionRequest("PLAYER_BAO_SAM", obj, sfs.LastJoinedRoom);
-            sfs.Send(requestt);
+            sfs.Send(new ExtensionRequest("PLAYER_BAO_SAM", obj, sfs.LastJoinedRoom));
         }
         public void KhongSam_OnClick()
         {
@@ -70,8 +68,7 @@ namespace Casino.SamLoc
             gm._btnKhongSam.SetActive(false);
             ISFSObject obj = new SFSObject();
             SmartFox sfs = Scripts.Network.ConnectionManager.Connection;
-            ExtensionRequest requestt = new ExtensionRequest("PLAYER_KHONG_SAM", obj, sfs.LastJoinedRoom);
-            sfs.Send(requestt);
+            sfs.Send(new ExtensionRequest("PLAYER_KHONG_SAM", obj, sfs.LastJoinedRoom));
         }
         public void DanhBai_OnClick()
         {
@@ -80,8 +77,8 @@ namespace Casino.SamLoc
             for (int i = 0; i < gm._players[0].CardInHand.Count; i++)
             {
                 int cardnumber = gm._players[0].CardInHand[i];
-                Card nudge = gm._cards[cardnumber - 9].GetComponent<Card>();
-                if (nudge.wasSelected)
+                Card card = gm._cards[cardnumber - 9].GetComponent<Card>();
+                if (card.wasSelected)
                 {
                     CardList.Add(cardnumber);
                 }
@@ -93,8 +90,7 @@ namespace Casino.SamLoc
                 ISFSObject obj = new SFSObject();
                 obj.PutIntArray("cardThrow", CardList.ToArray());
                 SmartFox sfs = Scripts.Network.ConnectionManager.Connection;
-                ExtensionRequest requestt = new ExtensionRequest("PLAYER_DANH_BAI", obj, sfs.LastJoinedRoom);
-                sfs.Send(requestt);
+                sfs.Send(new ExtensionRequest("PLAYER_DANH_BAI", obj, sfs.LastJoinedRoom));
             }
             else
             {
@@ -108,10 +104,10 @@ namespace Casino.SamLoc
             for (int i = 0; i < gm._players[0].CardInHand.Count; i++)
             {
                 int cardnumber = gm._players[0].CardInHand[i];
-                Card nudge = gm._cards[cardnumber - 9].GetComponent<Card>();
-                if (nudge.wasSelected)
+                Card card = gm._cards[cardnumber - 9].GetComponent<Card>();
+                if (card.wasSelected)
                 {
-                    nudge.wasSelected = false;
+                    card.wasSelected = false;
                 }
             }
             gm.MoveUserCardToPos(0);
@@ -124,8 +120,7 @@ namespace Casino.SamLoc
             gm._btnBoLuot.SetActive(false);
             ISFSObject obj = new SFSObject();
             SmartFox sfs = Scripts.Network.ConnectionManager.Connection;
-            ExtensionRequest requestt = new ExtensionRequest("PLAYER_BO_LUOT", obj, sfs.LastJoinedRoom);
-            sfs.Send(requestt);
+            sfs.Send(new ExtensionRequest("PLAYER_BO_LUOT", obj, sfs.LastJoinedRoom));
         }
     }
 }

@@ -190,8 +190,8 @@ namespace Casino.SamLoc
                 for (int i = 0; i < gm._players[0].CardInHand.Count; i++)
                 {
                     int cardnumber = gm._players[0].CardInHand[i];
-                    Card nudge = gm._cards[cardnumber - 9].GetComponent<Card>();
-                    if (nudge.wasSelected)
+                    Card card = gm._cards[cardnumber - 9].GetComponent<Card>();
+                    if (card.wasSelected)
                     {
                         return;
                     }
@@ -211,16 +211,16 @@ namespace Casino.SamLoc
             bool collidingSomething = false;
 
             GameManager gm = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
-            int intTempcapacity = gm._players[0].CardInHand.Count;
+            int cardCount = gm._players[0].CardInHand.Count;
             if (oldPosition.x > curPosition.x)
             {
-                for (int i = intTempcapacity - 1; i >= 0; i--)
+                for (int i = cardCount - 1; i >= 0; i--)
                 {
                     int cardnumber = gm._players[0].CardInHand[i];
-                    Card nudge = gm._cards[cardnumber - 9].GetComponent<Card>();
-                    nudge.wasSelected = false;
+                    Card card = gm._cards[cardnumber - 9].GetComponent<Card>();
+                    card.wasSelected = false;
 
-                    if (this.name == nudge.name)
+                    if (this.name == card.name)
                     {
                         indexCurCard = i;
                         curCardNumber = cardnumber;
@@ -228,7 +228,7 @@ namespace Casino.SamLoc
                     else
                     {
                         Bounds b1 = GetComponent<Renderer>().bounds;
-                        if (b1.Intersects(nudge.gameObject.GetComponent<Renderer>().bounds) && !collidingSomething)
+                        if (b1.Intersects(card.gameObject.GetComponent<Renderer>().bounds) && !collidingSomething)
                         {
                             //swap
                             collidingElement = i;
@@ -240,20 +240,20 @@ namespace Casino.SamLoc
             }
             else
             {
-                for (int i = 0; i < intTempcapacity; i++)
+                for (int i = 0; i < cardCount; i++)
                 {
                     int cardnumber = gm._players[0].CardInHand[i];
-                    Card nudge = gm._cards[cardnumber - 9].GetComponent<Card>();
-                    nudge.wasSelected = false;
+                    Card card = gm._cards[cardnumber - 9].GetComponent<Card>();
+                    card.wasSelected = false;
 
-                    if (this.name == nudge.name)
+                    if (this.name == card.name)
                     {
                         indexCurCard = i;
                         curCardNumber = cardnumber;
                     }
                     else
                     {
-                        if (GetComponent<Renderer>().bounds.Intersects(nudge.gameObject.GetComponent<Renderer>().bounds) && !collidingSomething)
+                        if (GetComponent<Renderer>().bounds.Intersects(card.gameObject.GetComponent<Renderer>().bounds) && !collidingSomething)
                         {
                             //swap
                             collidingElement = i;
