@@ -93,8 +93,8 @@ namespace Casino.TaLa
 			int index = -1, numselect = 0;
 			for (int i = 0; i < gm._players[0].CardInHand.Count; i++) {
 				int cardnum = gm._players [0].CardInHand [i];
-				Card localcardrend = gm._cards [cardnum - 1].GetComponent<Card> ();
-				if (localcardrend._wasSeleted) {
+				Card card = gm._cards [cardnum - 1].GetComponent<Card> ();
+				if (card._wasSeleted) {
 					index = i;
 					numselect++;
 				}
@@ -107,8 +107,8 @@ namespace Casino.TaLa
 				return;
 			}
 			int cardnumselected = gm._players [0].CardInHand [index];
-			Card cardrenderselect = gm._cards [cardnumselected - 1].GetComponent<Card> ();
-			if (cardrenderselect._wasSeleted) {
+			Card selectedCard = gm._cards [cardnumselected - 1].GetComponent<Card> ();
+			if (selectedCard._wasSeleted) {
 				if (gm.CanThrowCard(cardnumselected) == -1) {
 					gm.ShowModal ("Không thể đánh lá bài này do là phỏm với lá bài đã ăn");
 					return;
@@ -159,8 +159,8 @@ namespace Casino.TaLa
 			List<int> cardlist = new List<int> ();
 			for (int i = 0; i < gm._players [0].CardInHand.Count; i++) {
 				int cardnum = gm._players [0].CardInHand [i];
-				Card localcardrend = gm._cards [cardnum - 1].GetComponent<Card> ();
-				if (localcardrend._wasSeleted) {
+				Card card = gm._cards [cardnum - 1].GetComponent<Card> ();
+				if (card._wasSeleted) {
 					cardlist.Add (cardnum);
 				}
 			}
@@ -207,8 +207,8 @@ namespace Casino.TaLa
 			List<int> cardlist = new List<int> ();
 			for (int i = 0; i < gm._players [0].CardInHand.Count; i++) {
 				int cardnum = gm._players [0].CardInHand [i];
-				Card localcardrend = gm._cards [cardnum - 1].GetComponent<Card> ();
-				if (localcardrend._wasSeleted) {
+				Card card = gm._cards [cardnum - 1].GetComponent<Card> ();
+				if (card._wasSeleted) {
 					// check chọn bài nằm trong phỏm với bài đã ăn
 					int checkCardplayer = gm.CanSendCard (cardnum);
 					if (checkCardplayer == -1) {
