@@ -43,11 +43,7 @@ namespace Casino.XiTo
                 _totalBet = value;
 
                 var gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
-                var xu = gameManager.GameCash;
-
-                var t = _totalBet / xu;
-
-                _imgTotalBet.sprite = Commons.GetCoinSprite(t);
+                _imgTotalBet.sprite = Commons.GetCoinSprite(_totalBet / gameManager.GameCash);
             }
         }
 
