@@ -159,15 +159,15 @@ namespace Casino.MauBinh
             int id = _cardNumber % 4;
 
             string sChat = string.Empty;
-            string shuongX = string.Empty;
+            string sColor = string.Empty;
             switch (id)
             {
-                case 0: sChat = "co"; shuongX = "do"; break;
-                case 1: sChat = "bich"; shuongX = "den"; break;
-                case 2: sChat = "tep"; shuongX = "den"; break;
-                case 3: sChat = "ro"; shuongX = "do"; break;
+                case 0: sChat = "co"; sColor = "do"; break;
+                case 1: sChat = "bich"; sColor = "den"; break;
+                case 2: sChat = "tep"; sColor = "den"; break;
+                case 3: sChat = "ro"; sColor = "do"; break;
             }
-            int val = (int)System.Math.Ceiling((double)(_cardNumber / 4f));
+            int val = (int)System.Math.Ceiling(_cardNumber / 4f);
             if (val > 13)
             {
                 val -= 13;
@@ -176,11 +176,11 @@ namespace Casino.MauBinh
 
             switch (val)
             {
-                case 1: sSo = string.Format("at{0}", shuongX); break;
-                case 2: case 3: case 4: case 5: case 6: case 7: case 8: case 9: case 10: sSo = string.Format("{0}{1}", val, shuongX); break;
-                case 11: sSo = string.Format("j{0}", shuongX); break;
-                case 12: sSo = string.Format("q{0}", shuongX); break;
-                case 13: sSo = string.Format("k{0}", shuongX); break;
+                case 1: sSo = string.Format("at{0}", sColor); break;
+                case 2: case 3: case 4: case 5: case 6: case 7: case 8: case 9: case 10: sSo = string.Format("{0}{1}", val, sColor); break;
+                case 11: sSo = string.Format("j{0}", sColor); break;
+                case 12: sSo = string.Format("q{0}", sColor); break;
+                case 13: sSo = string.Format("k{0}", sColor); break;
             }
 
             if (So == null)
@@ -190,34 +190,34 @@ namespace Casino.MauBinh
                 Image BaiChat2 = cardFront.GetChild(2).GetComponent<Image>();
                 Image BaiChat3 = cardFront.GetChild(3).GetComponent<Image>();
 
-                BaiHoa.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sSo));
-                BaiChat1.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "be"));
+                BaiHoa.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sSo));
+                BaiChat1.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "be"));
                 if (val < 11)
                 {
-                    BaiChat2.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    BaiChat2.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "to"));
                     BaiChat2.gameObject.SetActive(true);
                     BaiChat3.gameObject.SetActive(false);
                 }
                 else
                 {
-                    BaiChat3.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    BaiChat3.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals("quan" + sSo));
                     BaiChat3.gameObject.SetActive(true);
                     BaiChat2.gameObject.SetActive(false);
                 }
             }
             else
             {
-                So.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sSo));
-                HoaNho.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "be"));
+                So.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sSo));
+                HoaNho.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "be"));
 
                 if (val < 11)
                 {
-                    HoaTo.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals(sChat + "to"));
+                    HoaTo.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals(sChat + "to"));
                     Anh.sprite = null;
                 }
                 else
                 {
-                    Anh.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Cards/quanbai")).FirstOrDefault(p => p.name.Equals("quan" + sSo));
+                    Anh.sprite = Resources.LoadAll<Sprite>("Sprites/Cards/quanbai").FirstOrDefault(p => p.name.Equals("quan" + sSo));
                     HoaTo.sprite = null;
                 }
             }
