@@ -84,10 +84,10 @@ namespace Casino.TaiXiuMini {
                 ISFSObject o = xiubetList.GetSFSObject(i);
                 DatCuoc datcuoc = new DatCuoc();
                 datcuoc.kieuCuoc = (CuocType)o.GetInt("kieuCuoc");
-                datcuoc.thoiGian = (string)o.GetUtfString("thoiGian");
-                datcuoc.displayName = (string)o.GetUtfString("displayName");
-                datcuoc.betCash = (double)o.GetDouble("betCash");
-                datcuoc.refunCash = (double)o.GetDouble("refundCash");
+                datcuoc.thoiGian = o.GetUtfString("thoiGian");
+                datcuoc.displayName = o.GetUtfString("displayName");
+                datcuoc.betCash = o.GetDouble("betCash");
+                datcuoc.refunCash = o.GetDouble("refundCash");
                 xiuCuocList.Add(datcuoc);
             }
             ISFSArray taibetList = pars.GetSFSArray("taiBetList");
@@ -96,10 +96,10 @@ namespace Casino.TaiXiuMini {
                 ISFSObject o = taibetList.GetSFSObject(i);
                 DatCuoc datcuoc = new DatCuoc();
                 datcuoc.kieuCuoc = (CuocType)o.GetInt("kieuCuoc");
-                datcuoc.thoiGian = (string)o.GetUtfString("thoiGian");
-                datcuoc.displayName = (string)o.GetUtfString("displayName");
-                datcuoc.betCash = (double)o.GetDouble("betCash");
-                datcuoc.refunCash = (double)o.GetDouble("refundCash");
+                datcuoc.thoiGian = o.GetUtfString("thoiGian");
+                datcuoc.displayName = o.GetUtfString("displayName");
+                datcuoc.betCash = o.GetDouble("betCash");
+                datcuoc.refunCash = o.GetDouble("refundCash");
                 taiCuocList.Add(datcuoc);
             }
             this.isLoaded = true;
