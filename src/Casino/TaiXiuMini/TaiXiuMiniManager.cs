@@ -563,7 +563,7 @@ namespace Casino.TaiXiuMini
             }
             selectedBetIndex = index;
             selectedBetCash += _betCash[index];
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 txtCashBetTai.text = selectedBetCash.ToString();
                 txtCashBetXiu.text = "Đặt";
@@ -616,7 +616,7 @@ namespace Casino.TaiXiuMini
             }
             //tru tien dang dat trong phien
             double betCash = 0;
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 double.TryParse(txtCashBetTai.text, out betCash);
             }
@@ -648,12 +648,12 @@ namespace Casino.TaiXiuMini
             int baiType = 0;
             if (cmd == "TAI")
             {
-                selectedBetType = 0;
+                selectedBetType = (int)CuocType.TAI;
                 baiType = 1;
             }
             else
             {
-                selectedBetType = 1;
+                selectedBetType = (int)CuocType.XIU;
                 baiType = 2;
             }
             Commons.WriteLog("Dat Cuoc " + selectedBetIndex);
@@ -714,7 +714,7 @@ namespace Casino.TaiXiuMini
             }
             //tru tien dang dat trong phien
             double betCash = 0;
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 double.TryParse(txtCashBetTai.text, out betCash);
             }
@@ -1079,7 +1079,7 @@ namespace Casino.TaiXiuMini
                 selectedBetCash =  selectedBetCash * 10 + val;
             }
 
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 txtCashBetXiu.text = "Đặt";
                 txtCashBetTai.text = selectedBetCash.ToString();
