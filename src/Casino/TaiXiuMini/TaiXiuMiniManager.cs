@@ -445,7 +445,7 @@ namespace Casino.TaiXiuMini
             currencyCode = pars.GetUtfString("currencyCode"); ;
             PlayerCash = sfs.MySelf.GetVariable(currencyCode == "gold" ? "UserCash" : "UserCash_S").GetDoubleValue(); ;
             _gameBetList = pars.GetDoubleArray("betCashList").ToList();
-            this.LoadPetRank(_gameBetList);
+            this.LoadBetRank(_gameBetList);
 
             Commons.WriteLog("LoadCurrentGame totalUser " + pars.GetInt("xiuTotalUser"));
             XiuTotalCash = pars.GetDouble("xiuTotalCash");
@@ -756,7 +756,7 @@ namespace Casino.TaiXiuMini
             btnHuyCuoc.gameObject.SetActive(false);
         }
 
-        public void LoadPetRank(List<double> valueList)
+        public void LoadBetRank(List<double> valueList)
         {
             for (int i = 0; i < 7 && i < valueList.Count; i++)
             {
