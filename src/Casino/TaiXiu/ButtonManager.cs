@@ -40,7 +40,7 @@ namespace Casino.TaiXiu {
 			if (gameManager.TaiUserBetCash > 0) {
 				//Chips reversal
 				ISFSObject sfsObject = SFSObject.NewInstance ();
-				sfsObject.PutInt ("kieuCuoc", 0);
+				sfsObject.PutInt ("kieuCuoc", (int)CuocType.TAI);
 				sfsObject.PutInt ("mucCuoc", -1);
 				var sfs = ConnectionManager.Connection;
 				sfs.Send (new Sfs2X.Requests.ExtensionRequest ("PLAYER_DAT_CUOC", sfsObject, sfs.LastJoinedRoom));
@@ -48,7 +48,7 @@ namespace Casino.TaiXiu {
 
 			if (gameManager.XiuUserBetCash > 0) {
 				ISFSObject sfsObject = SFSObject.NewInstance ();
-				sfsObject.PutInt ("kieuCuoc", 1);
+				sfsObject.PutInt ("kieuCuoc", (int)CuocType.XIU);
 				sfsObject.PutInt ("mucCuoc", -1);
 				var sfs = ConnectionManager.Connection;
 				sfs.Send (new Sfs2X.Requests.ExtensionRequest ("PLAYER_DAT_CUOC", sfsObject, sfs.LastJoinedRoom));
