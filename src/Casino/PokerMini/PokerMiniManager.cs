@@ -155,7 +155,6 @@ namespace Casino.PokerMini
             this.sfs.RemoveEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
             this.sfs.AddEventListener(Sfs2X.Core.SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
 
-            ISFSObject isfs = SFSObject.NewInstance();
             this.isConfigLoaded = true;
         }
 
@@ -570,13 +569,11 @@ namespace Casino.PokerMini
 
         public void PublicMessage(string msg)
         {
-            Vector3 posMessageDefault = new Vector3(0, 4);
             this.msgBox._Show(msg, 3f);
         }
 
         public void ShowTenChi(string msg)
         {
-            Vector3 posMessageDefault = new Vector3(0, 4);
             this.msgTenChi._Show(msg, 3f);
         }
 
