@@ -234,7 +234,6 @@ namespace Casino.VongQuayMM
         {
             sfs = Scripts.Network.ConnectionManager.Connection;
             sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
-            ISFSObject pars = new SFSObject();   
         }
 
         public void Show()
@@ -354,12 +353,10 @@ namespace Casino.VongQuayMM
 
         public void PublicMessage(string msg)
         {
-           Vector3 v = new Vector3(0,4);
             msgBox._Show(msg, 3);
         }
         public void ShowTenChi(string msg)
         {
-            Vector3 v = new Vector3(0, 4);
         }
 
         #region main methods
@@ -630,7 +627,6 @@ namespace Casino.VongQuayMM
 
         private void UpdateTimer(float timeLeft)
         {
-            TimeSpan time = TimeSpan.FromSeconds((double)timeLeft);
         }
 
         private void SetFreeButton()
