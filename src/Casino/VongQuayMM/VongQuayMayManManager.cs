@@ -725,8 +725,8 @@ namespace Casino.VongQuayMM
             {
                 return 0;
             }
-            float dingus = Mathf.Abs(wheel1.transform.localRotation.eulerAngles.z) - angle;
-            if (dingus <= 10)
+            float angleDiff = Mathf.Abs(wheel1.transform.localRotation.eulerAngles.z) - angle;
+            if (angleDiff <= 10)
             {
                 return 0.003f + UnityEngine.Random.Range(-0.00007f, 0.00012f);
             }
@@ -747,8 +747,8 @@ namespace Casino.VongQuayMM
             {
                 return 0;
             }
-            float dingus = Mathf.Abs(wheel2.transform.localRotation.eulerAngles.z) - angle;
-            if (dingus <= 10)
+            float angleDiff = Mathf.Abs(wheel2.transform.localRotation.eulerAngles.z) - angle;
+            if (angleDiff <= 10)
             {
                 return 0.003f + UnityEngine.Random.Range(-0.00007f, 0.00012f);
             }
