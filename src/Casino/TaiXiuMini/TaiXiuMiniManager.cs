@@ -445,7 +445,7 @@ namespace Casino.TaiXiuMini
             currencyCode = pars.GetUtfString("currencyCode"); ;
             PlayerCash = sfs.MySelf.GetVariable(currencyCode == "gold" ? "UserCash" : "UserCash_S").GetDoubleValue(); ;
             _gameBetList = pars.GetDoubleArray("betCashList").ToList();
-            this.LoadPetRank(_gameBetList);
+            this.LoadBetRank(_gameBetList);
 
             Commons.WriteLog("LoadCurrentGame totalUser " + pars.GetInt("xiuTotalUser"));
             XiuTotalCash = pars.GetDouble("xiuTotalCash");
@@ -563,7 +563,7 @@ namespace Casino.TaiXiuMini
             }
             selectedBetIndex = index;
             selectedBetCash += _betCash[index];
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 txtCashBetTai.text = selectedBetCash.ToString();
                 txtCashBetXiu.text = "Đặt";
@@ -616,7 +616,7 @@ namespace Casino.TaiXiuMini
             }
             //tru tien dang dat trong phien
             double betCash = 0;
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 double.TryParse(txtCashBetTai.text, out betCash);
             }
@@ -648,12 +648,12 @@ namespace Casino.TaiXiuMini
             int baiType = 0;
             if (cmd == "TAI")
             {
-                selectedBetType = 0;
+                selectedBetType = (int)CuocType.TAI;
                 baiType = 1;
             }
             else
             {
-                selectedBetType = 1;
+                selectedBetType = (int)CuocType.XIU;
                 baiType = 2;
             }
             Commons.WriteLog("Dat Cuoc " + selectedBetIndex);
@@ -714,7 +714,7 @@ namespace Casino.TaiXiuMini
             }
             //tru tien dang dat trong phien
             double betCash = 0;
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 double.TryParse(txtCashBetTai.text, out betCash);
             }
@@ -756,7 +756,7 @@ namespace Casino.TaiXiuMini
             btnHuyCuoc.gameObject.SetActive(false);
         }
 
-        public void LoadPetRank(List<double> valueList)
+        public void LoadBetRank(List<double> valueList)
         {
             for (int i = 0; i < 7 && i < valueList.Count; i++)
             {
@@ -1079,7 +1079,7 @@ namespace Casino.TaiXiuMini
                 selectedBetCash =  selectedBetCash * 10 + val;
             }
 
-            if (selectedBetType == 0)
+            if (selectedBetType == (int)CuocType.TAI)
             {
                 txtCashBetXiu.text = "Đặt";
                 txtCashBetTai.text = selectedBetCash.ToString();

@@ -234,7 +234,6 @@ namespace Casino.VongQuayMM
         {
             sfs = Scripts.Network.ConnectionManager.Connection;
             sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, ResponseReceived);
-            ISFSObject pars = new SFSObject();   
         }
 
         public void Show()
@@ -354,12 +353,10 @@ namespace Casino.VongQuayMM
 
         public void PublicMessage(string msg)
         {
-           Vector3 v = new Vector3(0,4);
             msgBox._Show(msg, 3);
         }
         public void ShowTenChi(string msg)
         {
-            Vector3 v = new Vector3(0, 4);
         }
 
         #region main methods
@@ -630,7 +627,6 @@ namespace Casino.VongQuayMM
 
         private void UpdateTimer(float timeLeft)
         {
-            TimeSpan time = TimeSpan.FromSeconds((double)timeLeft);
         }
 
         private void SetFreeButton()
@@ -729,8 +725,8 @@ namespace Casino.VongQuayMM
             {
                 return 0;
             }
-            float dingus = Mathf.Abs(wheel1.transform.localRotation.eulerAngles.z) - angle;
-            if (dingus <= 10)
+            float angleDiff = Mathf.Abs(wheel1.transform.localRotation.eulerAngles.z) - angle;
+            if (angleDiff <= 10)
             {
                 return 0.003f + UnityEngine.Random.Range(-0.00007f, 0.00012f);
             }
@@ -751,8 +747,8 @@ namespace Casino.VongQuayMM
             {
                 return 0;
             }
-            float dingus = Mathf.Abs(wheel2.transform.localRotation.eulerAngles.z) - angle;
-            if (dingus <= 10)
+            float angleDiff = Mathf.Abs(wheel2.transform.localRotation.eulerAngles.z) - angle;
+            if (angleDiff <= 10)
             {
                 return 0.003f + UnityEngine.Random.Range(-0.00007f, 0.00012f);
             }
