@@ -11,12 +11,12 @@ namespace Casino
         public GameObject goHistoryContent;
         public bool isCanvasOverlay;
 
-        public void Show(ISFSArray rankArray,string gameType)
+        public void Show(ISFSArray historyArray,string gameType)
         {
-            StartCoroutine(show(rankArray,gameType));
+            StartCoroutine(show(historyArray,gameType));
         }
 
-        IEnumerator show(ISFSArray rankArray,string gameType)
+        IEnumerator show(ISFSArray historyArray,string gameType)
         {
             goHistoryPanel.SetActive (true);
             goHistoryPanel.transform.GetChild (0).localScale = Vector3.zero;
@@ -27,30 +27,30 @@ namespace Casino
             }
 
 
-            for (int i = 0; i < rankArray.Size (); i++) {
+            for (int i = 0; i < historyArray.Size (); i++) {
 
-                ISFSObject rankObj = rankArray.GetSFSObject (i);
+                ISFSObject historyObj = historyArray.GetSFSObject (i);
 
                 if (gameType == "Casino_TaiXiu") {
                     GameObject item = (GameObject)Instantiate (Resources.Load ("Prefaps/MiniGame/MiniBetHistoryItem"));
                     item.transform.SetParent (goHistoryContent.transform.GetChild (0));
                     item.transform.localScale = Vector3.one;
                     item.transform.GetChild (0).GetComponent<Text> ().text = (i + 1) + "";
-                    item.transform.GetChild (1).GetComponent<Text> ().text = rankObj.GetUtfString ("createdDate");
-                    item.transform.GetChild (2).GetComponent<Text> ().text = rankObj.GetUtfString ("des");
+                    item.transform.GetChild (1).GetComponent<Text> ().text = historyObj.GetUtfString ("createdDate");
+                    item.transform.GetChild (2).GetComponent<Text> ().text = historyObj.GetUtfString ("des");
 				} else if(gameType == "Casino_PokerMini"){
 					GameObject item = (GameObject)Instantiate (Resources.Load ("Prefaps/MiniGame/MiniBetHistoryItem"));
 					item.transform.SetParent (goHistoryContent.transform.GetChild (0));
 					item.transform.localScale = Vector3.one;
 					item.transform.GetChild (0).GetComponent<Text> ().text = (i + 1) + "";
-					item.transform.GetChild (1).GetComponent<Text> ().text =rankObj.GetUtfString ("type")+" "+ Commons.GetFriendlyNumber(rankObj.GetDouble ("amt"));
-					item.transform.GetChild (2).GetComponent<Text> ().text = rankObj.GetUtfString ("des");
+					item.transform.GetChild (1).GetComponent<Text> ().text =historyObj.GetUtfString ("type")+" "+ Commons.GetFriendlyNumber(historyObj.GetDouble ("amt"));
+					item.transform.GetChild (2).GetComponent<Text> ().text = historyObj.GetUtfString ("des");
                 } else if (gameType == "Casino_VQMM") {
                     GameObject item = (GameObject)Instantiate(Resources.Load("Prefaps/MiniGame/VQMMBetHistoryItem"));
                     item.transform.SetParent(goHistoryContent.transform.GetChild(0));
                     item.transform.localScale = Vector3.one;
                     item.transform.GetChild(0).GetComponent<Text>().text = (i + 1) + "";
-                    item.transform.GetChild(1).GetComponent<Text>().text = rankObj.GetUtfString("des");
+                    item.transform.GetChild(1).GetComponent<Text>().text = historyObj.GetUtfString("des");
                 }
 
 

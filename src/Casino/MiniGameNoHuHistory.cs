@@ -11,12 +11,12 @@ namespace Casino
 		public GameObject goHistoryContent;
 		public bool isCanvasOverlay;
 
-		public void Show(ISFSArray rankArray)
+		public void Show(ISFSArray historyArray)
 		{
-			StartCoroutine(show(rankArray));
+			StartCoroutine(show(historyArray));
 		}
 
-		IEnumerator show(ISFSArray rankArray)
+		IEnumerator show(ISFSArray historyArray)
 		{
 			goHistoryPanel.SetActive (true);
 			goHistoryPanel.transform.GetChild (0).localScale = Vector3.zero;
@@ -27,17 +27,17 @@ namespace Casino
 			}
 
 
-			for (int i = 0; i < rankArray.Size (); i++) {
+			for (int i = 0; i < historyArray.Size (); i++) {
 
-				ISFSObject rankObj = rankArray.GetSFSObject (i);
+				ISFSObject historyObj = historyArray.GetSFSObject (i);
 
 				GameObject item = (GameObject)Instantiate (Resources.Load ("Prefaps/MiniGame/MiniNoHuHistoryItem"));
 				item.transform.SetParent (goHistoryContent.transform.GetChild (0));
 				item.transform.localScale = Vector3.one;
-				item.transform.GetChild (0).GetComponent<Text> ().text = rankObj.GetUtfString ("displayName");
-				item.transform.GetChild (1).GetComponent<Text> ().text = rankObj.GetUtfString ("createdDate");
-				item.transform.GetChild (2).GetComponent<Text> ().text = string.Format ("{0:n0}", rankObj.GetDouble ("betCash"));
-				item.transform.GetChild (3).GetComponent<Text> ().text = string.Format ("{0:n0}", rankObj.GetDouble ("totalCash"));
+				item.transform.GetChild (0).GetComponent<Text> ().text = historyObj.GetUtfString ("displayName");
+				item.transform.GetChild (1).GetComponent<Text> ().text = historyObj.GetUtfString ("createdDate");
+				item.transform.GetChild (2).GetComponent<Text> ().text = string.Format ("{0:n0}", historyObj.GetDouble ("betCash"));
+				item.transform.GetChild (3).GetComponent<Text> ().text = string.Format ("{0:n0}", historyObj.GetDouble ("totalCash"));
 			}
 
 			StartCoroutine(Commons.MoveObjectToLocalPos(goHistoryPanel.transform.GetChild(0).gameObject,goHistoryPanel.transform.GetChild(0).localPosition,Vector3.one,0.3f,true,false,0));
