@@ -9,7 +9,7 @@ namespace Casino
         public PokerMini.PokerMiniManager pokerMini;
         public VongQuayMM.VongQuayMayManManager vqmmMini;
 
-        private Coroutine cMenuAntimation;
+        private Coroutine cMenuAnimation;
         private bool isShowMenu;
         private bool isDrag;
 
@@ -21,12 +21,12 @@ namespace Casino
             {
                 if (m_Instance == null)
                 {
-                    Canvas prefab = (Canvas)Instantiate(Resources.Load<Canvas>("Prefaps/MiniGame/GameMiniCanvas"));
-                    prefab.name = "GameMiniCanvas";
-                    m_Instance = prefab.transform.GetChild(0).GetComponent<MiniGameManager>();
+                    Canvas canvas = Instantiate(Resources.Load<Canvas>("Prefaps/MiniGame/GameMiniCanvas"));
+                    canvas.name = "GameMiniCanvas";
+                    m_Instance = canvas.transform.GetChild(0).GetComponent<MiniGameManager>();
                     m_Instance.isShowMenu = false;
                     m_Instance.isDrag = false;
-                    prefab.sortingLayerName = "Default";
+                    canvas.sortingLayerName = "Default";
                     DontDestroyOnLoad(m_Instance.transform.parent);
                 }
                 return m_Instance;
@@ -116,23 +116,23 @@ namespace Casino
 
         private void _showMenu()
         {
-            if (cMenuAntimation != null)
+            if (cMenuAnimation != null)
             {
-                StopCoroutine(cMenuAntimation);
+                StopCoroutine(cMenuAnimation);
             }
             isShowMenu = true;
-            cMenuAntimation = StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition,Vector3.one,0.3f,true,false, 0));
+            cMenuAnimation = StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition,Vector3.one,0.3f,true,false, 0));
             MenuDetail.transform.SetAsLastSibling();
         }
 
         private void _hideMenu()
         {
-            if (cMenuAntimation != null)
+            if (cMenuAnimation != null)
             {
-                StopCoroutine(cMenuAntimation);
+                StopCoroutine(cMenuAnimation);
             }
             isShowMenu = false;
-            cMenuAntimation = StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition, Vector3.zero, 0.3f, true, false, 0));
+            cMenuAnimation = StartCoroutine(Commons.MoveObjectToLocalPos(MenuDetail.gameObject, MenuDetail.gameObject.transform.localPosition, Vector3.zero, 0.3f, true, false, 0));
         }
     }
 }
