@@ -140,17 +140,17 @@ namespace Casino
                 iButton.GetComponent<Button>().onClick = ciList[i].IconButtonClick;
                
                 if (i < 5)
-                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Emoticon/atlasSprites_1_5")).FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
+                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>("Sprites/Emoticon/atlasSprites_1_5").FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
                 else if(i < 10)
-                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Emoticon/atlasSprites_6_10")).FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
+                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>("Sprites/Emoticon/atlasSprites_6_10").FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
                 else if (i < 15)
-                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Emoticon/atlasSprites_11_15")).FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
+                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>("Sprites/Emoticon/atlasSprites_11_15").FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
                 else if(i < 20)
-                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Emoticon/atlasSprites_16_20")).FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
+                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>("Sprites/Emoticon/atlasSprites_16_20").FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
                 else if (i < 25)
-                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Emoticon/atlasSprites_21_25")).FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
+                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>("Sprites/Emoticon/atlasSprites_21_25").FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
                 else if (i < 30)
-                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>(string.Format("Sprites/Emoticon/atlasSprites_26_30")).FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
+                    iButton.GetComponent<Button>().image.sprite = Resources.LoadAll<Sprite>("Sprites/Emoticon/atlasSprites_26_30").FirstOrDefault(p => p.name.Equals((i + 1) + "_000.png"));
 
                 iButton.transform.SetParent(_panelEmoticonList.transform);
                 iButton.transform.localScale = new Vector3(1f, 1f);
