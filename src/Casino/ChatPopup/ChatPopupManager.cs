@@ -138,8 +138,7 @@ namespace Casino.ChatPopup
                     }
                     else
                     {
-                        string rName = r.roomId;
-                        if (!rName.Equals(selectedRoomId))
+                        if (!r.roomId.Equals(selectedRoomId))
                         {
                             selectedRoomId = r.roomId;
                             ChangeRoom();
@@ -185,7 +184,6 @@ namespace Casino.ChatPopup
         private void ChangeRoom()
         {
             ChatRoom cr = null;
-            RectTransform scrollRect = null;
             foreach (Transform child in listRoomPanel.transform)
             {
                 ChatRoom r = child.GetComponent<ChatRoom>();
@@ -194,7 +192,6 @@ namespace Casino.ChatPopup
                     if (r.roomId.Equals(selectedRoomId))
                     {
                         cr = r;
-                        scrollRect = child.GetComponent<RectTransform>();
 
                         // Active
                         r.roomButton.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Button/btn-popup-active");
