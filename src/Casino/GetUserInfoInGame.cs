@@ -173,9 +173,9 @@ namespace Casino
 
 		public IEnumerator Hide()
 		{
-			GameObject _panelContent = PanelHolder.transform.GetChild(0).gameObject;
-			_panelContent.transform.localScale = Vector3.one;
-			StartCoroutine(Commons.MoveObjectToPos(_panelContent.gameObject, _panelContent.transform.position, Vector3.zero, 0.3f, true));
+			GameObject panelContent = PanelHolder.transform.GetChild(0).gameObject;
+			panelContent.transform.localScale = Vector3.one;
+			StartCoroutine(Commons.MoveObjectToPos(panelContent, panelContent.transform.position, Vector3.zero, 0.3f, true));
 			yield return new WaitForSeconds(0.4f);
 			PanelHolder.SetActive(false);
 		}
@@ -244,8 +244,7 @@ namespace Casino
 			_userName = string.Empty;
 			Waiting.Stop();
 			Close_OnClick();
-			var _modalPanel = ModalPanel.Instance();
-			_modalPanel.Show("Server đang bận!");
+			ModalPanel.Instance().Show("Server đang bận!");
 		}
 
 		public void LoadInfo(ISFSObject pars)
@@ -297,7 +296,7 @@ namespace Casino
 			if (totalplay == 0)
 				txtWinRate.text = "---";
 			else
-				txtWinRate.text = string.Format("{0}%", System.Math.Round((decimal)totalwin * 100 / (decimal)totalplay));
+				txtWinRate.text = string.Format("{0}%", System.Math.Round((decimal)totalwin * 100 / totalplay));
 
 			txtTotalPlay.text = totalplay.ToString();
 			_userDisplayName = pars.GetUtfString("displayName");
