@@ -128,7 +128,7 @@ public class GameConfig : MonoBehaviour
 
     //Promotion
     public static string SFS_PARAM_PROMOTION_CODE = "promotionCode";
-    public static string SFS_PARAM_PROMOTION_COUT = "promotionCount";
+    public static string SFS_PARAM_PROMOTION_COUNT = "promotionCount";
 
     //os thuong Card
     public static string SFS_PARAM_LIST_ITEM_ID = "arrItemId";
