@@ -26,7 +26,7 @@ namespace Casino
             coin.SetActive(false);
             for (int i = 0; i < coinCount; i++)
             {
-                GameObject go = (GameObject)Instantiate(coin, transform);
+                GameObject go = Instantiate(coin, transform);
                 go.transform.localPosition = new Vector3(Random.Range(-width, width), height + Random.Range(0f, 100f));
                 StartCoroutine(Commons.MoveObjectToLocalPos(go, new Vector3(go.transform.localPosition.x, -height), Vector3.one, time, true, true, Random.Range(0f, time / 2)));
             }
